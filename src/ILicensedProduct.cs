@@ -34,6 +34,10 @@ internal interface ILicensedProduct<out TProduct> where TProduct : ProductBase, 
 
     bool IsExpired { get; }
 
+    ActivationState AppState { get; }
+
+    string ErrorMessage { get; }
+
     /// <summary>
     /// Reference date that the evaluation period is counted from, used with GetRemainingDays.
     /// </summary>
