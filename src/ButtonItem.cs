@@ -301,41 +301,41 @@ internal class ButtonItem : XInputElement, IImageLayout
 				if( elem.IsPressed ) 
 				{
 					ds.BorderBrush = cSet.GetBrush(StyleColor.ButtonPressedBorder);
-					ds.BackBrushProvider = input.BrushSet.b( StyleBrush.ButtonPressed );
+					ds.BackBrushProvider = input.BrushSet.GetBrushProvider( StyleBrush.ButtonPressed );
 				}
 				else if( elem.IsToggleMode && elem.IsChecked )
 				{
 					if( elem.IsHot )
 					{
 						ds.BorderBrush = cSet.GetBrush(StyleColor.ButtonPressedBorder);
-						ds.BackBrushProvider = input.BrushSet.b(StyleBrush.ButtonPressed);
+						ds.BackBrushProvider = input.BrushSet.GetBrushProvider(StyleBrush.ButtonPressed);
 					}
 					else
 					{
-						ds.BorderBrush = cSet.GetBrush(IsEnabled ? StyleColor.ButtonToggledBorder : StyleColor.ButtonDisabledBorder);
-						ds.BackBrushProvider = input.BrushSet.b(StyleBrush.ButtonToggled);
+						ds.BorderBrush = cSet.GetBrush(IsEnabled ? StyleColor.ButtonPressedBorder : StyleColor.ButtonDisabledBorder);
+						ds.BackBrushProvider = input.BrushSet.GetBrushProvider(StyleBrush.ButtonToggled);
 					}
 				}
 				else if( elem.IsHot )
 				{
 					ds.BorderBrush = cSet.GetBrush(StyleColor.ButtonHotBorder);
-					ds.BackBrushProvider = input.BrushSet.b(StyleBrush.ButtonHot);
+					ds.BackBrushProvider = input.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
 				}
 				else if( IsEnabled )
 				{
 					ds.BorderBrush = cSet.GetBrush(StyleColor.ButtonBorder);
-					ds.BackBrushProvider = input.BrushSet.b(StyleBrush.Button);
+					ds.BackBrushProvider = input.BrushSet.GetBrushProvider(StyleBrush.Button);
 				}
 				else
 				{
 					ds.BorderBrush = cSet.GetBrush(StyleColor.ButtonDisabledBorder);
-					ds.BackBrushProvider = input.BrushSet.b(StyleBrush.ButtonDisabled);
+					ds.BackBrushProvider = input.BrushSet.GetBrushProvider(StyleBrush.ButtonDisabled);
 				}
 				break;
 
 			case "MenuItem":
 				if( elem.IsHot )
-					ds.BackBrushProvider = input.BrushSet.b(StyleBrush.MenuHot);
+					ds.BackBrushProvider = input.BrushSet.GetBrushProvider(StyleBrush.MenuHot);
 				break;
 
 			case "NormalText":
@@ -388,7 +388,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 							ds.BackImage = input.GlyphSet.GetColored(StyleGlyph.MenuCheckMark, cSet[StyleColor.MenuCheckMark], false);
 						ds.Border = new Thickness(1);
 						ds.BorderBrush = cSet.GetBrush(StyleColor.MenuCheckBoxBorder);
-						ds.BackBrushProvider = input.BrushSet.b(StyleBrush.MenuCheckBox);
+						ds.BackBrushProvider = input.BrushSet.GetBrushProvider(StyleBrush.MenuCheckBox);
 					}
 				}
 				break;

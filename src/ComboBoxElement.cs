@@ -479,12 +479,12 @@ internal class ComboBoxElement : InputElementBase
                 (
                     StyleGlyph.SmallArrowDown,
                     IsDropDown
-                    ? styleColorSet[StyleColor.ButtonPressedGlyph]
+                    ? styleColorSet[StyleColor.DropDownArrowPressed]
                     : !owner.IsEnabled
-                    ? styleColorSet[StyleColor.ButtonDisabledGlyph]
+                    ? styleColorSet[StyleColor.DropDownArrowDisabled]
                     : owner.IsHot
-                    ? styleColorSet[StyleColor.ButtonHotGlyph]
-                    : styleColorSet[StyleColor.ButtonGlyph],
+                    ? styleColorSet[StyleColor.DropDownArrowHot]
+                    : styleColorSet[StyleColor.DropDownArrow],
                     false
                 );
                 return true;

@@ -156,7 +156,7 @@ internal class ComboDropPanel : DropDownBase
 				if( e.IsHot )
 				{
 					ds.BorderBrush = cSet.GetBrush(StyleColor.ButtonBoxHotBorder);
-					ds.BackBrushProvider = input.BrushSet.b( StyleBrush.ButtonHot );
+					ds.BackBrushProvider = input.BrushSet.GetBrushProvider( StyleBrush.ButtonHot );
 				}
 				else
 				{

@@ -721,11 +721,11 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 				// keeps its base background.
 				if (be.IsPressed)
 				{
-					dynamicStyle.BackBrushProvider = iss.BrushSet.Get(StyleBrush.ButtonPressed);
+					dynamicStyle.BackBrushProvider = iss.BrushSet.GetBrushProvider(StyleBrush.ButtonPressed);
 				}
 				else if (be.IsHot)
 				{
-					dynamicStyle.BackBrushProvider = iss.BrushSet.Get(StyleBrush.ButtonHot);
+					dynamicStyle.BackBrushProvider = iss.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
 				}
 				return true;
 
@@ -737,15 +737,15 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 				{
 					dynamicStyle.ForeColor = InputComponent.StyleFactory.AdjustToActive(scs[StyleColor.BoxText]);
 					dynamicStyle.BorderBrush = scs.GetBrush(this.IsActive || this.IsHot
-						? StyleColor.BoxActiveBorder
-						: StyleColor.BoxNormalBorder);
-					dynamicStyle.BackBrushProvider = scs.Get(StyleColor.BoxBackground);
+						? StyleColor.BoxHotBorder
+						: StyleColor.BoxBorder);
+					dynamicStyle.BackBrushProvider = scs.GetBrushProvider(StyleColor.BoxBackground);
 				}
 				else
 				{
 					dynamicStyle.ForeColor = scs[StyleColor.BoxDisabledText];
 					dynamicStyle.BorderBrush = scs.GetBrush(StyleColor.BoxDisabledBorder);
-					dynamicStyle.BackBrushProvider = scs.Get(StyleColor.BoxDisabledBackground);
+					dynamicStyle.BackBrushProvider = scs.GetBrushProvider(StyleColor.BoxDisabledBackground);
 				}
 				return true;
 

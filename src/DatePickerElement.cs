@@ -1416,39 +1416,39 @@ internal class DatePickerElement : InputElementBase
 			if (!this.IsEnabled)
 			{
 				style.BorderBrush = colors.GetBrush(C1.Win.InputPanel.StyleColor.BoxDisabledBorder);
-				style.BackBrushProvider = colors.b(C1.Win.InputPanel.StyleColor.BoxDisabledBackground);
+				style.BackBrushProvider = colors.GetBrushProvider(C1.Win.InputPanel.StyleColor.BoxDisabledBackground);
 				return true;
 			}
 			if (this.boxPanel.IsHot || (base.de_ || base.g))
 			{
 				style.BorderBrush = colors.GetBrush(C1.Win.InputPanel.StyleColor.BoxHotBorder);
-				style.BackBrushProvider = colors.b(C1.Win.InputPanel.StyleColor.BoxBackground);
+				style.BackBrushProvider = colors.GetBrushProvider(C1.Win.InputPanel.StyleColor.BoxBackground);
 				return true;
 			}
 			style.BorderBrush = colors.GetBrush(C1.Win.InputPanel.StyleColor.BoxBorder);
-			style.BackBrushProvider = colors.b(C1.Win.InputPanel.StyleColor.BoxBackground);
+			style.BackBrushProvider = colors.GetBrushProvider(C1.Win.InputPanel.StyleColor.BoxBackground);
 			return true;
 		case "ComboTextBox":
 			if (this.IsEnabled)
 			{
 				style.ForeColor = InputComponent.n_.c(colors[C1.Win.InputPanel.StyleColor.BoxText]);
-				style.BackBrushProvider = colors.b(C1.Win.InputPanel.StyleColor.BoxBackground);
+				style.BackBrushProvider = colors.GetBrushProvider(C1.Win.InputPanel.StyleColor.BoxBackground);
 				return true;
 			}
 			style.ForeColor = colors[C1.Win.InputPanel.StyleColor.BoxDisabledText];
-			style.BackBrushProvider = colors.b(C1.Win.InputPanel.StyleColor.BoxDisabledBackground);
+			style.BackBrushProvider = colors.GetBrushProvider(C1.Win.InputPanel.StyleColor.BoxDisabledBackground);
 			return true;
 		case "DatePickerDropDown":
 			if (base.g)
 			{
-				style.BackBrushProvider = inputStyle.BrushSet.b(C1.Win.InputPanel.StyleBrush.ButtonPressed);
+				style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.ButtonPressed);
 				return true;
 			}
 			if (dropDownButton.IsHot)
 			{
 				style.Border = new C1.Framework.Thickness(1, 0, 0, 0);
 				style.BorderBrush = colors.GetBrush(C1.Win.InputPanel.StyleColor.BoxHotBorder);
-				style.BackBrushProvider = inputStyle.BrushSet.b(C1.Win.InputPanel.StyleBrush.ButtonHot);
+				style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.ButtonHot);
 				return true;
 			}
 			return true;

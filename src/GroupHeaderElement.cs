@@ -374,8 +374,8 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
         switch (name)
         {
             case "CollapsingGlyph":
-                var glyph = _isCollapsed ? StyleGlyph.MenuExpand : StyleGlyph.MenuCollapse;
-                var glyphColor = IsEnabled ? StyleColor.HighlightedMenuItemBackground : StyleColor.MenuBackground;
+                var glyph = _isCollapsed ? StyleGlyph.ExpandGroup : StyleGlyph.CollapseGroup;
+                var glyphColor = IsEnabled ? StyleColor.HeaderGlyph : StyleColor.HeaderGlyphDisabled;
                 // The glyph shows expand while collapsed and collapse while expanded, coloured by
                 // enabled state.
                 style.BackImage = inputStyle.GlyphSet.GetColored(glyph, colorSet[glyphColor], style.RightToLeft);
@@ -410,7 +410,7 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
                 else
                 {
                     // group header background
-                    style.BackBrushProvider = inputStyle.BrushSet.GetBrush(InBar ? StyleBrush.Bar : StyleBrush.HeaderBackground);
+                    style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(InBar ? StyleBrush.MenuHeader : StyleBrush.GroupHeader);
                 }
                 return true;
         }

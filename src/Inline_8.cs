@@ -371,11 +371,11 @@ internal class MenuItemElement : InputElementBase, IImageLayout
         // For the arrows, disabled is checked before hot, so a hovered disabled item still shows
         // the disabled arrow.
         if (Pressed)
-          color = StyleColor.PressedDropDownArrow;
+          color = StyleColor.DropDownArrowPressed;
         else if (!IsEnabled)
-          color = StyleColor.DisabledDropDownArrow;
+          color = StyleColor.DropDownArrowDisabled;
         else if (IsHot)
-          color = StyleColor.HotDropDownArrow;
+          color = StyleColor.DropDownArrowHot;
         else
           color = StyleColor.DropDownArrow;
         style.BackImage = istyle.GlyphSet.GetColored(StyleGlyph.SmallArrowDown, cset[color], false);

@@ -117,7 +117,7 @@ internal class EditElement : MenuItemElement
                 {
                     style.BorderBrush = colorSet.GetBrush(
                         StyleColor.ButtonPressedBorder);
-                    style.BackBrushProvider = inputStyle.BrushSet.GetProvider(
+                    style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(
                         StyleBrush.ButtonPressed);
                 }
                 else if (_splitButton.IsHot == true ||
@@ -126,20 +126,20 @@ internal class EditElement : MenuItemElement
                     style.BorderBrush = colorSet.GetBrush(
                         StyleColor.ButtonHotBorder);
                     style.BackBrushProvider =
-                        inputStyle.BrushSet.GetProvider(StyleBrush.ButtonHot);
+                        inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
                 }
                 else if (IsEnabled == true)
                 {
                     style.BorderBrush = colorSet.GetBrush(
                         StyleColor.ButtonBorder);
                     style.BackBrushProvider =
-                        inputStyle.BrushSet.GetProvider(StyleBrush.Button);
+                        inputStyle.BrushSet.GetBrushProvider(StyleBrush.Button);
                 }
                 else
                 {
                     style.BorderBrush = colorSet.GetBrush(
                         StyleColor.ButtonDisabledBorder);
-                    style.BackBrushProvider = inputStyle.BrushSet.GetProvider(
+                    style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(
                         StyleBrush.ButtonDisabled);
                 }
                 return true;
@@ -151,18 +151,18 @@ internal class EditElement : MenuItemElement
                 {
                     if (_splitButton.IsPressed == true)
                     {
-                        style.BackBrushProvider = inputStyle.BrushSet.GetProvider(
+                        style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(
                             StyleBrush.ButtonPressed);
                     }
                     else if (_splitButton.IsHot == true)
                     {
                         style.BackBrushProvider =
-                            inputStyle.BrushSet.GetProvider(StyleBrush.ButtonHot);
+                            inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
                     }
                     else if (this.DropDownElement.IsHot == true)
                     {
                         style.BackBrushProvider =
-                            inputStyle.BrushSet.GetProvider(StyleBrush.Button);
+                            inputStyle.BrushSet.GetBrushProvider(StyleBrush.Button);
                     }
                 }
                 return true;
@@ -177,7 +177,7 @@ internal class EditElement : MenuItemElement
                         style.BorderBrush = colorSet.GetBrush(
                             StyleColor.ButtonHotBorder);
                         style.BackBrushProvider =
-                            inputStyle.BrushSet.GetProvider(StyleBrush.ButtonHot);
+                            inputStyle.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
                     }
                     else if (_splitButton.IsHot == true)
                     {
@@ -185,7 +185,7 @@ internal class EditElement : MenuItemElement
                         style.BorderBrush = colorSet.GetBrush(
                             StyleColor.ButtonHotBorder);
                         style.BackBrushProvider =
-                            inputStyle.BrushSet.GetProvider(StyleBrush.Button);
+                            inputStyle.BrushSet.GetBrushProvider(StyleBrush.Button);
                     }                        
                 }
                 return true;
@@ -251,9 +251,9 @@ internal class EditElement : MenuItemElement
             case "DropDownArrow":
                 style.BackImage = inputStyle.GlyphSet.GetColored(
                     StyleGlyph.SmallArrowDown,
-                    colorSet[this.Pressed ? StyleColor.PressedDropDownArrow :
-                        !IsEnabled ? StyleColor.DisabledDropDownArrow :
-                        this.DropDownElement.IsHot ? StyleColor.HotDropDownArrow :
+                    colorSet[this.Pressed ? StyleColor.DropDownArrowPressed :
+                        !IsEnabled ? StyleColor.DropDownArrowDisabled :
+                        this.DropDownElement.IsHot ? StyleColor.DropDownArrowHot :
                         StyleColor.DropDownArrow],
                     false);
                 break;
@@ -261,12 +261,12 @@ internal class EditElement : MenuItemElement
                 if (this.Pressed == true)
                 {
                     style.BackBrushProvider =
-                        inputStyle.BrushSet.GetProvider(StyleBrush.MenuPressed);
+                        inputStyle.BrushSet.GetBrushProvider(StyleBrush.MenuPressed);
                 }
                 else if (base.IsHot == true)
                 {
                     style.BackBrushProvider =
-                        inputStyle.BrushSet.GetProvider(StyleBrush.MenuHot);
+                        inputStyle.BrushSet.GetBrushProvider(StyleBrush.MenuHot);
                 }
                 break;
             // There is no left edge, so the arrow joins the menu row on that side.
@@ -277,7 +277,7 @@ internal class EditElement : MenuItemElement
                     if (this.DropDownElement.IsHot == true)
                     {
                         style.BackBrushProvider =
-                            inputStyle.BrushSet.GetProvider(StyleBrush.MenuHot);
+                            inputStyle.BrushSet.GetBrushProvider(StyleBrush.MenuHot);
                     }
                     else
                     {

@@ -507,7 +507,7 @@ internal class InputTrackBarElement : XInputElement
 				if (!sliderElementBounds.Contains(x, y)
 					&& !sliderElementBounds.Contains(x + width - 1, y))
 				{
-					StyleColor color = (_sliderPanel.IsEnabled) ? StyleColor.TrackBarTick : StyleColor.TrackBarTickDisabled;
+					StyleColor color = (_sliderPanel.IsEnabled) ? StyleColor.TrackBarSlider : StyleColor.TrackBarSliderDisabled;
 					g.FillRectangle(sliderStyle.ColorSet.GetBrush(color), x, posityY, width, height);
                 }
 				tick += _tickFrequency;
@@ -534,7 +534,7 @@ internal class InputTrackBarElement : XInputElement
 				if (!sliderElementBounds.Contains(x, y)
 					&& !sliderElementBounds.Contains(x, y + height - 1))
 				{
-					StyleColor color = (_sliderPanel.IsEnabled) ? StyleColor.TrackBarTick : StyleColor.TrackBarTickDisabled;
+					StyleColor color = (_sliderPanel.IsEnabled) ? StyleColor.TrackBarSlider : StyleColor.TrackBarSliderDisabled;
 					g.FillRectangle(sliderStyle.ColorSet.GetBrush(color), posityX, y, width, height);
 				}
 				tick += _tickFrequency;
@@ -546,7 +546,7 @@ internal class InputTrackBarElement : XInputElement
     {
         InputStyle style = panel.InputStyle;
         Color foreColor = style.ColorSet[StyleColor.Text];
-        Color panelBackColor = style.BrushSet.GetBrush(StyleBrush.Panel).GetBrushColor();
+        Color panelBackColor = style.BrushSet.GetBrushProvider(StyleBrush.Panel).GetBrushColor();
         Rectangle dockBounds = panel.GetBounds(_panel);
         // The focus rectangle sits 2 pixels outside the dock panel. OnLostFocus invalidates that
         // same inflated area to erase it.

@@ -372,10 +372,10 @@ internal class TimeEditor : XInputElement
                     colorSet[!this.spinUpButton.IsEnabled ?
                     StyleColor.BoxDisabledText :
                     this.spinUpButton.IsPressed ?
-                    StyleColor.BoxButtonActiveGlyph :
+                    StyleColor.DropDownArrowPressed :
                     this.spinUpButton.IsHot ?
-                    StyleColor.BoxButtonHotGlyph :
-                    StyleColor.BoxButtonGlyph],
+                    StyleColor.DropDownArrowHot :
+                    StyleColor.DropDownArrow],
                     false);
                 return true;
             case "SpinDownArrow":
@@ -384,10 +384,10 @@ internal class TimeEditor : XInputElement
                     colorSet[!this.spinDownButton.IsEnabled ?
                     StyleColor.BoxDisabledText :
                     this.spinDownButton.IsPressed ?
-                    StyleColor.BoxButtonActiveGlyph :
+                    StyleColor.DropDownArrowPressed :
                     this.spinDownButton.IsHot ?
-                    StyleColor.BoxButtonHotGlyph :
-                    StyleColor.BoxButtonGlyph],
+                    StyleColor.DropDownArrowHot :
+                    StyleColor.DropDownArrow],
                     false);
                 return true;
 

@@ -148,7 +148,7 @@ internal class MaskedTextBoxElement : XInputElement
 			{
 				ds.BackBrushProvider = cs.GetBrushProvider(StyleColor.BoxBackground);
 				ds.ForeColor = InputComponent.Cache.AdjustForeColor(cs[StyleColor.BoxText]);
-				ds.BorderBrush = cs.GetBrush(HasFocus || IsHot ? StyleColor.BoxBorderHot : StyleColor.BoxBorder);
+				ds.BorderBrush = cs.GetBrush(HasFocus || IsHot ? StyleColor.BoxHotBorder : StyleColor.BoxBorder);
 			}
 			return true;
 		}

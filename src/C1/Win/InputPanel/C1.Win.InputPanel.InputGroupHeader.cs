@@ -46,10 +46,10 @@ namespace C1.Win.InputPanel {
         /// </summary>
         /// <param name="node"><see cref="XmlNode"/> that is initially loaded.</param>
         internal override void Load(XmlNode node) {
-            // The bc flags pick which shared attributes the base loader reads; Save passes the
+            // The flags pick which shared attributes the base loader reads; Save passes the
             // same set, so a change on one side must be made on the other or values stop
             // round-tripping.
-            Load(node, bc.d | bc.f | bc.g | bc.j | bc.m);
+            Load(node, SerializationFlags.Synchronizable | SerializationFlags.Enabled | SerializationFlags.AccentColor | SerializationFlags.WriteOnDesigner | SerializationFlags.WriteOnRuntime);
 
             // "backColor0x" is tried first because Save writes only that key; "backColor" is a
             // decimal form still accepted on load, and with neither present the color falls back
@@ -133,7 +133,7 @@ namespace C1.Win.InputPanel {
             // Load does not check the element name, so the "groupHeader" tag only matters to the
             // reader of the parent document.
             writer.WriteStartElement("groupHeader");
-            Save(writer, bc.d | bc.f | bc.g | bc.j | bc.m);
+            Save(writer, SerializationFlags.Synchronizable | SerializationFlags.Enabled | SerializationFlags.AccentColor | SerializationFlags.WriteOnDesigner | SerializationFlags.WriteOnRuntime);
 
             // Only a non-empty color is written, and always in eight-digit hex such as "FF336699",
             // which is the form Load tries first.

@@ -47,9 +47,9 @@ namespace C1.Win.InputPanel {
         /// </summary>
         /// <param name="node"><see cref="XmlNode"/> to load.</param>
         internal override void Load(XmlNode node) {
-            // Only the bc.g group of shared attributes is read; Save writes the same group, so
+            // Only the Synchronizable group of shared attributes is read; Save writes the same group, so
             // both must change together.
-            Load(node, bc.g);
+            Load(node, SerializationFlags.Synchronizable);
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace C1.Win.InputPanel {
         /// <param name="writer">The XML text writer.</param>
         internal override void Save(XmlWriter writer) {
             writer.WriteStartElement("htmlLabel");
-            Save(writer, bc.g);
+            Save(writer, SerializationFlags.Synchronizable);
             writer.WriteEndElement();
         }
         #endregion

@@ -632,11 +632,11 @@ namespace C1.Win.InputPanel
                     // background.
                     if (element.Children[0].IsPressed)
                     {
-                        style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.CalendarPressedDay);
+                        style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.CalendarPressedDay);
                     }
                     else if (element.IsHot)
                     {
-                        style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.CalendarHotDay);
+                        style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.CalendarHotDay);
                     }
 
                     return true;
@@ -645,17 +645,17 @@ namespace C1.Win.InputPanel
                     // When hovered it also gets a border.
                     if (element.Children[0].IsPressed)
                     {
-                        style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.CalendarPressedDay);
+                        style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.CalendarPressedDay);
                     }
                     else if (element.IsHot)
                     {
                         style.Border = new Thickness(1, 1, 1, 1);
                         style.BorderBrush = colorSet.GetBrush(StyleColor.CalendarHotToggledBorder);
-                        style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.CalendarHotDay);
+                        style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.CalendarHotDay);
                     }
                     else
                     {
-                        style.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.CalendarToggledDay);
+                        style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.CalendarToggledDay);
                     }
 
                     return true;

@@ -207,7 +207,7 @@ namespace C1.Win.InputPanel
                                 StyleGlyph.IndeterminateMark, colors[color], false);
                             break;
                     }
-                    inlineStyle.BackBrushProvider = inputStyle.BrushSet.b(brush3);
+                    inlineStyle.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(brush3);
                     return true;
                 case "NormalText":
                     if (this.IsEnabled)
@@ -281,7 +281,7 @@ namespace C1.Win.InputPanel
             InputStyle inputStyle = inputPanel.InputStyle;
 
             Color color = inputStyle.ColorSet[StyleColor.Text];
-            Color color2 = inputStyle.BrushSet.b(StyleBrush.Panel).GetBrushColor();
+            Color color2 = inputStyle.BrushSet.GetBrushProvider(StyleBrush.Panel).GetBrushColor();
             Rectangle bounds = inputPanel.GetBounds(this.textElement);
             // The focus rectangle surrounds the caption only, widened by 2 pixels per side and
             // extended 1 pixel down. OnLostFocus invalidates a slightly larger area so no dotted

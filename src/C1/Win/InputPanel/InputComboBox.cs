@@ -1730,7 +1730,7 @@ namespace C1.Win.InputPanel
 		{
 			_itemCollection.Clear(true);
 
-			base.a(node, SerializationFlags.a);
+			base.a(node, SerializationFlags.InputComboBox);
 
 			string s = XmlUtil.Read(node, "dropDownStyle", string.Empty);
 			if (s.Length > 0)
@@ -1781,7 +1781,7 @@ namespace C1.Win.InputPanel
 
 			// All attributes must be written before the first child element. XmlWriter does not
 			// allow attributes after element content has started.
-			this.b(writer, SerializationFlags.a);
+			this.b(writer, SerializationFlags.InputComboBox);
 
 			// Default values are not written, and Load restores them when the attribute is
 			// missing.

@@ -73,11 +73,9 @@ namespace C1.Win.InputPanel
         /// members.</param>
         protected virtual void LoadControlHostProperties(System.Xml.XmlNode node)
         {
-            // This flag set differs from the one SaveControlHostProperties passes. Keep both in
-            // view when changing either.
             LoadComponent(node, 
-                SerializationFlags.WriteOnDesigner |
-                SerializationFlags.WriteOnRuntime);
+                SerializationFlags.Synchronizable |
+                SerializationFlags.WriteOnDesigner);
         }
 
         /// <summary>

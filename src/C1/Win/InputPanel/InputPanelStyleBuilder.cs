@@ -433,7 +433,7 @@ namespace C1.Win.InputPanel
             dynamicStyle = new DynamicStyle(style);
             // The separator's background brush comes from the theme colour set, so it follows
             // theme changes without rebuilding the layout values.
-            dynamicStyle.BackBrushProvider = colorSet.b(StyleColor.ItemSeparator);
+            dynamicStyle.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.ItemSeparator);
             style.Freeze(dynamicStyle);
             style = new Style(this);
             style.Padding = SymmetricThickness(7, 2);
@@ -670,7 +670,7 @@ namespace C1.Win.InputPanel
             dynamicStyle = new DynamicStyle(style);
             // The calendar header background comes from the theme brush set, not the colour set
             // that the separators use.
-            dynamicStyle.BackBrushProvider = inputStyle.BrushSet.b(StyleBrush.CalendarHeader);
+            dynamicStyle.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(StyleBrush.CalendarHeader);
             style.Freeze(dynamicStyle);
             style = new Style(this);
             style.Font = textFont;
@@ -847,7 +847,7 @@ namespace C1.Win.InputPanel
             dynamicStyle = new DynamicStyle(style);
             // Menu separators use the MenuSeparator colour, while panel separators use
             // ItemSeparator.
-            dynamicStyle.BackBrushProvider = colorSet.b(StyleColor.MenuSeparator);
+            dynamicStyle.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.MenuSeparator);
             style.Freeze(dynamicStyle);
             style = new Style(this);
             style.HorizontalAlignment = Alignment.Center;
