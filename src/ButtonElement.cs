@@ -29,8 +29,8 @@ internal class ScrollStackPanel : ScrollableStackPanel
 	public override void Layout(Graphics g)
 	{
 		XView view = null;
-		if( _owner.da_ != null )
-			view = _owner.da_.View;
+		if( _owner.PopupForm != null )
+			view = _owner.PopupForm.View;
 		
 		// Visibility of the previous button and hot state are captured before base.Layout so the
 		// effect of this layout pass can be compared afterwards.
@@ -144,7 +144,7 @@ internal class ResizeGripPanel : RowPanel
 
 		if (e.Button == MouseButtons.Left)
 		{
-			PopupFormBase panel = _menuStack.Host.da_;
+			PopupFormBase panel = _menuStack.Host.PopupForm;
 			XView view = _menuStack.HostControl as C1.Framework.XView;
 			if (panel != null && view != null)
 			{
@@ -172,7 +172,7 @@ internal class ResizeGripPanel : RowPanel
 
 		if (e.Button == MouseButtons.Left)
 		{
-			PopupFormBase panel = _menuStack.Host.da_;
+			PopupFormBase panel = _menuStack.Host.PopupForm;
 			if (panel != null)
 			{
 				panel.IsPositioning = false;
@@ -189,7 +189,7 @@ internal class ResizeGripPanel : RowPanel
 
 		if (_resizing)
 		{
-			PopupFormBase panel = _menuStack.Host.da_;
+			PopupFormBase panel = _menuStack.Host.PopupForm;
 			XView view = _menuStack.HostControl as C1.Framework.XView;
 			if (panel != null && view != null)
 			{
@@ -207,7 +207,7 @@ internal class ResizeGripPanel : RowPanel
 					if (_startViewHeight - delta < _menuStack.MinimumHeight)
 						 delta = _startViewHeight - _menuStack.MinimumHeight;
 
-					panel.SetBounds(0, _startPanelY + delta, 0, _startPanelHeight - delta, BoundsSpecified.Top | BoundsSpecified.Height);
+					panel.SetBounds(0, _startPanelY + delta, 0, _startPanelHeight - delta, BoundsSpecified.Y | BoundsSpecified.Height);
 					view.Height = _startViewHeight - delta;
 					_menuStack.ScrollStack.Height = _startStackHeight - delta;
 				}

@@ -30,7 +30,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 		base.Initialize();
 
 		// configure base element
-		dd_ = true;
+		AutoEllipsis = true;
 
 		// create children
 		_extBtn = new InputEditorButton(this);
@@ -89,19 +89,19 @@ internal class ButtonItem : XInputElement, IImageLayout
 
 	Size IImageLayout.ImageSize
 	{
-		// Once dg_ is set, the image layout ignores the user settings and uses a not-set size,
+		// Once ElementsShown is set, the image layout ignores the user settings and uses a not-set size,
 		// centered, with scaling.
-		get { return !dg_ ? ImageSize : InputUtil.NotSetSize; }
+		get { return !ElementsShown ? ImageSize : InputUtil.NotSetSize; }
 	}
 
 	InputImageAlignment IImageLayout.ImageAlignment
 	{
-		get { return !dg_ ? ImageAlignment : InputImageAlignment.MiddleCenter; }
+		get { return !ElementsShown ? ImageAlignment : InputImageAlignment.MiddleCenter; }
 	}
 
 	InputImageScaling IImageLayout.ImageScaling
 	{
-		get { return !dg_ ? ImageScaling : InputImageScaling.Scale; }
+		get { return !ElementsShown ? ImageScaling : InputImageScaling.Scale; }
 	}
 
 	#endregion
@@ -248,7 +248,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 	//--------------------------------------------------------------
 	#region Overridables
 
-	internal override int ExplicitHeight
+	internal override int ElementHeight
 	{
 		// -1 marks an auto-sized dimension; otherwise the inner button's fixed size is returned.
 		get
@@ -261,7 +261,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 		set { _extBtn.Height = value; }
 	}
 
-	internal override int ExplicitWidth
+	internal override int ElementWidth
 	{
 		get
 		{
@@ -273,7 +273,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 		set { _extBtn.Width = value; }
 	}
 
-	internal override Element ElementRoot
+	internal override Element RootElement
 	{
 		get { return _extBtn; }
 	}
@@ -343,24 +343,24 @@ internal class ButtonItem : XInputElement, IImageLayout
 				// skips the n_.c mapping.
 				if( elem.IsPressed )
 				{
-					ds.ForeColor = InputComponent.n_.c(cSet[StyleColor.ButtonPressedText]);
+					ds.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cSet[StyleColor.ButtonPressedText]);
 				}
 				else if( elem.IsToggleMode && elem.IsChecked )
 				{
 					if( elem.IsHot )
-						ds.ForeColor = InputComponent.n_.c(cSet[StyleColor.ButtonPressedText]);
+						ds.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cSet[StyleColor.ButtonPressedText]);
 					else if( IsEnabled )
-						ds.ForeColor = InputComponent.n_.c(cSet[StyleColor.ButtonToggledText]);
+						ds.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cSet[StyleColor.ButtonToggledText]);
 					else
 						ds.ForeColor = cSet[StyleColor.ButtonDisabledText];
 				}
 				else if( elem.IsHot )
 				{
-					ds.ForeColor = InputComponent.n_.c(cSet[StyleColor.ButtonHotText]);
+					ds.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cSet[StyleColor.ButtonHotText]);
 				}
 				else if( IsEnabled )
 				{
-					ds.ForeColor = InputComponent.n_.c(cSet[StyleColor.ButtonText]);
+					ds.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cSet[StyleColor.ButtonText]);
 				}
 				else
 				{
@@ -372,9 +372,9 @@ internal class ButtonItem : XInputElement, IImageLayout
 				if( !IsEnabled )
 					ds.ForeColor = cSet[StyleColor.MenuDisabledText];
 				else if( elem.IsHot )
-					ds.ForeColor = InputComponent.n_.c(cSet[StyleColor.MenuHotText]);
+					ds.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cSet[StyleColor.MenuHotText]);
 				else
-					ds.ForeColor = InputComponent.n_.c(cSet[StyleColor.MenuText]);
+					ds.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cSet[StyleColor.MenuText]);
 				break;
 
 			// The check mark glyph is drawn only when there is no image; otherwise the image stays
@@ -407,24 +407,24 @@ internal class ButtonItem : XInputElement, IImageLayout
 	//--------------------------------------------------------------
 	#region Base override
 
-	internal override void RefreshStyle(InputPanelStyleBuilder style)	
+	internal override void ApplyStyle(InputPanelStyleBuilder style)	
 	{
-		d();
+		ResetStyle();
 
 		// common configuration
 		InputStyle inputStyle = style.CurrentStyle;
 		// The image is resolved from ButtonImage, ImageIndex and ButtonText before either layout
 		// branch, because the menu branch scales it down afterwards.
-		Image = e(ButtonImage, ImageIndex, ButtonText);
-		StyleFactory inputComponent = InputComponent.n_;
+		Image = ResolveImage(ButtonImage, ImageIndex, ButtonText);
+		StyleFactory inputComponent = InputComponent.StyleFactory;
 
-		if (@as)
+		if (IsMenuItem)
 		{
 			// init advanced elements (they have three cell panels)
-			if( !dg_ )
+			if( !ElementsShown )
 			{
 				InitAdvancedElements();
-				dg_ = true;
+				ElementsShown = true;
 			}
 
 			Image = InputUtil.ScaleImageToSmall(Image);
@@ -444,18 +444,18 @@ internal class ButtonItem : XInputElement, IImageLayout
 			_arrowCell.Style = style[XMenuStyles.SubmenuArrowCell];
 			_arrowCell.Size = _arrowCell.Style.Inflate(style.ScaleSize(inputStyle.GlyphSet.GetSize(StyleGlyph.SubmenuArrow)));
 
-			_label.Style = inputComponent.b(style[XCoreStyles.MenuText], false);
+			_label.Style = inputComponent.GetDerivedStyle(style[XCoreStyles.MenuText], false);
 		}
 		else
 		{
-			Style = inputComponent.a(this, style[XCoreStyles.SpreadContents]);
+			Style = inputComponent.GetElementStyle(this, style[XCoreStyles.SpreadContents]);
 
 			_extBtn.Style = style[XElementStyles.ButtonInner];
 
 			_imageCell.Style = style[XCoreStyles.ImageCell];
 
 			_labelCell.Style = style[XCoreStyles.TextCell];
-			_label.Style = inputComponent.b(style[XCoreStyles.NormalText], false);
+			_label.Style = inputComponent.GetDerivedStyle(style[XCoreStyles.NormalText], false);
 		}
 
 		_imageCellBox.ApplyImageStyle(style);
@@ -465,7 +465,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 	{
 		// Menu items draw no focus rectangle; buttons draw it 2 pixels inside the inner button
 		// bounds.
-		if( !dg_ )
+		if( !ElementsShown )
 		{	
 			System.Drawing.Rectangle bounds = panel.GetBounds(_extBtn); 
 			bounds.Inflate( -2, -2 );   
@@ -480,9 +480,9 @@ internal class ButtonItem : XInputElement, IImageLayout
 	//--------------------------------------------------------------
 	#region Overrides
 
-	internal override void SyncHotState()	
+	internal override void InvalidateElement()	
 	{
-		if (dg_)
+		if (ElementsShown)
 			base.IsHot = _extBtn.IsHot;
 	}
 
@@ -490,7 +490,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 	{
 		// In menu mode, a change of the element's own hot state is mirrored to the image cell so
 		// the check box highlights with the row.
-		if (dg_ && !InputComponent.o_ && IsHot != ((flags & Element.ElementFlags.IsHot) == Element.ElementFlags.IsHot))
+		if (ElementsShown && !InputComponent.IsInitializing && IsHot != ((flags & Element.ElementFlags.IsHot) == Element.ElementFlags.IsHot))
 			_imageCell.SetFlags(Element.ElementFlags.IsHot, IsHot, false);
 	}
 
@@ -503,7 +503,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 
 		// DialogResult is set on the parent form only for plain buttons on a panel inside a form;
 		// this happens before base.OnClick so handlers can see it.
-		if( !dg_ &&
+		if( !ElementsShown &&
 			( button.DialogResult != DialogResult.None && button.InputPanel != null ) )
 		{
 			Form parentForm = button.InputPanel.FindForm();
@@ -516,7 +516,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 
 		base.OnClick();
 
-		button.s(true);
+		button.DoOnClick(true);
 	}
 
 	#endregion
@@ -530,25 +530,25 @@ internal class ButtonItem : XInputElement, IImageLayout
 	{
 		// A focused plain button shows as hot; in menu mode the hot state is driven by
 		// SyncHotState instead.
-		if (!dg_)
+		if (!ElementsShown)
 			_extBtn.IsHot = true;
 
 		base.OnGotFocus(e);
 
 		C1InputPanel inputPanel = HostControl as C1InputPanel;
 		if( inputPanel == null || !inputPanel.HasLostFocus )
-			InputComponent.q();
+			InputComponent.DoOnFocus();
 	}
 
 	public override void OnLostFocus(EventArgs e)
 	{
-		if (!dg_)
+		if (!ElementsShown)
 		{
 			_extBtn.IsHot = false;
 			_extBtn.IsPressed = false;
 		}
 
-		InputComponent.r();
+		InputComponent.DoOnLostFocus();
 	}
 
 	/// <summary>
@@ -563,7 +563,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 				return(true);
 			case Keys.Escape:
 			case Keys.Control | Keys.Escape:
-				if (!dg_ && _extBtn.IsPressed)
+				if (!ElementsShown && _extBtn.IsPressed)
 				{
 					return(true);
 				}
@@ -575,7 +575,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 
 	public override void OnKeyDown(KeyEventArgs e)
 	{
-		InputComponent.n(e);
+		InputComponent.DoOnKeyDown(e);
 
 		if( !e.Handled )
 		{
@@ -591,7 +591,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 				// is only pressed on key down and acts when the key is released.
 				if( e.Modifiers == Keys.None || e.Modifiers == Keys.Control )
 				{
-					if ( dg_ )	// click-toggle key
+					if ( ElementsShown )	// click-toggle key
 						_extBtn.ExecuteAction();
 					else
 						_extBtn.IsPressed = true;
@@ -603,9 +603,9 @@ internal class ButtonItem : XInputElement, IImageLayout
 
 	public override void OnKeyUp(KeyEventArgs e)
 	{
-		InputComponent.p(e);
+		InputComponent.DoOnKeyUp(e);
 
-		if( !e.Handled && !dg_ )
+		if( !e.Handled && !ElementsShown )
 		{
 			// Releasing Space while pressed runs the action, and Escape cancels the press without
 			// running it.
@@ -628,10 +628,10 @@ internal class ButtonItem : XInputElement, IImageLayout
 
 	public override void OnKeyPress(KeyPressEventArgs e)
 	{
-		InputComponent.o(e);
+		InputComponent.DoOnKeyPress(e);
 	}
 
-	internal override bool MatchesMnemonic(char ch)
+	internal override bool IsMnemonicMatch(char ch)
 	{
 		return IsVisible && IsEnabled && Control.IsMnemonic(ch, Caption);
 	}
@@ -639,10 +639,10 @@ internal class ButtonItem : XInputElement, IImageLayout
 	/// <summary>
 	/// A mnemonic always runs the action and reports the key as handled.
 	/// </summary>
-	internal override bool OnMnemonic(char ch)
+	internal override bool ProcessMnemonic(char ch)
 	{
 		// click-toggle key
-		g(true);
+		TestKeyMatch(true);
 		_extBtn.ExecuteAction();
 		return true;
 	}

@@ -56,7 +56,7 @@ internal class ComboBoxElement : InputElementBase
 
         _isDockFill = true;
         _isFill = true;
-        _isCombo = true;
+        IsEditable = true;
 
         _controlPanel = new InputDockPanel(this);
         _editPanel = new InputDockPanel(this);
@@ -71,9 +71,9 @@ internal class ComboBoxElement : InputElementBase
 
         Children.Add(_controlPanel);
 
-        _controlPanel.AddChild(SpreadPanel, DockStyle.Right);
+        _controlPanel.AddChild(DropDownElement, DockStyle.Right);
         _controlPanel.AddChild(_editBox, DockStyle.Fill);
-        SpreadPanel.Children.Add(_dropDownPanel);
+        DropDownElement.Children.Add(_dropDownPanel);
 
         _textPanel.Children.Add(_shadowValue);
         _dropDownPanel.Children.Add(_dropDownArrow);
@@ -103,7 +103,7 @@ internal class ComboBoxElement : InputElementBase
 
     protected override System.Windows.Forms.Control HostedControl
     {
-        get { return _isCombo ? this._editBox.TextBox : null; }
+        get { return IsEditable ? this._editBox.TextBox : null; }
     }
 
     /// <summary>
@@ -113,26 +113,26 @@ internal class ComboBoxElement : InputElementBase
     /// </summary>
     internal void SetHostedMode(bool comboStyle)
     {
-        if (_isCombo != comboStyle)
+        if (IsEditable != comboStyle)
         {
-            this._isCombo = comboStyle;
+            this.IsEditable = comboStyle;
 
             this._controlPanel.Children.Clear();
             this._editPanel.Children.Clear();
 
-            SpreadPanel.Children.Clear();
+            DropDownElement.Children.Clear();
 
             this.Children.Clear();
 
             // combostyle
-            if (_isCombo)
+            if (IsEditable)
             {
                 this.Children.Add(this._controlPanel);
 
-                this._controlPanel.AddChild(SpreadPanel, DockStyle.Right);
+                this._controlPanel.AddChild(DropDownElement, DockStyle.Right);
                 this._controlPanel.AddChild(_editBox, DockStyle.Fill);
 
-                SpreadPanel.Children.Add(_dropDownPanel);
+                DropDownElement.Children.Add(_dropDownPanel);
                 _controlPanel.HitTestable = true;
             }
             // listbox
@@ -140,8 +140,8 @@ internal class ComboBoxElement : InputElementBase
             {
                 this.Children.Add(_editPanel);
 
-                _editPanel.AddChild(SpreadPanel, DockStyle.Fill);
-                SpreadPanel.Children.Add(_controlPanel);
+                _editPanel.AddChild(DropDownElement, DockStyle.Fill);
+                DropDownElement.Children.Add(_controlPanel);
 
                 _controlPanel.AddChild(_dropDownPanel, DockStyle.Right);
                 _controlPanel.AddChild(_textPanel, DockStyle.Fill);
@@ -215,7 +215,7 @@ internal class ComboBoxElement : InputElementBase
 
             // List style cannot show free text, so an unmatched value is replaced with the
             // selected item's text or cleared.
-            if (!_isCombo)
+            if (!IsEditable)
             {
                 UpdateEditText(false, true);
             }
@@ -315,8 +315,8 @@ internal class ComboBoxElement : InputElementBase
         get { return this._editBox.ReadOnly; }
         set
         {
-            SpreadPanel.Enabled = !value;
-            SpreadPanel.HitTestable = !value;
+            DropDownElement.Enabled = !value;
+            DropDownElement.HitTestable = !value;
             this._editBox.ReadOnly = value;
         }
     }
@@ -333,7 +333,7 @@ internal class ComboBoxElement : InputElementBase
         set { this._editBox.InitialSelection = value; }
     }
 
-    internal override int DropDownHeight
+    internal override int ElementHeight
     {
         get
         {
@@ -346,7 +346,7 @@ internal class ComboBoxElement : InputElementBase
         }
     }
 
-    internal override int DropDownWidth
+    internal override int ElementWidth
     {
         get
         {
@@ -365,12 +365,12 @@ internal class ComboBoxElement : InputElementBase
 
     #region ** override
 
-    internal override DropDownBase CreateLayout()
+    internal override DropDownBase CreateDropDown()
     {
         return new ItemPanelElement(this);
     }
 
-    internal override PopupFormBase CreateRenderer()
+    internal override PopupFormBase CreatePopupForm()
     {
         return new ScrollablePopup(this);
     }
@@ -379,7 +379,7 @@ internal class ComboBoxElement : InputElementBase
     {
         C1.Win.InputPanel.InputStyle style = ((InputPanelStyleBuilder)pst.Owner).CurrentStyle;
         StyleColorSet styleColorSet = style.ColorSet;
-        ContentPanel owner = SpreadPanel;
+        ContentPanel owner = DropDownElement;
 
         switch (pst.Name)
         {
@@ -394,7 +394,7 @@ internal class ComboBoxElement : InputElementBase
                 }
                 else
                 {
-                    pst.BorderBrush = (_controlPanel.IsHot || HasEditFocus || IsDropDown) ? styleColorSet.GetBrush(StyleColor.BoxHotBorder) : styleColorSet.GetBrush(StyleColor.BoxBorder);
+                    pst.BorderBrush = (_controlPanel.IsHot || HasFocus || IsDroppedDown) ? styleColorSet.GetBrush(StyleColor.BoxHotBorder) : styleColorSet.GetBrush(StyleColor.BoxBorder);
                     pst.BackBrushProvider = styleColorSet.GetBrushProvider(StyleColor.BoxBackground);
                 }
                 return true;
@@ -414,7 +414,7 @@ internal class ComboBoxElement : InputElementBase
 
             // combodropdown
             case "ComboDropDown":
-                if (IsDropDown)
+                if (IsDroppedDown)
                 {
                     pst.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ButtonPressed);
                 }
@@ -431,7 +431,7 @@ internal class ComboBoxElement : InputElementBase
 
                 pst.Border = new Thickness(1, 1, 1, 1);
 
-                if (IsDropDown)
+                if (IsDroppedDown)
                 {
                     pst.BorderBrush = styleColorSet.GetBrush(StyleColor.ButtonPressedBorder);
                     pst.BackBrushProvider = style.BrushSet.GetBrushProvider(StyleBrush.ButtonPressed);
@@ -455,7 +455,7 @@ internal class ComboBoxElement : InputElementBase
                 return true;
 
             case "NormalText":
-                if (IsDropDown)
+                if (IsDroppedDown)
                 {
                     pst.ForeColor = InputComponent.StyleFactory.AdjustForeColor(styleColorSet[StyleColor.ButtonPressedText]);
                 }
@@ -478,7 +478,7 @@ internal class ComboBoxElement : InputElementBase
                 pst.BackImage = style.GlyphSet.GetColored
                 (
                     StyleGlyph.SmallArrowDown,
-                    IsDropDown
+                    IsDroppedDown
                     ? styleColorSet[StyleColor.DropDownArrowPressed]
                     : !owner.IsEnabled
                     ? styleColorSet[StyleColor.DropDownArrowDisabled]
@@ -494,18 +494,18 @@ internal class ComboBoxElement : InputElementBase
 
     internal override void ApplyStyle(InputPanelStyleBuilder skin)
     {
-        ResetDrawing();
+        ResetStyle();
 
         InputStyle style = skin.CurrentStyle;
         StyleFactory styleFactory = InputComponent.StyleFactory;
 
-        this.Style = styleFactory.CreateStyle(this, skin[XCoreStyles.TopAlignedContents]);
+        this.Style = styleFactory.GetElementStyle(this, skin[XCoreStyles.TopAlignedContents]);
 
         // combobox
-        if (_isCombo)
+        if (IsEditable)
         {
             _controlPanel.Style = skin[XCoreStyles.BoxElement];
-            Style textAlignStyle = styleFactory.CloneStyle(skin[XElementStyles.ComboTextBox], true);
+            Style textAlignStyle = styleFactory.GetDerivedStyle(skin[XElementStyles.ComboTextBox], true);
             switch (_editValueAlignment)
             {
                 case HA.Left: textAlignStyle.HorizontalAlignment = Alignment.Near; break;
@@ -513,17 +513,17 @@ internal class ComboBoxElement : InputElementBase
                 default: textAlignStyle.HorizontalAlignment = Alignment.Center; break;
             }
             _editBox.Style = textAlignStyle;
-            SpreadPanel.Style = skin[XCoreStyles.SpreadContents];
+            DropDownElement.Style = skin[XCoreStyles.SpreadContents];
             _dropDownPanel.Style = skin[XElementStyles.ComboDropDown];
         }
         // listbox
         else
         {
-            SpreadPanel.Style = skin[XCoreStyles.SpreadContents];
+            DropDownElement.Style = skin[XCoreStyles.SpreadContents];
             _controlPanel.Style = skin[XElementStyles.MenuDockPanel];
             _textPanel.Style = skin[XElementStyles.MenuTextCell];
 
-            Style s = styleFactory.CloneStyle(skin[XCoreStyles.NormalText], true);
+            Style s = styleFactory.GetDerivedStyle(skin[XCoreStyles.NormalText], true);
             s.HotkeyPrefix = HotkeyPrefix.None;
             switch (_editValueAlignment)
             {
@@ -545,13 +545,13 @@ internal class ComboBoxElement : InputElementBase
     /// List style only: the focus rectangle covers the text cell and excludes the drop-down button,
     /// shifting right when the button sits on the edit side.
     /// </summary>
-    internal override void OnDrawFocusRectangle(System.Drawing.Graphics g, C1.Win.InputPanel.C1InputPanel panel)
+    internal override void DrawFocusRectangle(System.Drawing.Graphics g, C1.Win.InputPanel.C1InputPanel panel)
     {
-        if (!_isCombo)
+        if (!IsEditable)
         {
             Rectangle r = panel.GetBounds(_controlPanel);
             r.Width -= _dropDownPanel.Width; // skip drop down button
-            if (this.IsEditSide)
+            if (this.IsRightToLeft)
                 r.Offset(_dropDownPanel.Width, 0);
             r.Inflate(-2, -2);
             ControlPaint.DrawFocusRectangle(g, r, Color.Black, Color.White);
@@ -567,7 +567,7 @@ internal class ComboBoxElement : InputElementBase
         }
     }
 
-    internal override void Redraw()
+    internal override void InvalidateElement()
     {
         base.Invalidate();
     }
@@ -633,8 +633,8 @@ internal class ComboBoxElement : InputElementBase
 
     private void ClearHelpText()
     {
-        if (IsHelpTextVisible)
-            HelpText = string.Empty;
+        if (HasError)
+            ErrorMessage = string.Empty;
     }
 
     /// <summary>
@@ -649,7 +649,7 @@ internal class ComboBoxElement : InputElementBase
 
         bool result = true;
         // editable
-        if (_isCombo && ComboBox.UsesDataBinding)
+        if (IsEditable && ComboBox.UsesDataBinding)
         {
             string currentText = this.EditBox.Text;
             if (!string.IsNullOrEmpty(currentText))
@@ -668,14 +668,14 @@ internal class ComboBoxElement : InputElementBase
             {
                 if (this._duplicateMessage.IndexOf("{0}") >= 0)
                 {
-                    HelpText = string.Format(System.Globalization.CultureInfo.CurrentCulture, this._duplicateMessage, currentText);
+                    ErrorMessage = string.Format(System.Globalization.CultureInfo.CurrentCulture, this._duplicateMessage, currentText);
                 }
                 else
                 {
-                    HelpText = this._duplicateMessage;
+                    ErrorMessage = this._duplicateMessage;
                 }
 
-                IsHelpTextVisible = true;
+                HasError = true;
             }
         }
         return result;
@@ -691,7 +691,7 @@ internal class ComboBoxElement : InputElementBase
     /// </summary>
     internal void ResetEdit(bool notifyCommitted)
     {
-        IsDropDown = false;
+        IsDroppedDown = false;
 
         // notify value changed
         if (this.IsValueChanged)
@@ -759,7 +759,7 @@ internal class ComboBoxElement : InputElementBase
 
         if (IsValueChanged || IsValidationPending)
         {
-            if (_isCombo && !ApplyValidText())
+            if (IsEditable && !ApplyValidText())
                 e.Cancel = true;
 
             IsValidationPending = false;
@@ -783,12 +783,12 @@ internal class ComboBoxElement : InputElementBase
     /// </summary>
     public override bool IsInputKey(Keys keyData)
     {
-        if (IsDropDown || IsValueChanged)
+        if (IsDroppedDown || IsValueChanged)
         {
             if (keyData == Keys.Enter || keyData == Keys.Escape)
                 return true;
         }
-        if (!ReadOnly && !_isCombo)
+        if (!ReadOnly && !IsEditable)
         {
             if (keyData == Keys.Up || keyData == Keys.Down)
                 return true;
@@ -798,8 +798,8 @@ internal class ComboBoxElement : InputElementBase
 
     public override void OnGotFocus(System.EventArgs e)
     {
-        if (!_isCombo)
-            SpreadPanel.IsHot = true;
+        if (!IsEditable)
+            DropDownElement.IsHot = true;
 
         base.OnGotFocus(e);
 
@@ -828,8 +828,8 @@ internal class ComboBoxElement : InputElementBase
 
     public override void OnLostFocus(System.EventArgs e)
     {
-        if (!_isCombo)
-            SpreadPanel.IsHot = false;
+        if (!IsEditable)
+            DropDownElement.IsHot = false;
 
         // Losing focus to the popup is not treated as leaving the element.
         if (PopupForm == null || !PopupForm.FocusMarked)
@@ -838,7 +838,7 @@ internal class ComboBoxElement : InputElementBase
 
     public override void OnKeyDown(KeyEventArgs e)
     {
-        if (!_isCombo)
+        if (!IsEditable)
         {
             InputComponent.NotifyKeyDown(e);
             if (!e.Handled)
@@ -848,13 +848,13 @@ internal class ComboBoxElement : InputElementBase
 
     public override void OnKeyUp(KeyEventArgs e)
     {
-        if (!_isCombo)
+        if (!IsEditable)
             InputComponent.NotifyKeyUp(e);
     }
 
     public override void OnKeyPress(KeyPressEventArgs e)
     {
-        if (!_isCombo)
+        if (!IsEditable)
         {
             InputComponent.NotifyKeyPress(e);
             if (!e.Handled)
@@ -874,14 +874,14 @@ internal class ComboBoxElement : InputElementBase
 
     internal override System.Windows.Forms.Control GetInputControl()
     {
-        if (_isCombo)
+        if (IsEditable)
             return EditBox;
         return null;
     }
 
     internal ItemPanelElement ItemPanel
     {
-        get { return (ItemPanelElement)LayoutElement; }
+        get { return (ItemPanelElement)DropPanel; }
     }
 
     private ScrollablePopup ScrollPopup
@@ -1091,7 +1091,7 @@ internal class ComboBoxElement : InputElementBase
             InputComboBox combobox = ComboBox;
 
             // notify drop down is changing.
-            if (this.IsDropDown && this._dropDownItem != item)
+            if (this.IsDroppedDown && this._dropDownItem != item)
             {
                 // turn off old item's dropdown state
                 if (this._dropDownItem != null)
@@ -1252,7 +1252,7 @@ internal class ComboBoxElement : InputElementBase
         if (item != null)
         {
             // The non-short-circuit & evaluates both bools; the result is the same as &&.
-            if (this.IsDropDown & scrollIntoView)
+            if (this.IsDroppedDown & scrollIntoView)
             {
                 ScrollablePanel scrollPanel = ItemPanel.ScrollPanel;
                 Rectangle r = item.GetBounds(scrollPanel);
@@ -1398,7 +1398,7 @@ internal class ComboBoxElement : InputElementBase
 
             // In Suggest mode a successful search also opens the list so the match is visible.
             if (_autoCompleteMode == InputAutoCompleteMode.Suggest)
-                IsDropDown = true;
+                IsDroppedDown = true;
 
             _continuousEditTimer = DateTime.UtcNow.Ticks;
         }
@@ -1493,7 +1493,7 @@ internal class ComboBoxElement : InputElementBase
             int index = 0;
             // Navigation starts from the highlight while the list is open, else from the
             // selection; with neither, the first item is chosen.
-            ComboItem current = IsDropDown ? _dropDownItem : _selectedItem;
+            ComboItem current = IsDroppedDown ? _dropDownItem : _selectedItem;
             if (current != null)
             {
                 int next = _items.IndexOf(current) + 1;
@@ -1517,7 +1517,7 @@ internal class ComboBoxElement : InputElementBase
         if (!ReadOnly && _items.Count > 0)
         {
             int index = 0;
-            ComboItem current = IsDropDown ? _dropDownItem : _selectedItem;
+            ComboItem current = IsDroppedDown ? _dropDownItem : _selectedItem;
             if (current != null)
             {
                 int previous = _items.IndexOf(current) - 1;
@@ -1538,7 +1538,7 @@ internal class ComboBoxElement : InputElementBase
         if (!ReadOnly && _items.Count > 0)
         {
             int index = 0;
-            ComboItem current = IsDropDown ? _dropDownItem : _selectedItem;
+            ComboItem current = IsDroppedDown ? _dropDownItem : _selectedItem;
             if (current != null)
             {
                 // Page moves by PageSize items and clamps to the last; e.g. with 20 items and
@@ -1561,7 +1561,7 @@ internal class ComboBoxElement : InputElementBase
         if (!ReadOnly && _items.Count > 0)
         {
             int index = 0;
-            ComboItem current = IsDropDown ? _dropDownItem : _selectedItem;
+            ComboItem current = IsDroppedDown ? _dropDownItem : _selectedItem;
             if (current != null)
             {
                 // Moving back by a page past the start lands on the first item.
@@ -1588,7 +1588,7 @@ internal class ComboBoxElement : InputElementBase
                     UpdateEditText(false, false);
                     if (!IsValueChanged)
                     {
-                        IsDropDown = false;
+                        IsDroppedDown = false;
                         ResetSearchText();
                     }
                     else
@@ -1597,13 +1597,13 @@ internal class ComboBoxElement : InputElementBase
                     }
                     break;
                 case Keys.Escape:
-                    IsDropDown = false;
+                    IsDroppedDown = false;
                     CancelEdit();
                     break;
                 case Keys.F4:
                     if (ReadOnly)
                         return;
-                    IsDropDown = !IsDropDown;
+                    IsDroppedDown = !IsDroppedDown;
                     break;
                 case Keys.Up:
                     SelectPrevious();
@@ -1620,14 +1620,14 @@ internal class ComboBoxElement : InputElementBase
                 case Keys.Home:
                     // Home and End navigate items only in list style; in combo style they move the
                     // caret, so the event is left unhandled.
-                    if (!_isCombo)
+                    if (!IsEditable)
                     {
                         SelectFirst();
                         e.Handled = true;
                     }
                     return;
                 case Keys.End:
-                    if (!_isCombo)
+                    if (!IsEditable)
                     {
                         SelectLast();
                         e.Handled = true;
@@ -1640,11 +1640,11 @@ internal class ComboBoxElement : InputElementBase
         }
         else if (e.Modifiers == Keys.Alt)
         {
-            if (IsDropDown)
+            if (IsDroppedDown)
             {
                 if (e.KeyCode == Keys.Up)
                 {
-                    IsDropDown = false;
+                    IsDroppedDown = false;
                     e.Handled = true;
                 }
             }
@@ -1653,7 +1653,7 @@ internal class ComboBoxElement : InputElementBase
                 // IsOpeningByKeyboard stops OnActivate from applying the initial selection while
                 // the list is opened with Alt+Down.
                 IsOpeningByKeyboard = true;
-                IsDropDown = true;
+                IsDroppedDown = true;
                 IsOpeningByKeyboard = false;
                 e.Handled = true;
             }
@@ -1667,7 +1667,7 @@ internal class ComboBoxElement : InputElementBase
         {
             // Only the list-style mode keeps its own search prefix; in combo style the text box
             // handles backspace natively and the key is left unhandled.
-            if (!ReadOnly && !_isCombo && _searchText.Length > 0)
+            if (!ReadOnly && !IsEditable && _searchText.Length > 0)
             {
                 _searchText = _searchText.Substring(0, _searchText.Length - 1);
                 if (_searchText.Length == 0)
@@ -1689,17 +1689,17 @@ internal class ComboBoxElement : InputElementBase
         if (!ReadOnly)
         {
             // space opens the list when nothing is being searched
-            if (e.KeyChar == ' ' && !_isCombo && _searchText.Length == 0)
+            if (e.KeyChar == ' ' && !IsEditable && _searchText.Length == 0)
             {
-                if (!IsDropDown)
-                    IsDropDown = true;
+                if (!IsDroppedDown)
+                    IsDroppedDown = true;
                 e.Handled = true;
                 return;
             }
             // Characters below space are control characters and are left to the text box.
             if (e.KeyChar >= ' ')
             {
-                if (_isCombo)
+                if (IsEditable)
                 {
                     // The selection is emptied while IsSettingEdit is set so that TextChanged
                     // ignores this intermediate edit; the typed character then replaces nothing
@@ -1787,24 +1787,24 @@ internal class ComboBoxElement : InputElementBase
             return;
         }
 
-        if (HasFocus())
+        if (DoFocusCapture())
         {
             return;
         }
 
-        HasEditFocus = true;
-        Redraw();
+        HasFocus = true;
+        InvalidateElement();
 
-        if (IsEnter || IsDropDown)
+        if (IsEnter || IsDroppedDown)
         {
-            IsMouseDownOnEdit = false;
+            DeferredFocusSelect = false;
         }
         else
         {
             // remember that the edit box has mouse capture
             if (InputUtil.IsMouseDownInControl(_editBox.TextBox))
             {
-                IsMouseDownOnEdit = true;
+                DeferredFocusSelect = true;
             }
             else
             {
@@ -1826,7 +1826,7 @@ internal class ComboBoxElement : InputElementBase
         // refocusing and deactivation is reported here.
         if (Form.ActiveForm == null)
         {
-            if (this.IsDropDown)
+            if (this.IsDroppedDown)
             {
                 PopupForm.CloseWithoutFocus();
             }
@@ -1836,10 +1836,10 @@ internal class ComboBoxElement : InputElementBase
         // Collapses the selection so the text is not shown highlighted while unfocused.
         _editBox.TextBox.Select(0, 0);
 
-        if (HasEditFocus)
+        if (HasFocus)
         {
-            HasEditFocus = false;
-            Redraw();
+            HasFocus = false;
+            InvalidateElement();
 
             if (notifyDeactivate)
                 InputComponent.NotifyChildDeactivation();
@@ -1853,7 +1853,7 @@ internal class ComboBoxElement : InputElementBase
         {
             // Delete with no selection selects the next character so the deletion replaces a
             // selection and stays consistent with the selection-based handling in EditKeyPress.
-            if (_isCombo && e.KeyData == Keys.Delete)
+            if (IsEditable && e.KeyData == Keys.Delete)
             {
                 System.Windows.Forms.TextBox textbox = this.EditBox;
                 if (textbox.SelectionLength == 0 && textbox.SelectionStart < textbox.Text.Length)
@@ -1913,11 +1913,11 @@ internal class ComboBoxElement : InputElementBase
     {
         RaisePanelMouseUp(e, this.EditBox);
 
-        if ((e.Button == MouseButtons.Left) && IsMouseDownOnEdit)
+        if ((e.Button == MouseButtons.Left) && DeferredFocusSelect)
         {
             this._editBox.ApplyInitialSelection();
         }
-        IsMouseDownOnEdit = false;
+        DeferredFocusSelect = false;
     }
 
     #endregion

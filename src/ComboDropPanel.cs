@@ -222,8 +222,8 @@ internal class ComboDropPanel : DropDownBase
 		_arrowDown.Style = style[XMenuStyles.StackScrollArrowVNext];
 		_arrowDown.Size = _arrowDown.Style.Inflate( style.ScaleSize( inputStyle.GlyphSet.GetSize( StyleGlyph.SmallArrowDown ) ) );
 
-		// Without Host.Picture the grip is hidden and left unstyled.
-		if (!Host.Picture)
+		// Without Host.GripHandleVisible the grip is hidden and left unstyled.
+		if (!Host.GripHandleVisible)
 		{
 			_menuGrip.Visible = false;
 			return;

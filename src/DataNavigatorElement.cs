@@ -666,7 +666,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 	}
 	#endregion
 
-	internal override int Width
+	internal override int ElementWidth
 	{
 		get
 		{
@@ -682,7 +682,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 			dockPanel.Width = value;
 		}
 	}
-	internal override int Height
+	internal override int ElementHeight
 	{
 		get
 		{
@@ -698,7 +698,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		}
 	}
 
-	internal override Element PositionBoxElement
+	internal override Element ContentElement
 	{
 		get
 		{
@@ -735,8 +735,8 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 
 				if (IsEnabled)
 				{
-					dynamicStyle.ForeColor = InputComponent.StyleFactory.AdjustToActive(scs[StyleColor.BoxText]);
-					dynamicStyle.BorderBrush = scs.GetBrush(this.IsActive || this.IsHot
+					dynamicStyle.ForeColor = InputComponent.StyleFactory.AdjustForeColor(scs[StyleColor.BoxText]);
+					dynamicStyle.BorderBrush = scs.GetBrush(this.HasFocus || this.IsHot
 						? StyleColor.BoxHotBorder
 						: StyleColor.BoxBorder);
 					dynamicStyle.BackBrushProvider = scs.GetBrushProvider(StyleColor.BoxBackground);
@@ -753,7 +753,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 			case "NormalText":
 				if (originalElement.IsEnabled)
 				{
-					dynamicStyle.ForeColor = InputComponent.StyleFactory.AdjustToActive(scs[StyleColor.Text]);
+					dynamicStyle.ForeColor = InputComponent.StyleFactory.AdjustForeColor(scs[StyleColor.Text]);
 				}
 				else
 				{
@@ -768,14 +768,14 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 	#endregion
 
 	#region 컨테이너 고유 스타일 적용
-	internal override void ApplyStyles(InputPanelStyleBuilder iss)
+	internal override void ApplyStyle(InputPanelStyleBuilder iss)
 	{
-		UpdateLayout();
+		ResetStyle();
 
 		StyleFactory _ef = InputComponent.StyleFactory;
 
 		// 자신과 내부 요소에 기본 스타일을 적용합니다.
-		Style = _ef.GetStyleFor(this, iss[XCoreStyles.TopAlignedContents]);
+		Style = _ef.GetElementStyle(this, iss[XCoreStyles.TopAlignedContents]);
 		this.dockPanel.Style = iss[XCoreStyles.SpreadContents];
 
 		this.buttonPanel.Style = iss[XCoreStyles.SpreadContents];
@@ -852,7 +852,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 	{
 		// Leaving the box with edited, invalid text cancels validation so focus stays in the box;
 		// unedited text is never checked.
-		if (Dirty && !ValidatePosition())
+		if (IsValueChanged && !ValidatePosition())
 		{
 			e.Cancel = true;
 		}
@@ -862,7 +862,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 	{
 		// Only an edited box moves the position, so refocusing without typing never resets the
 		// current record.
-		if (Dirty)
+		if (IsValueChanged)
 		{
 			ApplyPosition();
 		}
@@ -874,7 +874,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 	/// </summary>
 	public override bool IsInputKey(Keys keyData)
 	{
-		if (Dirty)
+		if (IsValueChanged)
 		{
 			if (keyData == Keys.Enter ||
 				keyData == Keys.Escape)
@@ -1097,9 +1097,9 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 			}
 		}
 
-		// Setting Text raised TextChanged and set Dirty, so Dirty is reset last to mark the box as
+		// Setting Text raised TextChanged and set IsValueChanged, so IsValueChanged is reset last to mark the box as
 		// matching the data again.
-		Dirty = false;
+		IsValueChanged = false;
 	}
 
 	// 항목 개수 표시 텍스트를 갱신합니다.
@@ -1553,16 +1553,16 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 	// 텍스트가 변경되었을 때
 	private void OnPositionTextChanged(object sender, EventArgs e)
 	{
-		Dirty = true;
+		IsValueChanged = true;
 
-		InputComponent.UpdateText();
+		InputComponent.DoOnTextChanged();
 	}
 
 	// TextBox에 키를 누르기 시작했을 때
 	private void OnPositionKeyDown(object sender, KeyEventArgs e)
 	{
 		// A held key being guarded is marked handled here, and the handler stops.
-		InputComponent.GuardHeldKeyData(e);
+		InputComponent.DoOnKeyDown(e);
 		if (e.Handled)
 			return;
 
@@ -1571,7 +1571,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		{
 			// Enter with untouched or invalid text does not move; the key is still consumed so
 			// nothing else reacts to it.
-			if (Dirty && ValidatePosition())
+			if (IsValueChanged && ValidatePosition())
 				ApplyPosition();
 			e.Handled = true;
 			return;
@@ -1579,7 +1579,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		// Escape 키: 이동 위치 편집 취소
 		if (e.KeyData == Keys.Escape)
 		{
-			if (Dirty)
+			if (IsValueChanged)
 				CancelPosition();
 			e.Handled = true;
 			return;
@@ -1636,7 +1636,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 	// TextBox에 문자 키가 입력되었을 때
 	private void OnPositionKeyPress(object sender, KeyPressEventArgs e)
 	{
-		InputComponent.GuardHeldKeyData(e);
+		InputComponent.DoOnKeyPress(e);
 		if (e.Handled)
 			return;
 
@@ -1650,20 +1650,20 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 	// TextBox에서 키를 뗐을 때
 	private void OnPositionKeyUp(object sender, KeyEventArgs e)
 	{
-		InputComponent.RestoreHeldKeyData(e);
+		InputComponent.DoOnKeyUp(e);
 	}
 
 	// TextBox가 포커스를 얻었을 때
 	private void OnPositionGotFocus(object sender, EventArgs e)
 	{
-		if (IsInactiveStyle || IsFocusSuppressed())
+		if (IsFocusLocked || DoFocusCapture())
 		{
 			return;
 		}
 
-		if (!IsActive)
+		if (!HasFocus)
 		{
-			IsActive = true;
+			HasFocus = true;
 
 			// 활성화 새로고침
 			InvalidateElement();
@@ -1682,7 +1682,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		}
 
 		// 마우스 키를 뗄 때 텍스트를 모두 선택합니다.
-		SelectAllOnMouseUp = true;
+		DeferredFocusSelect = true;
 	}
 
 	// TextBox가 포커스를 잃었을 때
@@ -1691,9 +1691,9 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		// 텍스트 선택 상태를 비웁니다.
 		PositionBox.Select(0, 0);
 
-		if (IsActive)
+		if (HasFocus)
 		{
-			IsActive = false;
+			HasFocus = false;
 
 			// 활성화 새로고침
 			InvalidateElement();
@@ -1720,13 +1720,13 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		RaisePanelMouseUp(e, PositionBox);
 
 		// 마우스 왼쪽 키가 올라갈 때 텍스트가 모두 선택됩니다.
-		if (e.Button == MouseButtons.Left && SelectAllOnMouseUp)
+		if (e.Button == MouseButtons.Left && DeferredFocusSelect)
 		{
 			this.positionBox.TextBox.SelectAll();
 		}
 		// The flag is cleared on every mouse-up so that only the click that focused the box
 		// selects all of its text.
-		SelectAllOnMouseUp = false;
+		DeferredFocusSelect = false;
 	}
 	#endregion
 

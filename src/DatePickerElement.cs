@@ -309,7 +309,7 @@ internal class DatePickerElement : InputElementBase
 
 		internal virtual KeyResult HandleKey(KeyPressEventArgs e)
 		{
-			return KeyResult.a;
+			return KeyResult.Unchanged;
 		}
 
 		internal virtual bool AcceptsChar(char c)
@@ -601,9 +601,9 @@ internal class DatePickerElement : InputElementBase
 						if (digit == 0)
 						{
 							base.HasLeadingZero = true;
-							return KeyResult.b;
+							return KeyResult.Partial;
 						}
-						return KeyResult.a;
+						return KeyResult.Unchanged;
 					}
 				}
 				base.IsTyping = true;
@@ -613,7 +613,7 @@ internal class DatePickerElement : InputElementBase
 				if (base.HasLeadingZero || this.dayValue * 10 > this.maxDay)
 				{
 					base.HasLeadingZero = false;
-					return KeyResult.c;
+					return KeyResult.Completed;
 				}
 			}
 			else if (e.KeyChar == '\b' && base.IsTyping)
@@ -624,7 +624,7 @@ internal class DatePickerElement : InputElementBase
 				{
 					base.HasLeadingZero = false;
 					base.IsTyping = false;
-					return KeyResult.b;
+					return KeyResult.Partial;
 				}
 				// 25 becomes 2. A value of 10 or less reverts to the committed day.
 				if (this.dayValue > 10)
@@ -639,9 +639,9 @@ internal class DatePickerElement : InputElementBase
 			}
 			else
 			{
-				return KeyResult.a;
+				return KeyResult.Unchanged;
 			}
-			return KeyResult.b;
+			return KeyResult.Partial;
 		}
 	}
 
@@ -797,15 +797,15 @@ internal class DatePickerElement : InputElementBase
 					if (digit == 0)
 					{
 						base.HasLeadingZero = true;
-						return KeyResult.b;
+						return KeyResult.Partial;
 					}
-					return KeyResult.a;
+					return KeyResult.Unchanged;
 				}
 				base.IsTyping = true;
 				if (base.HasLeadingZero || this.monthValue * 10 > monthCount)
 				{
 					base.HasLeadingZero = false;
-					return KeyResult.c;
+					return KeyResult.Completed;
 				}
 			}
 			else
@@ -842,13 +842,13 @@ internal class DatePickerElement : InputElementBase
 						this.monthValue = match;
 						base.IsSearchingText = false;
 						base.IsTyping = true;
-						return KeyResult.c;
+						return KeyResult.Completed;
 					}
 					if (match == 0)
 					{
 						base.IsSearchingText = false;
 					}
-					return KeyResult.b;
+					return KeyResult.Partial;
 				}
 				if (e.KeyChar == '\b')
 				{
@@ -862,7 +862,7 @@ internal class DatePickerElement : InputElementBase
 						{
 							base.HasLeadingZero = false;
 							base.IsTyping = false;
-							return KeyResult.b;
+							return KeyResult.Partial;
 						}
 						if (this.monthValue > 10)
 						{
@@ -876,15 +876,15 @@ internal class DatePickerElement : InputElementBase
 					}
 					else
 					{
-						return KeyResult.a;
+						return KeyResult.Unchanged;
 					}
 				}
 				else
 				{
-					return KeyResult.a;
+					return KeyResult.Unchanged;
 				}
 			}
-			return KeyResult.b;
+			return KeyResult.Partial;
 		}
 	}
 
@@ -1066,7 +1066,7 @@ internal class DatePickerElement : InputElementBase
 				// A full field moves on to the next segment.
 				if ((base.IsFourDigit && this.text.Length == 4) || (!base.IsFourDigit && this.text.Length == 2))
 				{
-					return KeyResult.c;
+					return KeyResult.Completed;
 				}
 			}
 			else if (e.KeyChar == '\b' && base.IsTyping)
@@ -1085,9 +1085,9 @@ internal class DatePickerElement : InputElementBase
 			}
 			else
 			{
-				return KeyResult.a;
+				return KeyResult.Unchanged;
 			}
-			return KeyResult.b;
+			return KeyResult.Partial;
 		}
 	}
 
@@ -1131,9 +1131,9 @@ internal class DatePickerElement : InputElementBase
 		this.textElement = new InputTextElement(this);
 		this.arrowPanel = new RowPanel();
 		this.Children.Add(this.boxPanel);
-		this.boxPanel.AddChild(base.cy_, DockStyle.Right);
+		this.boxPanel.AddChild(base.DropDownElement, DockStyle.Right);
 		this.boxPanel.AddChild(this.textElement, DockStyle.Fill);
-		base.cy_.Children.Add(this.arrowPanel);
+		base.DropDownElement.Children.Add(this.arrowPanel);
 		TextBox textBox = this.textElement.TextBox;
 		// The TextBox never holds line breaks or tabs, and it is left out of tab order because
 		// focus reaches it through the element.
@@ -1178,7 +1178,7 @@ internal class DatePickerElement : InputElementBase
 		set
 		{
 			this.DeactivateSegment(false);
-			base.dn_ = false;
+			base.NullableValue = false;
 			this.baseDate = value.Date;
 			this.LoadValue();
 		}
@@ -1223,20 +1223,20 @@ internal class DatePickerElement : InputElementBase
 	{
 		get
 		{
-			if (!base.ad && !base.de_ && !base.g)
+			if (!base.IsEditing && !base.HasFocus && !base.IsDroppedDown)
 			{
-				return base.dn_;
+				return base.NullableValue;
 			}
 			return this.state.isEmpty;
 		}
 		set
 		{
 			this.DeactivateSegment(false);
-			if (base.dn_ && !value)
+			if (base.NullableValue && !value)
 			{
 				this.baseDate = System.DateTime.Now.Date;
 			}
-			base.dn_ = value;
+			base.NullableValue = value;
 			this.LoadValue();
 		}
 	}
@@ -1256,7 +1256,7 @@ internal class DatePickerElement : InputElementBase
 			if (value != this.format)
 			{
 				this.format = value;
-				if (!InputComponent.o_)
+				if (!InputComponent.IsInitializing)
 				{
 					this.ParseFormat();
 				}
@@ -1317,7 +1317,7 @@ internal class DatePickerElement : InputElementBase
 		}
 		set
 		{
-			base.cy_.Enabled = !value;
+			base.DropDownElement.Enabled = !value;
 			this.textElement.ReadOnly = value;
 		}
 	}
@@ -1378,7 +1378,7 @@ internal class DatePickerElement : InputElementBase
 		}
 	}
 
-	internal override Element DatePanel
+	internal override Element RootElement
 	{
 		get
 		{
@@ -1386,7 +1386,7 @@ internal class DatePickerElement : InputElementBase
 		}
 	}
 
-	internal override bool IsDropDownInline
+	internal override bool IsOutside
 	{
 		get
 		{
@@ -1399,7 +1399,7 @@ internal class DatePickerElement : InputElementBase
 		return new DatePickerDropDown2(this);
 	}
 
-	internal override PopupFormBase CreateCalendar()
+	internal override PopupFormBase CreatePopupForm()
 	{
 		return new SimpleDropDownPopup(this);
 	}
@@ -1408,7 +1408,7 @@ internal class DatePickerElement : InputElementBase
 	{
 		C1.Win.InputPanel.InputStyle inputStyle = ((InputPanelStyleBuilder)style.Owner).CurrentStyle;
 		C1.Win.InputPanel.StyleColorSet colors = inputStyle.ColorSet;
-		ContentPanel dropDownButton = base.cy_;
+		ContentPanel dropDownButton = base.DropDownElement;
 		switch (style.Name)
 		{
 		case "BoxElement":
@@ -1419,7 +1419,7 @@ internal class DatePickerElement : InputElementBase
 				style.BackBrushProvider = colors.GetBrushProvider(C1.Win.InputPanel.StyleColor.BoxDisabledBackground);
 				return true;
 			}
-			if (this.boxPanel.IsHot || (base.de_ || base.g))
+			if (this.boxPanel.IsHot || (base.HasFocus || base.IsDroppedDown))
 			{
 				style.BorderBrush = colors.GetBrush(C1.Win.InputPanel.StyleColor.BoxHotBorder);
 				style.BackBrushProvider = colors.GetBrushProvider(C1.Win.InputPanel.StyleColor.BoxBackground);
@@ -1431,7 +1431,7 @@ internal class DatePickerElement : InputElementBase
 		case "ComboTextBox":
 			if (this.IsEnabled)
 			{
-				style.ForeColor = InputComponent.n_.c(colors[C1.Win.InputPanel.StyleColor.BoxText]);
+				style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(colors[C1.Win.InputPanel.StyleColor.BoxText]);
 				style.BackBrushProvider = colors.GetBrushProvider(C1.Win.InputPanel.StyleColor.BoxBackground);
 				return true;
 			}
@@ -1439,7 +1439,7 @@ internal class DatePickerElement : InputElementBase
 			style.BackBrushProvider = colors.GetBrushProvider(C1.Win.InputPanel.StyleColor.BoxDisabledBackground);
 			return true;
 		case "DatePickerDropDown":
-			if (base.g)
+			if (base.IsDroppedDown)
 			{
 				style.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(C1.Win.InputPanel.StyleBrush.ButtonPressed);
 				return true;
@@ -1459,7 +1459,7 @@ internal class DatePickerElement : InputElementBase
 			int glyph = 5;
 			StyleColorSet glyphColors = colors;
 			int glyphColor;
-			if (base.g)
+			if (base.IsDroppedDown)
 			{
 				glyphColor = 34;
 			}
@@ -1487,12 +1487,12 @@ internal class DatePickerElement : InputElementBase
 
 	internal override void ApplyStyle(InputPanelStyleBuilder builder)
 	{
-		base.d();
+		base.ResetStyle();
 		C1.Win.InputPanel.InputStyle inputStyle = builder.CurrentStyle;
-		StyleFactory factory = InputComponent.n_;
-		base.Style = factory.a(this, builder[C1.Win.InputPanel.XCoreStyles.TopAlignedContents]);
+		StyleFactory factory = InputComponent.StyleFactory;
+		base.Style = factory.GetElementStyle(this, builder[C1.Win.InputPanel.XCoreStyles.TopAlignedContents]);
 		this.boxPanel.Style = builder[C1.Win.InputPanel.XCoreStyles.BoxElement];
-		global::C1.Framework.Style textStyle = factory.b(builder[C1.Win.InputPanel.XElementStyles.ComboTextBox], true);
+		global::C1.Framework.Style textStyle = factory.GetDerivedStyle(builder[C1.Win.InputPanel.XElementStyles.ComboTextBox], true);
 		switch (this.textAlignment)
 		{
 		case HorizontalAlignment.Left:
@@ -1506,7 +1506,7 @@ internal class DatePickerElement : InputElementBase
 			break;
 		}
 		this.textElement.Style = textStyle;
-		base.cy_.Style = builder[C1.Win.InputPanel.XElementStyles.DatePickerDropDown];
+		base.DropDownElement.Style = builder[C1.Win.InputPanel.XElementStyles.DatePickerDropDown];
 		this.arrowPanel.Style = builder[C1.Win.InputPanel.XCoreStyles.DropDownArrow];
 		this.arrowPanel.Size = this.arrowPanel.Style.Inflate(builder.ScaleSize(inputStyle.GlyphSet.GetSize(C1.Win.InputPanel.StyleGlyph.CalendarDropDown)));
 	}
@@ -1530,14 +1530,14 @@ internal class DatePickerElement : InputElementBase
 		this.DeactivateSegment(true);
 		base.Validated = true;
 		// The base validation is raised only after an edit, or when ac is set.
-		if (this.state.isModified || base.ac)
+		if (this.state.isModified || base.IsValidationPending)
 		{
-			base.ac = false;
+			base.IsValidationPending = false;
 			base.OnValidating(e);
 			// A cancelled validation restores the flags so that validation runs again next time.
 			if (e.Cancel)
 			{
-				base.ac = true;
+				base.IsValidationPending = true;
 				base.Validated = false;
 				return;
 			}
@@ -1564,7 +1564,7 @@ internal class DatePickerElement : InputElementBase
 				return true;
 			}
 		}
-		if (base.de_ && this.state.isModified && (keyData == Keys.Return || keyData == Keys.Escape))
+		if (base.HasFocus && this.state.isModified && (keyData == Keys.Return || keyData == Keys.Escape))
 		{
 			return true;
 		}
@@ -1574,14 +1574,14 @@ internal class DatePickerElement : InputElementBase
 	internal override void PrepareDropDown()
 	{
 		this.DeactivateSegment(true);
-		this.DropDown.a.b(true);
+		this.DropDown.Calendar.BuildMonth(true);
 		base.PrepareDropDown();
 	}
 
 	internal override void ShowDropDown()
 	{
 		base.ShowDropDown();
-		this.DropDown.a.Focus();
+		this.DropDown.FocusCalendar();
 		this.InvalidateElement();
 	}
 
@@ -1595,12 +1595,12 @@ internal class DatePickerElement : InputElementBase
 	public override void OnGotFocus(System.EventArgs e)
 	{
 		base.OnGotFocus(e);
-		if (base.da_ == null || !base.da_.FocusMarked)
+		if (base.PopupForm == null || !base.PopupForm.FocusMarked)
 		{
 			C1.Win.InputPanel.C1InputPanel panel = base.HostControl as C1.Win.InputPanel.C1InputPanel;
 			if (panel == null || !panel.HasLostFocus)
 			{
-				InputComponent.q();
+				InputComponent.DoOnFocus();
 			}
 		}
 		this.textElement.TextBox.Focus();
@@ -1608,9 +1608,9 @@ internal class DatePickerElement : InputElementBase
 
 	public override void OnLostFocus(System.EventArgs e)
 	{
-		if (base.da_ == null || !base.da_.FocusMarked)
+		if (base.PopupForm == null || !base.PopupForm.FocusMarked)
 		{
-			InputComponent.r();
+			InputComponent.DoOnLostFocus();
 		}
 	}
 
@@ -1623,14 +1623,14 @@ internal class DatePickerElement : InputElementBase
 		return e.Delta > 0 && this.IncrementSegment();
 	}
 
-	internal override void RebuildSegments()
+	internal override void ResetFormat()
 	{
 		this.ParseFormat();
 	}
 
 	internal void OnDropDownAccepted()
 	{
-		base.g = false;
+		base.IsDroppedDown = false;
 		this.DeactivateSegment(true);
 		bool accepted = true;
 		if (this.state.isModified)
@@ -1645,12 +1645,12 @@ internal class DatePickerElement : InputElementBase
 
 	internal void OnDropDownCancelled()
 	{
-		base.g = false;
+		base.IsDroppedDown = false;
 		this.DeactivateSegment(false);
 		if (this.state.isModified)
 		{
 			this.RevertValue();
-			if (base.ac)
+			if (base.IsValidationPending)
 			{
 				this.ValidateInput(false);
 			}
@@ -1661,7 +1661,7 @@ internal class DatePickerElement : InputElementBase
 	{
 		get
 		{
-			return (DatePickerDropDown2)base.cz_;
+			return (DatePickerDropDown2)base.DropPanel;
 		}
 	}
 
@@ -1669,7 +1669,7 @@ internal class DatePickerElement : InputElementBase
 	{
 		get
 		{
-			return (SimpleDropDownPopup)base.da_;
+			return (SimpleDropDownPopup)base.PopupForm;
 		}
 	}
 
@@ -1753,7 +1753,7 @@ internal class DatePickerElement : InputElementBase
 
 	private void LoadValue()
 	{
-		this.state.SetDate(this.baseDate, base.dn_);
+		this.state.SetDate(this.baseDate, base.NullableValue);
 		this.UpdateText(DateTimeTextChangeMode.ValueUpdated);
 	}
 
@@ -1952,10 +1952,10 @@ internal class DatePickerElement : InputElementBase
 
 	private void SyncDropDown()
 	{
-		if (base.g)
+		if (base.IsDroppedDown)
 		{
-			this.DropDown.a.b(true);
-			base.da_.ApplyInputPanelStyle();
+			this.DropDown.Calendar.BuildMonth(true);
+			base.PopupForm.ApplyInputPanelStyle();
 		}
 	}
 
@@ -1963,7 +1963,7 @@ internal class DatePickerElement : InputElementBase
 	{
 		base.Validated = true;
 		CancelEventArgs args = new CancelEventArgs(false);
-		base.InputComponent.l(args);
+		base.InputComponent.DoOnValidating(args);
 		if (args.Cancel)
 		{
 			base.Validated = false;
@@ -1974,25 +1974,25 @@ internal class DatePickerElement : InputElementBase
 			this.CommitValue();
 			this.textElement.ApplyInitialSelection();
 		}
-		base.InputComponent.m(System.EventArgs.Empty);
+		base.InputComponent.DoOnValidated(System.EventArgs.Empty);
 		return true;
 	}
 
 	private void CommitValue()
 	{
-		base.dn_ = this.state.isEmpty;
+		base.NullableValue = this.state.isEmpty;
 		// ToDateTime returns DateTime.MinValue for an empty state, so baseDate then holds that
 		// value.
 		this.baseDate = this.state.ToDateTime();
 		this.state.isModified = false;
 		this.UpdateText(DateTimeTextChangeMode.TextUpdated);
-		base.InputComponent.w();
+		base.InputComponent.DoFinishEditing();
 	}
 
 	private void RevertValue()
 	{
 		this.LoadValue();
-		base.InputComponent.x();
+		base.InputComponent.DoOnCancelEditing();
 		this.textElement.ApplyInitialSelection();
 	}
 
@@ -2182,17 +2182,17 @@ internal class DatePickerElement : InputElementBase
 
 	private void OnTextBoxClick(object sender, System.EventArgs e)
 	{
-		base.InputComponent.s(true);
+		base.InputComponent.DoOnClick(true);
 	}
 
 	private void OnTextBoxDoubleClick(object sender, System.EventArgs e)
 	{
-		base.InputComponent.t(true);
+		base.InputComponent.DoOnDoubleClick(true);
 	}
 
 	private void OnTextBoxTextChanged(object sender, System.EventArgs e)
 	{
-		base.InputComponent.am();
+		base.InputComponent.DoOnTextChanged();
 		// Unknown mode means the text was changed directly, for example by a paste. The text is
 		// parsed as a whole date: if that fails the formatted text is restored, and empty text
 		// clears the value.
@@ -2202,7 +2202,7 @@ internal class DatePickerElement : InputElementBase
 			string text = this.TextBox.Text;
 			if (text.Length == 0)
 			{
-				if (!base.de_)
+				if (!base.HasFocus)
 				{
 					this.ValueIsNull = true;
 					return;
@@ -2216,7 +2216,7 @@ internal class DatePickerElement : InputElementBase
 			// NoCurrentDateDefault keeps a time-only string from being given today's date.
 			if (System.DateTime.TryParse(text, this.FormatInfo, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out parsed))
 			{
-				if (!base.de_)
+				if (!base.HasFocus)
 				{
 					this.DateTimeValue = parsed;
 					return;
@@ -2239,7 +2239,7 @@ internal class DatePickerElement : InputElementBase
 
 	private void OnTextBoxKeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 	{
-		base.InputComponent.n(e);
+		base.InputComponent.DoOnKeyDown(e);
 		if (e.Handled)
 		{
 			return;
@@ -2258,7 +2258,7 @@ internal class DatePickerElement : InputElementBase
 			{
 				break;
 			}
-			base.cy_.h();
+			base.DropDownElement.ExecuteAction();
 			e.Handled = true;
 			break;
 		case Keys.Return:
@@ -2274,7 +2274,7 @@ internal class DatePickerElement : InputElementBase
 			if (this.state.isModified)
 			{
 				this.RevertValue();
-				if (base.ac)
+				if (base.IsValidationPending)
 				{
 					this.ValidateInput(false);
 				}
@@ -2350,7 +2350,7 @@ internal class DatePickerElement : InputElementBase
 
 	private void OnTextBoxKeyPress(object sender, KeyPressEventArgs e)
 	{
-		base.InputComponent.o(e);
+		base.InputComponent.DoOnKeyPress(e);
 		if (!e.Handled)
 		{
 			int keyCode = (int)e.KeyChar;
@@ -2378,12 +2378,12 @@ internal class DatePickerElement : InputElementBase
 						if (this.activeSegment != null)
 						{
 							KeyResult result = this.activeSegment.HandleKey(e);
-							if (result == KeyResult.b)
+							if (result == KeyResult.Partial)
 							{
 								this.state.isModified = true;
 								e.Handled = true;
 							}
-							else if (result == KeyResult.c)
+							else if (result == KeyResult.Completed)
 							{
 								this.state.isModified = true;
 								this.ActivateNextSegment(false);
@@ -2420,27 +2420,27 @@ internal class DatePickerElement : InputElementBase
 
 	private void OnTextBoxKeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
 	{
-		base.InputComponent.p(e);
+		base.InputComponent.DoOnKeyUp(e);
 	}
 
 	private void OnTextBoxGotFocus(object sender, System.EventArgs e)
 	{
-		if (base.dc_ || (base.da_ != null && base.da_.FocusMarked))
+		if (base.IsFocusLocked || (base.PopupForm != null && base.PopupForm.FocusMarked))
 		{
 			return;
 		}
-		if (!base.f && base.h())
+		if (!base.IsPopupFocusing && base.DoFocusCapture())
 		{
 			return;
 		}
-		if (!base.de_)
+		if (!base.HasFocus)
 		{
-			base.de_ = true;
+			base.HasFocus = true;
 			this.InvalidateElement();
 		}
-		if (base.z || base.g)
+		if (base.IsEnter || base.IsDroppedDown)
 		{
-			base.df_ = false;
+			base.DeferredFocusSelect = false;
 			return;
 		}
 		if (!InputUtil.IsMouseDownInControl(this.TextBox))
@@ -2448,23 +2448,23 @@ internal class DatePickerElement : InputElementBase
 			this.textElement.ApplyInitialSelection();
 			return;
 		}
-		base.df_ = true;
+		base.DeferredFocusSelect = true;
 	}
 
 	private void OnTextBoxLostFocus(object sender, System.EventArgs e)
 	{
-		if (base.f || (base.da_ != null && base.da_.FocusMarked))
+		if (base.IsPopupFocusing || (base.PopupForm != null && base.PopupForm.FocusMarked))
 		{
 			return;
 		}
-		if (!base.e)
+		if (!base.IsApplicationInactive)
 		{
 			this.DeactivateSegment(true);
 		}
 		this.TextBox.Select(0, 0);
-		if (base.de_)
+		if (base.HasFocus)
 		{
-			base.de_ = false;
+			base.HasFocus = false;
 			this.InvalidateElement();
 		}
 	}
@@ -2472,11 +2472,11 @@ internal class DatePickerElement : InputElementBase
 	private void OnTextBoxMouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
 	{
 		RaisePanelMouseDown(e, this.TextBox);
-		base.k = false;
+		base.pendingFocusSelectAll = false;
 		if (e.Button == MouseButtons.Left)
 		{
-			base.j = true;
-			if (!base.df_)
+			base.pendingMouseButtonCheck = true;
+			if (!base.DeferredFocusSelect)
 			{
 				if (e.Clicks > 1)
 				{
@@ -2488,7 +2488,7 @@ internal class DatePickerElement : InputElementBase
 						this.UpdateText(DateTimeTextChangeMode.ValueUpdated);
 					}
 					this.textElement.ApplyInitialSelection();
-					base.k = true;
+					base.pendingFocusSelectAll = true;
 					return;
 				}
 				if (!this.state.isEmpty)
@@ -2507,19 +2507,19 @@ internal class DatePickerElement : InputElementBase
 	private void OnTextBoxMouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 	{
 		RaisePanelMouseUp(e, this.TextBox);
-		if (base.j && e.Button == MouseButtons.Left)
+		if (base.pendingMouseButtonCheck && e.Button == MouseButtons.Left)
 		{
-			base.j = false;
-			if (base.df_ || base.k)
+			base.pendingMouseButtonCheck = false;
+			if (base.DeferredFocusSelect || base.pendingFocusSelectAll)
 			{
 				this.textElement.ApplyInitialSelection();
-				base.k = false;
+				base.pendingFocusSelectAll = false;
 			}
 			else if (!this.state.isEmpty)
 			{
 				this.UpdateText(DateTimeTextChangeMode.TextUpdated);
 			}
 		}
-		base.df_ = false;
+		base.DeferredFocusSelect = false;
 	}
 }

@@ -45,7 +45,7 @@ partial class DropDownNavigator
 		Activatable = true;
 		IgnoresEnter = true;
 		IgnoresEscape = true;
-		if (owner.AllowDrag)
+		if (owner.GripHandleVisible)
 		{
 			BlocksDismissal = true;
 		}
@@ -92,7 +92,7 @@ partial class DropDownNavigator
 		}
 		poper.ScrollStack.Size = new Size(width, height);
 		int topOffset = 0;
-		if (_owner.IsTextBasedInput)
+		if (_owner.GripHandleVisible)
 		{
 			topOffset = poper.GripPanel.Height;
 			poper.GripPanel.Width = sp.Width;
@@ -222,11 +222,11 @@ partial class DropDownNavigator
 		}
 		else if (el is EditElement)
 		{
-			ie = ((EditElement)el).ComponentPanel;
+			ie = ((EditElement)el).DropDownElement;
 		}
 		else if (el is MenuItemElement)
 		{
-			ie = ((InputElementBase)(MenuItemElement)el).ComponentPanel;
+			ie = ((InputElementBase)(MenuItemElement)el).DropDownElement;
 		}
 		return ie;
 	}
@@ -326,7 +326,7 @@ partial class DropDownNavigator
 	{
 		base.OnKeyDown(e);
 		// Alt+Up closes only a top-level menu; submenus fall through to the other keys.
-		if ((e.Modifiers == Keys.Alt) && (e.KeyCode == Keys.Up) && (!_owner.IsSubMenu) && (!e.Handled))
+		if ((e.Modifiers == Keys.Alt) && (e.KeyCode == Keys.Up) && (!_owner.IsMenuItem) && (!e.Handled))
 		{
 			e.Handled = true;
 			CloseSelf();
@@ -360,14 +360,14 @@ partial class DropDownNavigator
 				case Keys.Right:
 					if (_activeItem is MenuItemElement)
 					{
-						((InputElementBase)(MenuItemElement)_activeItem).ComponentPanel.ExecuteAction();
+						((InputElementBase)(MenuItemElement)_activeItem).DropDownElement.ExecuteAction();
 						e.Handled = true;
 					}
 					// Right and Left return early, so e.Handled stays false unless they actually
 					// act.
 					return;
 				case Keys.Left:
-					if (_owner.IsSubMenu)
+					if (_owner.IsMenuItem)
 					{
 						Cancel();
 						e.Handled = true;
@@ -619,7 +619,7 @@ partial class DropDownNavigator
 				}
 				else if (hovered is LinkElement)
 				{
-					item = ((LinkElement)hovered).Target;
+					item = ((LinkElement)hovered).Owner;
 				}
 				if (item != null)
 				{

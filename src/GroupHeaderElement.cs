@@ -93,7 +93,7 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
         _cellImagePanel.Visible = false;
     }
 
-    internal override void DisposeBrush()
+    internal override void ReleaseResources()
     {
         if (_brBackground != null)
         {
@@ -353,7 +353,7 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
 
 #endregion
 
-    internal override int ContentHeight
+    internal override int ElementHeight
     {
         get
         {
@@ -383,7 +383,7 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
             case "HeaderText":
                 if (IsEnabled)
                 {
-                    style.ForeColor = InputComponent.Engine.ColorConvert(colorSet[StyleColor.HeaderText]);
+                    style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(colorSet[StyleColor.HeaderText]);
                 }
                 else
                 {
@@ -393,7 +393,7 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
             case "MenuHeaderText":
                 if (IsEnabled)
                 {
-                    style.ForeColor = InputComponent.Engine.ColorConvert(colorSet[StyleColor.MenuHeaderText]);
+                    style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(colorSet[StyleColor.MenuHeaderText]);
                 }
                 else
                 {
@@ -420,16 +420,16 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
 
     internal override void ApplyStyle(InputPanelStyleBuilder style)
     {
-        ReloadImages();
+        ResetStyle();
 
         var inputStyle = style.CurrentStyle;
 
         // effective image
-        CellImage = GetEffectiveImage(BackgroundImage, ImageIndex, ImageKey);
+        CellImage = ResolveImage(BackgroundImage, ImageIndex, ImageKey);
 
-        var renderEngine = InputComponent.Engine;
+        var renderEngine = InputComponent.StyleFactory;
 
-        if (InMenuContext || MenuHeader)
+        if (IsMenuItem || IsInDropDown)
         {
             InBar = true;
             _cellCollapsingPanel.Visible = false;
@@ -440,7 +440,7 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
             Style = style[XMenuStyles.GroupHeader];
             _headerInnerPanel.Style = style[XMenuStyles.GroupHeaderInner];
             _cellTextPanel.Style = style[XMenuStyles.HeaderTextCell];
-            var textStyle = renderEngine.GetStyleForTemplate(style[XCoreStyles.MenuHeaderText], true);
+            var textStyle = renderEngine.GetDerivedStyle(style[XCoreStyles.MenuHeaderText], true);
             textStyle.HotkeyPrefix = _enumHotkey;
             _txtText.Style = textStyle;
             _flowOuterPanel.Style = style[XMenuStyles.GroupHeaderOuter];
@@ -453,7 +453,7 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
                 style[XCoreStyles.TopAlignedContents]);
             _headerInnerPanel.Style = style[XElementStyles.GroupHeaderInner];
             _cellTextPanel.Style = style[XElementStyles.HeaderTextCell];
-            var textStyle = renderEngine.GetStyleForTemplate(style[XCoreStyles.HeaderText], true);
+            var textStyle = renderEngine.GetDerivedStyle(style[XCoreStyles.HeaderText], true);
             textStyle.HotkeyPrefix = _enumHotkey;
             _txtText.Style = textStyle;
             _flowOuterPanel.Style = style[XElementStyles.GroupHeaderOuter];

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using C1.Framework;
 using C1.Framework.Html;
 using C1.Win.InputPanel;
+using HtmlElement = C1.Framework.Html.HtmlElement;
 
 /// <summary>
 /// Shows HTML text as a non-focusable label that keeps either the themed text style or the style
@@ -51,7 +52,7 @@ internal class HtmlLabelElement : XInputElement
                 _elementOuter.Style = oldStyle;
             }
 
-            var renderEngine = InputComponent.Engine;
+            var renderEngine = InputComponent.StyleFactory;
             if (_elementOuter.Children != null)
             {
                 HtmlLabelElement.SetFontPadding(_elementOuter, renderEngine.DoPadFonts);
@@ -94,7 +95,7 @@ internal class HtmlLabelElement : XInputElement
 
 #region Properties for fast testing
 
-    internal override int ContentHeight
+    internal override int ElementHeight
     {
         get
         {
@@ -112,7 +113,7 @@ internal class HtmlLabelElement : XInputElement
         }
     }
 
-    internal override int ContentWidth
+    internal override int ElementWidth
     {
         get
         {
@@ -145,7 +146,7 @@ internal class HtmlLabelElement : XInputElement
                 }
                 else
                 {
-                    style.ForeColor = InputComponent.Engine.ColorConvert(colorSet[StyleColor.Text]);
+                    style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(colorSet[StyleColor.Text]);
                 }
                 return true;
         }
@@ -154,10 +155,10 @@ internal class HtmlLabelElement : XInputElement
 
     internal override void ApplyStyle(InputPanelStyleBuilder style)
     {
-        ReloadImages();
+        ResetStyle();
         UpdateAutoWidth();
 
-        var renderEngine = InputComponent.Engine;
+        var renderEngine = InputComponent.StyleFactory;
         Style = renderEngine.GetElementStyle(this, style[XCoreStyles.SpreadContents]);
         _panelOuter.Style = style[XCoreStyles.SpreadContents];
 
@@ -170,7 +171,7 @@ internal class HtmlLabelElement : XInputElement
 
         if (!_useCustomStyle)
         {
-            _elementOuter.Style = renderEngine.GetStyleForTemplate(
+            _elementOuter.Style = renderEngine.GetDerivedStyle(
                 style[XCoreStyles.OuterText], false);
         }
 

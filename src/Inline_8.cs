@@ -51,8 +51,8 @@ internal class MenuItemElement : InputElementBase, IImageLayout
     Label.Text = string.Empty;
     ArrowCell = new RowPanel();
     ArrowElement = new RowPanel();
-    Children.Add(Content);
-    Content.Children.Add(Root);
+    Children.Add(DropDownElement);
+    DropDownElement.Children.Add(Root);
     Root.AddChild(ImageCell, DockStyle.Left);
     Root.AddChild(ArrowCell, DockStyle.Right);
     Root.AddChild(TextCell, DockStyle.Fill);
@@ -270,7 +270,7 @@ internal class MenuItemElement : InputElementBase, IImageLayout
   /// <summary>
   /// Once the compact elements are shown the item reports itself as locked.
   /// </summary>
-  internal override bool IsLocked
+  internal override bool IsOutside
   {
     get { return ElementsShown; }
   }
@@ -282,22 +282,22 @@ internal class MenuItemElement : InputElementBase, IImageLayout
 
   internal DropDownNavigator DetailHost
   {
-    get { return (DropDownNavigator)Popup; }
+    get { return (DropDownNavigator)PopupForm; }
   }
   #endregion
 
   #region ** helpers
-  internal override ContentPanel CreateMenuAdapter()
+  internal override ContentPanel CreateDropDownElement()
   {
     return new MenuItemAdapter(this);
   }
 
-  internal override DropDownBase CreateElementHelper()
+  internal override DropDownBase CreateDropDown()
   {
     return new ComboDropPanel(this);
   }
 
-  internal override PopupFormBase CreateLayoutHelper()
+  internal override PopupFormBase CreatePopupForm()
   {
     return new DropDownNavigator(this);
   }
@@ -348,21 +348,21 @@ internal class MenuItemElement : InputElementBase, IImageLayout
         break;
       case "NormalText":
         if (Pressed)
-          style.ForeColor = InputComponent.StyleFactory.AdjustColor(cset[StyleColor.ButtonPressedText]);
+          style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cset[StyleColor.ButtonPressedText]);
         else if (IsHot)
-          style.ForeColor = InputComponent.StyleFactory.AdjustColor(cset[StyleColor.ButtonHotText]);
+          style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cset[StyleColor.ButtonHotText]);
         else if (IsEnabled)
-          style.ForeColor = InputComponent.StyleFactory.AdjustColor(cset[StyleColor.ButtonText]);
+          style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cset[StyleColor.ButtonText]);
         else
           style.ForeColor = cset[StyleColor.ButtonDisabledText];
         break;
       case "MenuText":
         if (Pressed)
-          style.ForeColor = InputComponent.StyleFactory.AdjustColor(cset[StyleColor.MenuPressedText]);
+          style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cset[StyleColor.MenuPressedText]);
         else if (IsHot)
-          style.ForeColor = InputComponent.StyleFactory.AdjustColor(cset[StyleColor.MenuHotText]);
+          style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cset[StyleColor.MenuHotText]);
         else if (IsEnabled)
-          style.ForeColor = InputComponent.StyleFactory.AdjustColor(cset[StyleColor.MenuText]);
+          style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cset[StyleColor.MenuText]);
         else
           style.ForeColor = cset[StyleColor.MenuDisabledText];
         break;
@@ -409,14 +409,14 @@ internal class MenuItemElement : InputElementBase, IImageLayout
     // why those setters call ReapplyTheme.
     Picture = ResolveImage(BackgroundImage, GlyphIndex, GlyphName);
     StyleFactory factory = InputComponent.StyleFactory;
-    if (ApplySmallStyle)
+    if (IsMenuItem)
     {
       // ShowElements must run before the compact styles: it makes both cells visible and sets
       // ElementsShown, which changes IImageLayout, SetHot and the focus frame.
       ShowElements();
       Picture = InputUtil.ScaleImageToSmall(Picture);
       Style = builder[XCoreStyles.SpreadContents];
-      Content.Style = builder[XMenuStyles.MenuItem];
+      DropDownElement.Style = builder[XMenuStyles.MenuItem];
       Root.Style = builder[XCoreStyles.SpreadContents];
       ImageCell.Style = builder[XMenuStyles.MenuImageCell];
       // Image cell gets a fixed 16x16 area, DPI-scaled, plus its style padding.
@@ -425,12 +425,12 @@ internal class MenuItemElement : InputElementBase, IImageLayout
       ArrowCell.Style = builder[XMenuStyles.SubmenuArrowCell];
       ArrowElement.Style = builder[XMenuStyles.SubmenuArrowElement];
       ArrowElement.Size = builder.ScaleSize(style.GlyphSet.GetSize(StyleGlyph.SubmenuArrow));
-      Label.Style = factory.CreateTextStyle(builder[XCoreStyles.MenuText], false);
+      Label.Style = factory.GetDerivedStyle(builder[XCoreStyles.MenuText], false);
     }
     else
     {
-      Style = factory.CreateSpreadStyle(this, builder[XCoreStyles.SpreadContents]);
-      Content.Style = builder[XCoreStyles.SpreadContents];
+      Style = factory.GetElementStyle(this, builder[XCoreStyles.SpreadContents]);
+      DropDownElement.Style = builder[XCoreStyles.SpreadContents];
       Root.Style = builder[XElementStyles.MenuDockPanel];
       ImageCell.Style = builder[XElementStyles.MenuImageCell];
       TextCell.Style = builder[XElementStyles.MenuTextCell];
@@ -438,12 +438,12 @@ internal class MenuItemElement : InputElementBase, IImageLayout
       ArrowElement.Style = builder[XCoreStyles.DropDownArrow];
       ArrowElement.Size =
         ArrowElement.Style.Inflate(builder.ScaleSize(style.GlyphSet.GetSize(StyleGlyph.SmallArrowDown)));
-      Label.Style = factory.CreateTextStyle(builder[XCoreStyles.NormalText], false);
+      Label.Style = factory.GetDerivedStyle(builder[XCoreStyles.NormalText], false);
     }
     PictureElement.ApplyImageStyle(builder);
   }
 
-  internal override void DrawFocusFrame(Graphics g, C1InputPanel panel)
+  internal override void DrawFocusRectangle(Graphics g, C1InputPanel panel)
   {
     // The focus frame is drawn only in the button look, around the caption and image area, leaving
     // the arrow cell out.
@@ -471,7 +471,7 @@ internal class MenuItemElement : InputElementBase, IImageLayout
     C1InputPanel panel = HostControl as C1InputPanel;
     // No focus events are raised while the popup has marked focus, so moving focus into and out of
     // the drop-down is not reported to the owner as focus change.
-    if (Popup == null || !Popup.FocusMarked)
+    if (PopupForm == null || !PopupForm.FocusMarked)
     {
       // Also suppressed when the host panel itself is regaining focus.
       if (panel == null || !panel.HasLostFocus)
@@ -482,7 +482,7 @@ internal class MenuItemElement : InputElementBase, IImageLayout
   public override void OnLostFocus(EventArgs e)
   {
     SetHot(false);
-    if (Popup == null || !Popup.FocusMarked)
+    if (PopupForm == null || !PopupForm.FocusMarked)
       InputComponent.RaiseLostFocus();
   }
 
@@ -529,7 +529,7 @@ internal class MenuItemElement : InputElementBase, IImageLayout
   protected virtual void SetHot(bool hot)
   {
     if (!ElementsShown)
-      Content.IsHot = hot;
+      DropDownElement.IsHot = hot;
   }
 
   protected virtual void HandleEnterKey(KeyEventArgs e)
@@ -539,7 +539,7 @@ internal class MenuItemElement : InputElementBase, IImageLayout
     if (e.KeyData == Keys.Enter || e.KeyData == Keys.Space || e.KeyData == Keys.F4 ||
         e.KeyCode == Keys.Down && e.Modifiers == Keys.Alt)
     {
-      Content.Commit();
+      DropDownElement.Commit();
       e.Handled = true;
     }
   }
@@ -556,7 +556,7 @@ internal class MenuItemElement : InputElementBase, IImageLayout
 
   internal override bool ProcessMnemonic(char charCode)
   {
-    Content.Commit();
+    DropDownElement.Commit();
     return true;
   }
   #endregion

@@ -29,7 +29,7 @@ internal class InputImageElement : XInputElement
         this.Children.Add(imageElement);
     }
 
-    internal override void DisposeBrush()
+    internal override void ReleaseResources()
     {
         if (canAnimate)
         {
@@ -49,7 +49,7 @@ internal class InputImageElement : XInputElement
 
         public override void OnClick(System.EventArgs a)
         {
-            this.owner.InputComponent.s(true);
+            this.owner.InputComponent.DoOnClick(true);
         }
     }
 
@@ -111,7 +111,7 @@ internal class InputImageElement : XInputElement
         }
     }
 
-    internal override int ContentHeight
+    internal override int ElementHeight
     {
         get
         {
@@ -124,7 +124,7 @@ internal class InputImageElement : XInputElement
         }
     }
 
-    internal override int av
+    internal override int ElementWidth
     {
         get
         {
@@ -155,10 +155,10 @@ internal class InputImageElement : XInputElement
 
     internal override void ApplyStyle(InputPanelStyleBuilder a)
     {
-        d();
+        ResetStyle();
         bo b = a.CurrentStyle;
-        StyleFactory c = InputComponent.n_;
-        Style = c.a(this, a[XElementStyles.InputImage]);
+        StyleFactory c = InputComponent.StyleFactory;
+        Style = c.GetElementStyle(this, a[XElementStyles.InputImage]);
         System.Drawing.Image image = imageElement.Image;
         InputComponent ic = InputComponent;
         // Size the image element to the image's own scaled size only when no explicit element size
@@ -198,7 +198,7 @@ internal class InputImageElement : XInputElement
     public override void Render(System.Drawing.Graphics a, System.Drawing.Rectangle b)
     {
         // Animation runs only outside the design flag; that flag instead draws a dashed outline.
-        bool flag = ak;
+        bool flag = IsDesignMode;
         if (canAnimate && !flag)
         {
             if (!IsEnabled)

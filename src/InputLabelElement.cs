@@ -25,16 +25,16 @@ internal class InputLabelElement : XInputElement
     protected override void Initialize()
     {
         base.Initialize();
-        dd_ = true;
+        AutoEllipsis = true;
         // Labels never force a row, column or group break on their own.
-        ap = BreakType.None;
+        BreakType = BreakType.None;
         Focusable = false;
         textElement = new ClickableTextElement(this);
         textElement.Text = string.Empty;
         this.Children.Add(textElement);
     }
 
-    internal override int ContentHeight
+    internal override int ElementHeight
     {
         get
         {
@@ -46,7 +46,7 @@ internal class InputLabelElement : XInputElement
         }
     }
 
-    internal override int av
+    internal override int ElementWidth
     {
         get
         {
@@ -132,7 +132,7 @@ internal class InputLabelElement : XInputElement
             }
             else
             {
-                a.ForeColor = InputComponent.n_.c(colorSet[StyleColor.Text]);
+                a.ForeColor = InputComponent.StyleFactory.AdjustForeColor(colorSet[StyleColor.Text]);
                 return true;
             }
         }
@@ -141,11 +141,11 @@ internal class InputLabelElement : XInputElement
 
     internal override void ApplyStyle(InputPanelStyleBuilder a)
     {
-        d();
+        ResetStyle();
         bo b = a.CurrentStyle;
-        StyleFactory c = InputComponent.n_;
-        Style = c.a(this, a[XCoreStyles.SpreadContents]);
-        C1.Framework.Style s = c.b(a[XCoreStyles.OuterText], true);
+        StyleFactory c = InputComponent.StyleFactory;
+        Style = c.GetElementStyle(this, a[XCoreStyles.SpreadContents]);
+        C1.Framework.Style s = c.GetDerivedStyle(a[XCoreStyles.OuterText], true);
         s.WordWrap = fg;
         s.HotkeyPrefix = ey;
         textElement.Style = s;
@@ -171,7 +171,7 @@ internal class InputLabelElement : XInputElement
             if (index < elementList.Count - 1)
             {
                 XInputElement a2 = elementList[index + 1] as XInputElement;
-                if ((a2 != null && a2.g(false)))
+                if ((a2 != null && a2.TestKeyMatch(false)))
                 {
                     return true;
                 }
@@ -179,7 +179,7 @@ internal class InputLabelElement : XInputElement
             if (index > 0)
             {
                 XInputElement a3 = elementList[index - 1] as XInputElement;
-                if ((a3 != null && a3.g(false)))
+                if ((a3 != null && a3.TestKeyMatch(false)))
                 {
                     return true;
                 }
@@ -200,7 +200,7 @@ internal class InputLabelElement : XInputElement
 
         public override void OnClick(System.EventArgs a)
         {
-            this.owner.InputComponent.s(true);
+            this.owner.InputComponent.DoOnClick(true);
         }
 
         public override void RenderContent(System.Drawing.Graphics a, System.Drawing.Rectangle b)
@@ -210,7 +210,7 @@ internal class InputLabelElement : XInputElement
             bool flag = false;
             // Text that does not fit is cut from the end and given an ellipsis, with the full text
             // placed in the tooltip.
-            if (((XInputElement)this.owner).dd_)
+            if (((XInputElement)this.owner).AutoEllipsis)
             {
                 StringBuilder stringBuilder = new StringBuilder(str);
                 int num = str.Length;
@@ -231,7 +231,7 @@ internal class InputLabelElement : XInputElement
                     if (!flag)
                     {
                         // The tooltip is set only once, from the untruncated text.
-                        this.owner.ao = InputUtil.StringToToolTip(str);
+                        this.owner.AutoToolTipText = InputUtil.StringToToolTip(str);
                         flag = true;
                     }
                     num--;
@@ -257,7 +257,7 @@ internal class InputLabelElement : XInputElement
             // Text that fits clears any tooltip left from an earlier, narrower render.
             if (!flag)
             {
-                this.owner.ao = string.Empty;
+                this.owner.AutoToolTipText = string.Empty;
             }
             base.RenderContent(s, a, str, b);
         }

@@ -37,7 +37,7 @@ internal class InputPanelLayout : BasePanel
     public override void RenderContent(Graphics a, Rectangle b)
     {
         base.RenderContent(a, b);
-        C1InputPanel a2 = inputPanel.ab;
+        C1InputPanel a2 = inputPanel.InputPanel;
         int num = a2.errorThickness;
         // Error frames are drawn only at run time on a visible panel and when a non-zero thickness
         // is set.
@@ -88,7 +88,7 @@ internal class InputPanelLayout : BasePanel
             XInputElement xinputElement = b;
             // A frame is drawn only for visible items with a non-empty error text, inflated by the
             // thickness on every side.
-            if (((xinputElement).Visible) && (xinputElement.an).Length > 0)
+            if (((xinputElement).Visible) && (xinputElement.ErrorMessage).Length > 0)
             {
                 Rectangle bounds = xinputElement.RootElement.GetBounds(null);
                 bounds.Inflate(c, c);
@@ -100,7 +100,7 @@ internal class InputPanelLayout : BasePanel
     protected override void LayoutChildren(System.Drawing.Graphics a)
     {
         Size childSpacing = RenderStyle.ChildSpacing;
-        C1InputPanel a2 = inputPanel.ab;
+        C1InputPanel a2 = inputPanel.InputPanel;
         // num is the zoomed group indent; items under a group start this far right of the group
         // header.
         int num = a2.Zoom(a2.GroupIndent);
@@ -130,7 +130,7 @@ internal class InputPanelLayout : BasePanel
                 bool flag4 = false;
                 // Group headers and full-width items span the whole row and reset the column start
                 // to the left edge.
-                if ((xinputElement is GroupHeaderElement || xinputElement.al))
+                if ((xinputElement is GroupHeaderElement || xinputElement.IsFullWidth))
                 {
                     xinputElement.Width = -1;
                     i = rectangle.X;
@@ -174,8 +174,8 @@ internal class InputPanelLayout : BasePanel
                 // current column.
                 num4 = System.Math.Max(num4, location.Y + xinputElement.Height);
                 num5 = System.Math.Max(num5, location.Y + xinputElement.Height);
-                BreakType breakType = xinputElement.ap;
-                if (!flag4 && !xinputElement.al)
+                BreakType breakType = xinputElement.BreakType;
+                if (!flag4 && !xinputElement.IsFullWidth)
                 {
                     num2 = System.Math.Max(num2, location.X + xinputElement.Width);
                     // An item followed by a header or full-width item must end its row, whatever
@@ -191,7 +191,7 @@ internal class InputPanelLayout : BasePanel
                         location.X += xinputElement.Width + childSpacing.Width;
                         break;
                     case BreakType.Row:
-                        if (!flag4 && !xinputElement.al)
+                        if (!flag4 && !xinputElement.IsFullWidth)
                         {
                             num2 = System.Math.Max(num2, location.X + xinputElement.Width);
                         }
@@ -238,7 +238,7 @@ internal class InputPanelLayout : BasePanel
             num7 -= ((Element)inputPanel.ScrollBarVertical).Width + 2;
             num6 -= 2;
         }
-        if (!((Control)inputPanel.ab).AutoSize)
+        if (!((Control)inputPanel.InputPanel).AutoSize)
         {
             // Without auto-size the items fill at least the client width; with auto-size the
             // content width alone is used.
@@ -247,13 +247,13 @@ internal class InputPanelLayout : BasePanel
         int num8 = -1;
         foreach (XInputElement current in children)
         {
-            if (((current is GroupHeaderElement && (flag || current.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)) || current.al))
+            if (((current is GroupHeaderElement && (flag || current.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)) || current.IsFullWidth))
             {
                 if (num8 < 0)
                 {
                     num8 = rectangle.Width;
                 }
-                if (current.al)
+                if (current.IsFullWidth)
                 {
                     // Full-width items are narrowed by the indent on both sides; headers take the
                     // whole width.
@@ -268,14 +268,14 @@ internal class InputPanelLayout : BasePanel
         }
         // Size again, since the resized items may have changed the content height.
         SizeToContent(a, false);
-        if (((Control)inputPanel.ab).AutoSize)
+        if (((Control)inputPanel.InputPanel).AutoSize)
         {
             Size size = Size;
-            size.Width += ((Element)inputPanel).Style.Margins.Width + ((Element)inputPanel).Style.Padding.Width + inputPanel.ab.Padding.Size.Width;
-            size.Height += ((Element)inputPanel).Style.Margins.Width + ((Element)inputPanel).Style.Padding.Width + inputPanel.ab.Padding.Size.Width;
-            if (size != ((Control)inputPanel.ab).Size)
+            size.Width += ((Element)inputPanel).Style.Margins.Width + ((Element)inputPanel).Style.Padding.Width + inputPanel.InputPanel.Padding.Size.Width;
+            size.Height += ((Element)inputPanel).Style.Margins.Width + ((Element)inputPanel).Style.Padding.Width + inputPanel.InputPanel.Padding.Size.Width;
+            if (size != ((Control)inputPanel.InputPanel).Size)
             {
-                inputPanel.ab.SetSizeInternal(size);
+                inputPanel.InputPanel.SetSizeInternal(size);
             }
         }
         if (a2.IsRightToLeft)
@@ -328,14 +328,14 @@ internal class InputPanelLayout : BasePanel
 
     private void AlignRows()
     {
-        bool flag = inputPanel.ab.IsDesignMode;
+        bool flag = inputPanel.InputPanel.IsDesignMode;
         C1.Framework.ElementList children = Children;
         for (int i = 0; i < children.Count - 1; i++)
         {
             XInputElement xinputElement = (XInputElement)(object)children[i];
             if (flag || xinputElement.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)
             {
-                BreakType breakType = xinputElement.ap;
+                BreakType breakType = xinputElement.BreakType;
                 // Items in one row are centred vertically against the tallest item of that row.
                 if (breakType != BreakType.Row && NextStartsNewRow(children, i, flag))
                 {
@@ -349,7 +349,7 @@ internal class InputPanelLayout : BasePanel
                         xinputElement = (XInputElement)(object)children[num];
                         if (!(!flag && xinputElement.InputComponent.Visibility == C1.Win.InputPanel.Visibility.Collapsed))
                         {
-                            breakType = xinputElement.ap;
+                            breakType = xinputElement.BreakType;
                             if (breakType != BreakType.Row && NextStartsNewRow(children, num, flag))
                             {
                                 breakType = BreakType.Row;
@@ -397,7 +397,7 @@ internal class InputPanelLayout : BasePanel
             if (c || xinputElement.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)
             {
                 // Collapsed items are skipped at run time; the first shown item decides.
-                return (xinputElement is GroupHeaderElement || xinputElement.al);
+                return (xinputElement is GroupHeaderElement || xinputElement.IsFullWidth);
             }
         }
         return false;

@@ -140,7 +140,7 @@ internal class EllipsisTextElement : C1.Framework.TextElement
 		C1.Framework.Style renderStyle = RenderStyle;
 		bool hasAutoToolTipText = false;
 		// Manual truncation runs only in this mode; otherwise the text is drawn as is.
-		if (m_ParentElement.DisableEllipsisText && !m_ParentElement.AllowEllipsis)
+		if (m_ParentElement.AutoEllipsis && !m_ParentElement.AllowEllipsis)
 		{
 			// Use ellipses chars.
 			StringBuilder chars = new StringBuilder(text);
@@ -665,9 +665,9 @@ internal class ImageStyleElement : C1.Framework.ImageElement
 	{
 		// Clones the shared style so that changing alignment and scaling does not affect other
 		// elements.
-		Style = styles[m_LayoutStyle ? XCoreStyles.HiddenImage : XCoreStyles.Image].Clone();
+		Style = styles[m_LayoutStyle ? XCoreStyles.ImageElementFlip : XCoreStyles.ImageElement].Clone();
 
-		Style.ImageAlignment = (ImageAlignment)(byte)m_StyleProvider.ImageAlign;
+		Style.ImageAlignment = (ImageAlignment)(byte)m_StyleProvider.ImageAlignment;
 		Style.ImageScaling = (ImageScaling)(byte)m_StyleProvider.ImageScaling;
 
 		Size = styles.ScaleSize(GetImageSize());
@@ -921,7 +921,7 @@ internal class ControlHostInputElement : XInputElement
 		IsReady = true;
 	}
 
-	internal override void DisposeHostedControl()
+	internal override void ReleaseResources()
 	{
 		System.Windows.Forms.Control c = HostedControl;
 		if (c != null)
@@ -974,10 +974,10 @@ internal class ControlHostInputElement : XInputElement
 		get { return m_ControlHost; }
 	}
 
-	internal override void ApplyStyles(InputPanelStyleBuilder styles)
+	internal override void ApplyStyle(InputPanelStyleBuilder styles)
 	{
-		DestroyLayout ();
-		Style = InputComponent.StyleTranslator.UpdateElement(this, styles[XCoreStyles.SpreadContents]);
+		ResetStyle();
+		Style = InputComponent.StyleFactory.GetElementStyle(this, styles[XCoreStyles.SpreadContents]);
 	}
 
 	protected override void OnStateChanged(ElementFlags flags)

@@ -64,7 +64,7 @@ internal class EditElement : MenuItemElement
     /// Returns -1 while the root sizes itself. The setter writes Root.Height whatever AutoHeight
     /// is.
     /// </summary>
-    internal override int OuterHeight
+    internal override int ElementHeight
     {
         get
         {
@@ -80,7 +80,7 @@ internal class EditElement : MenuItemElement
     /// <summary>
     /// Returns -1 while the root sizes itself. The setter writes Root.Width whatever AutoWidth is.
     /// </summary>
-    internal override int OuterWidth
+    internal override int ElementWidth
     {
         get
         {
@@ -93,7 +93,7 @@ internal class EditElement : MenuItemElement
         }
     }
 
-    internal override Element OuterElement
+    internal override Element RootElement
     {
         get { return this.Root; }
     }
@@ -195,22 +195,22 @@ internal class EditElement : MenuItemElement
                 if (this.Pressed == true)
                 {
                     style.ForeColor =
-                        InputComponent.Factory
-                        .ConvertColorToArgb(
+                        InputComponent.StyleFactory
+                        .AdjustForeColor(
                         colorSet[StyleColor.ButtonPressedText]);
                 }
                 else if (_splitButton.IsHot == true)
                 {
                     style.ForeColor =
-                        InputComponent.Factory
-                        .ConvertColorToArgb(
+                        InputComponent.StyleFactory
+                        .AdjustForeColor(
                         colorSet[StyleColor.ButtonHotText]);
                 }
                 else if (IsEnabled == true)
                 {
                     style.ForeColor =
-                        InputComponent.Factory
-                        .ConvertColorToArgb(
+                        InputComponent.StyleFactory
+                        .AdjustForeColor(
                         colorSet[StyleColor.ButtonText]);
                 }
                 else
@@ -224,22 +224,22 @@ internal class EditElement : MenuItemElement
                 if (this.Pressed == true)
                 {
                     style.ForeColor =
-                        InputComponent.Factory
-                        .ConvertColorToArgb(
+                        InputComponent.StyleFactory
+                        .AdjustForeColor(
                         colorSet[StyleColor.MenuPressedText]);
                 }
                 else if (base.IsHot == true)
                 {
                     style.ForeColor =
-                        InputComponent.Factory
-                        .ConvertColorToArgb(
+                        InputComponent.StyleFactory
+                        .AdjustForeColor(
                         colorSet[StyleColor.MenuHotText]);
                 }
                 else if (IsEnabled == true)
                 {
                     style.ForeColor =
-                        InputComponent.Factory
-                        .ConvertColorToArgb(
+                        InputComponent.StyleFactory
+                        .AdjustForeColor(
                         colorSet[StyleColor.MenuText]);
                 }
                 else
@@ -320,16 +320,16 @@ internal class EditElement : MenuItemElement
     /// </summary>
     internal override void ApplyStyle(InputPanelStyleBuilder styleBuilder)
     {
-        this.PrepareStyle();
+        this.ResetStyle();
 
         InputStyle inputStyle = styleBuilder.CurrentStyle;
 
         this.Picture = this.ResolveImage(this.BackgroundImage,
             this.GlyphIndex, this.GlyphName);
 
-        StyleFactory factory = InputComponent.Factory;
+        StyleFactory factory = InputComponent.StyleFactory;
 
-        if (this.InMenu == true)
+        if (this.IsMenuItem == true)
         {
             this.ShowElements();
 
@@ -358,7 +358,7 @@ internal class EditElement : MenuItemElement
             ArrowElement.Size = styleBuilder.ScaleSize(
                 inputStyle.GlyphSet.GetSize(StyleGlyph.SubmenuArrow));
 
-            this.Label.Style = factory.GetAlikeStyle(
+            this.Label.Style = factory.GetDerivedStyle(
                 styleBuilder[XCoreStyles.MenuText], false);
         }
         else
@@ -383,7 +383,7 @@ internal class EditElement : MenuItemElement
                 styleBuilder.ScaleSize(
                 inputStyle.GlyphSet.GetSize(StyleGlyph.SmallArrowDown)));
 
-            this.Label.Style = factory.GetAlikeStyle(
+            this.Label.Style = factory.GetDerivedStyle(
                 styleBuilder[XCoreStyles.NormalText], false);
         }
         PictureElement.ApplyImageStyle(styleBuilder);
@@ -393,10 +393,10 @@ internal class EditElement : MenuItemElement
     /// Draws only while keyboard cues are shown. The frame covers the button part alone, inset one
     /// pixel so it sits inside the one-pixel outer border.
     /// </summary>
-    internal override void DrawFocusFrame(System.Drawing.Graphics g,
+    internal override void DrawFocusRectangle(System.Drawing.Graphics g,
        C1InputPanel inputPanelOwner)
     {
-        if (this.NoKeyCue == false)
+        if (this.ElementsShown == false)
         {
             System.Drawing.Rectangle splitButtonBounds = 
                 inputPanelOwner.GetBounds(this._splitButton);
@@ -438,30 +438,30 @@ internal class EditElement : MenuItemElement
     {
         base.RefreshLayout();
 
-        if (this.HotTracking == true)
+        if (this.IsOpeningByKeyboard == true)
         {
             this.DropDownElement.IsHot = false;
             this.ButtonPart.IsHot = true;
-            XInputElement.SetHotElement(null);
+            XInputElement.SetLastHot(null);
         }
 
         this.UpdateHotState(false);
     }
 
-    internal override void Refresh()
+    internal override void InvalidateElement()
     {
-        base.Refresh();
+        base.InvalidateElement();
 
         this.UpdateHotState(this.Pressed);
     }
 
     /// <summary>
-    /// The element's own hot flag is derived from its parts only when NoKeyCue is true. It is hot
+    /// The element's own hot flag is derived from its parts only when ElementsShown is true. It is hot
     /// if component is true or either part is hot.
     /// </summary>
     internal void UpdateHotState(bool component)
     {
-        if (this.NoKeyCue == true)
+        if (this.ElementsShown == true)
         {
             base.IsHot = component ||
                 this.ButtonPart.IsHot == true ||
@@ -500,7 +500,7 @@ internal class EditElement : MenuItemElement
     public override bool IsInputKey(Keys keyData)
     {
         if (keyData == (Keys.Shift | Keys.Escape) &&
-            this.NoKeyCue == false && this.ButtonPart.IsPressed == true)
+            this.ElementsShown == false && this.ButtonPart.IsPressed == true)
         {
             return true;
         }
@@ -519,14 +519,14 @@ internal class EditElement : MenuItemElement
         if (e.KeyData == Keys.Space || e.KeyData == Keys.F4 ||
             (e.KeyCode == Keys.Down && e.Modifiers == Keys.Alt))
         {
-            this.DropDownElement.OpenDropDown();
+            this.DropDownElement.ExecuteAction();
             e.Handled = true;
         }
         // Space with shift
         else if (e.KeyCode == Keys.Space &&
             e.Modifiers == Keys.Shift)
         {
-            if (this.NoKeyCue == true)
+            if (this.ElementsShown == true)
             {
                 this.ButtonPart.ExecuteAction();
             }
@@ -551,7 +551,7 @@ internal class EditElement : MenuItemElement
     protected override void HandleKeyUp(KeyEventArgs e)
     {
         // Space with shift
-        if (this.NoKeyCue == false && this.ButtonPart.IsPressed == true
+        if (this.ElementsShown == false && this.ButtonPart.IsPressed == true
             && e.Modifiers == Keys.Shift)
         {
             if (e.KeyCode == Keys.Space)
@@ -580,7 +580,7 @@ internal class EditElement : MenuItemElement
 
     internal override bool ProcessMnemonic(char charCode)
     {
-        this.DropDownElement.OpenDropDown();
+        this.DropDownElement.ExecuteAction();
         return true;
     }
 
@@ -664,7 +664,7 @@ internal class LinkElement : InputComponentPanel
             // is cleared after the action in either case.
             if (InputUtil.IsElementHot(this))
             {
-                this._owner.HandleButtonPressed(true);
+                this._owner.TestKeyMatch(true);
 
                 this.PerformAction();
             }
@@ -685,12 +685,12 @@ internal class LinkElement : InputComponentPanel
         }
 
         // If the owner takes focus but does not have it yet, nothing runs.
-        if (commandOwner.NoKeyCue == true ||
-            commandOwner.TakesFocus == false ||
+        if (commandOwner.ElementsShown == true ||
+            commandOwner.RequiresFocus == false ||
             commandOwner.Focused == true)
         {
             base.IsPressed = false;
-            if (commandOwner.NoKeyCue == false)
+            if (commandOwner.ElementsShown == false)
             {
                 base.IsHot = false;
             }
@@ -699,7 +699,7 @@ internal class LinkElement : InputComponentPanel
 
             // A click handler may dispose the component, so hot is restored only if the component
             // is still alive.
-            if (commandOwner.NoKeyCue == false &&
+            if (commandOwner.ElementsShown == false &&
                 commandOwner.InputComponent.IsDisposed == false)
             {
                 base.IsHot = commandOwner.Focused ||
@@ -719,14 +719,14 @@ internal class LinkElement : InputComponentPanel
                 Element.ElementFlags.Pressed))
             {
                 this._owner.IsPressed = base.IsPressed;
-                this._owner.DoStateChanged();
+                this._owner.ReapplyThemeClip();
             }
 
             if (base.IsHot != ((oldState & Element.ElementFlags.MouseHover) ==
                 Element.ElementFlags.MouseHover))
             {
                 this._owner.IsHot = base.IsHot;
-                this._owner.Refresh();
+                this._owner.InvalidateElement();
             }
         }
     }

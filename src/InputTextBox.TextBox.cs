@@ -111,7 +111,7 @@ internal class IRefreshable : XInputElement
         }
     }
 
-    internal override int OuterHeight
+    internal override int ElementHeight
     {
         get 
         { 
@@ -124,7 +124,7 @@ internal class IRefreshable : XInputElement
         }
     }
 
-    internal override int OuterWidth
+    internal override int ElementWidth
     {
         get 
         { 
@@ -137,7 +137,7 @@ internal class IRefreshable : XInputElement
         }
     }
 
-    internal override Element OuterElement
+    internal override Element RootElement
     {
         get { return m_TextBox; }
     }
@@ -174,7 +174,7 @@ internal class IRefreshable : XInputElement
                 style.BackBrushProvider = colorSet.GetBrushProvider(
                     StyleColor.BoxBackground);
                 style.ForeColor =
-                    InputComponent.Factory.ConvertColorToArgb(
+                    InputComponent.StyleFactory.AdjustForeColor(
                     colorSet[StyleColor.BoxText]);
                 style.BorderBrush = colorSet.GetBrush(
                     (this.HasFocus == true || this.IsHot == true) ?
@@ -188,13 +188,13 @@ internal class IRefreshable : XInputElement
 
     internal override void ApplyStyle(InputPanelStyleBuilder styleBuilder)
     {
-        this.PrepareStyle();
+        this.ResetStyle();
 
-        StyleFactory factory = InputComponent.Factory;
+        StyleFactory factory = InputComponent.StyleFactory;
         
         this.Style = factory.GetElementStyle(this,
             styleBuilder[XCoreStyles.TopAlignedContents]);
-        Style style = factory.GetAlikeStyle(
+        Style style = factory.GetDerivedStyle(
             styleBuilder[XElementStyles.TextBoxElement], true);
 
         switch(this._alignment)
@@ -212,7 +212,7 @@ internal class IRefreshable : XInputElement
         m_TextBox.Style = style;
     }
 
-    internal override void Refresh()
+    internal override void InvalidateElement()
     {
         this.Invalidate();
     }
@@ -234,20 +234,20 @@ internal class IRefreshable : XInputElement
     {
         this.Validated = true;
 
-        if (this.IsDirty == true || this.NeedReValidating == true)
+        if (this.IsValueChanged == true || this.IsValidationPending == true)
         {
-            this.NeedReValidating = false;
+            this.IsValidationPending = false;
 
             base.OnValidating(cea);
 
             if (cea.Cancel == true)
             {
-                this.NeedReValidating = true;
+                this.IsValidationPending = true;
                 this.Validated = false;
                 return;
             }
 
-            if (this.IsDirty == true)
+            if (this.IsValueChanged == true)
             {
                 this.FinishEditing();
             }
@@ -259,7 +259,7 @@ internal class IRefreshable : XInputElement
     /// </summary>
     public override bool IsInputKey(Keys keyData)
     {
-        if (this.IsDirty == true)
+        if (this.IsValueChanged == true)
         {
             if (keyData == Keys.Enter || keyData == Keys.Escape)
             {
@@ -296,7 +296,7 @@ internal class IRefreshable : XInputElement
     /// </summary>
     private void FinishEditing()
     {
-        this.IsDirty = false;
+        this.IsValueChanged = false;
         this.m_ctlLastValue = this.HostedTextBox.Text;
         InputComponent.DoFinishEditing();
     }
@@ -312,7 +312,7 @@ internal class IRefreshable : XInputElement
             InputComponent.Text = this.m_ctlLastValue;
         }
 
-        this.IsDirty = false;
+        this.IsValueChanged = false;
         InputComponent.DoOnCancelEditing();
         this.m_TextBox.ApplyInitialSelection();
     }
@@ -347,13 +347,13 @@ internal class IRefreshable : XInputElement
     {
         this.m_ctlLastValue = text;
 
-        this.IsDirty = false;
+        this.IsValueChanged = false;
 
-        this.m_suppressTextChanged = true;
+        this.IsSettingEdit = true;
 
         this.HostedTextBox.Text = text;
 
-        this.m_suppressTextChanged = false;
+        this.IsSettingEdit = false;
     }
 
     #region InputTextElement.TextBox events
@@ -370,9 +370,9 @@ internal class IRefreshable : XInputElement
 
     private void _TextBox_TextChanged(object sender, EventArgs e)
     {
-        if (this.m_suppressTextChanged == false)
+        if (this.IsSettingEdit == false)
         {
-            this.IsDirty = true;
+            this.IsValueChanged = true;
         }
         InputComponent.DoOnTextChanged();
     }
@@ -402,7 +402,7 @@ internal class IRefreshable : XInputElement
                 // Marked handled even when the text is clean.
                 e.Handled = true;
 
-                if (this.IsDirty == true)
+                if (this.IsValueChanged == true)
                 {
                     this.Validate(true);
                 }
@@ -411,12 +411,12 @@ internal class IRefreshable : XInputElement
             {
                 e.Handled = true;
 
-                if (this.IsDirty == true)
+                if (this.IsValueChanged == true)
                 {
                     // If an earlier validation was cancelled, the restored text is validated again
                     // without committing.
                     this.CancelEditing();
-                    if (this.NeedReValidating == true)
+                    if (this.IsValidationPending == true)
                     {
                         this.Validate(false);
                     }
@@ -448,8 +448,8 @@ internal class IRefreshable : XInputElement
 
     private void _TextBox_GotFocus(object sender, EventArgs e)
     {
-        if(this.IsDetached || 
-            this.SuppressesFocus() == true)
+        if(this.IsFocusLocked || 
+            this.DoFocusCapture() == true)
         {
             return;
         }
@@ -459,11 +459,11 @@ internal class IRefreshable : XInputElement
         if (this.HasFocus == false)
         {
             this.HasFocus = true;
-            if (this.IsDirty == false)
+            if (this.IsValueChanged == false)
             {
                 this.m_ctlLastValue = HostedTextBox.Text;
             }
-            this.Refresh();
+            this.InvalidateElement();
         }
 
         // When focus comes from a mouse click, the initial selection waits for mouse-up via
@@ -474,7 +474,7 @@ internal class IRefreshable : XInputElement
             return;
         }
         
-        this.ClickPending = true;
+        this.DeferredFocusSelect = true;
     }
 
     private void _TextBox_LostFocus(object sender, EventArgs e)
@@ -489,7 +489,7 @@ internal class IRefreshable : XInputElement
         if (this.HasFocus == true)
         {
             this.HasFocus = false;
-            this.Refresh();
+            this.InvalidateElement();
         }
     }
 
@@ -512,11 +512,11 @@ internal class IRefreshable : XInputElement
 
         // The initial selection applies only on the left release that ends the click which brought
         // focus. ClickPending is cleared on every release.
-        if (e.Button == MouseButtons.Left && this.ClickPending == true)
+        if (e.Button == MouseButtons.Left && this.DeferredFocusSelect == true)
         {
             this.m_TextBox.ApplyInitialSelection();
         }
-        this.ClickPending = false;
+        this.DeferredFocusSelect = false;
     }
 #endregion InputTextElement.TextBox events
 

@@ -96,15 +96,15 @@ internal class InputTrackBarElement : XInputElement
                 var panel = InputComponent.InputPanel;
                 if (!(panel == null) && !panel.IsLayoutSuspended && panel.IsDesignMode)
                 {
-                    InputContentAlignment hAlign = HorizontalAlignment;
-                    InputContentAlignment vAlign = VerticalAlignment;
+                    InputContentAlignment hAlign = HorizontalAlign;
+                    InputContentAlignment vAlign = VerticalAlign;
                     int offsetX = OffsetX;
                     int offsetY = OffsetY;
                     int width = Width;
                     int height = Height;
                     Orientation = value;
-                    HorizontalAlignment = vAlign;
-                    VerticalAlignment = hAlign;
+                    HorizontalAlign = vAlign;
+                    VerticalAlign = hAlign;
                     OffsetX = offsetY;
                     OffsetY = offsetX;
                     Width = height;
@@ -267,7 +267,7 @@ internal class InputTrackBarElement : XInputElement
     /// <summary>
     /// -1 reports automatic sizing to the caller.
     /// </summary>
-    internal override int ContentWidth
+    internal override int ElementWidth
 	{
 		get
 		{
@@ -279,7 +279,7 @@ internal class InputTrackBarElement : XInputElement
         }
 	}
 
-	internal override int ContentHeight
+	internal override int ElementHeight
 	{
 		get
 		{
@@ -291,7 +291,7 @@ internal class InputTrackBarElement : XInputElement
 		}
 	}
 
-    internal override Element ThumbElement
+    internal override Element ContentElement
     {
         get
         {
@@ -299,7 +299,7 @@ internal class InputTrackBarElement : XInputElement
         }
     }
 
-    internal override Element SliderElement
+    internal override Element RootElement
     {
         get
         {
@@ -377,11 +377,11 @@ internal class InputTrackBarElement : XInputElement
 	/// Each button's size is its glyph size scaled and then inflated by the button style. In
 	/// vertical layout the thumb width and height constants are swapped.
 	/// </summary>
-	internal override void ApplyElementStyles(InputPanelStyleBuilder builder)
+	internal override void ApplyStyle(InputPanelStyleBuilder builder)
 	{
-		base.ApplyBaseStyle();
+		base.ResetStyle();
         InputStyle inputStyle = builder.CurrentStyle;
-        StyleFactory manager = InputComponent.ComponentManager;
+        StyleFactory manager = InputComponent.StyleFactory;
 
         // Measure appropriate glyphs to adjust the size of the track bar buttons
         Size sixe = inputStyle.GlyphSet.GetSize(StyleGlyph.MinusButton);
@@ -395,7 +395,7 @@ internal class InputTrackBarElement : XInputElement
         Size thumbSize;
         if (Orientation == Orientation.Horizontal)
         {
-            Style = manager.CreateStyle(this, builder[XElementStyles.TrackBarHorizontal]);
+            Style = manager.GetElementStyle(this, builder[XElementStyles.TrackBarHorizontal]);
             _panel.Style = builder[XElementStyles.TrackBarDockHorizontal];
             _sliderPanel.Style = builder[XElementStyles.TrackBarSliderHorizontal].Clone();
             _sliderPanel.SetFlags(ElementFlags.RowSized, true);
@@ -406,7 +406,7 @@ internal class InputTrackBarElement : XInputElement
         }
         else
         {
-            Style = manager.CreateStyle(this, builder[XElementStyles.TrackBarVertical]);
+            Style = manager.GetElementStyle(this, builder[XElementStyles.TrackBarVertical]);
             _panel.Style = builder[XElementStyles.TrackBarDockVertical];
             _sliderPanel.Style = builder[XElementStyles.TrackBarSliderVertical].Clone();
             _sliderPanel.SetFlags(ElementFlags.ColumnSized, true);
@@ -542,7 +542,7 @@ internal class InputTrackBarElement : XInputElement
 		}
 	}
 
-    internal override void DrawFocus(Graphics g, C1InputPanel panel)
+    internal override void DrawFocusRectangle(Graphics g, C1InputPanel panel)
     {
         InputStyle style = panel.InputStyle;
         Color foreColor = style.ColorSet[StyleColor.Text];
@@ -703,13 +703,13 @@ internal class InputTrackBarElement : XInputElement
 	/// </summary>
 	void OnButtonMinusClick(object sender, EventArgs e)
 	{
-		if (!AllowKeyboard || NotifyValidating(false))
+		if (!Focusable || ValidateValue(false))
 			DecrementValue();
 	}
 
 	void OnButtonPlusClick(object sender, EventArgs e)
 	{
-		if (!AllowKeyboard || NotifyValidating(false))
+		if (!Focusable || ValidateValue(false))
 			IncrementValue();
 	}
 
@@ -865,7 +865,7 @@ internal class InputTrackBarElement : XInputElement
 			base.OnMouseDown (e);
 			if (e.Button == MouseButtons.Left)
 			{
-				_trackBar.NotifyValidating(true);
+				_trackBar.ValidateValue(true);
 				IsPressed = true;
 			}
 		}
@@ -885,7 +885,7 @@ internal class InputTrackBarElement : XInputElement
 			if (e.Button == MouseButtons.Left)
 			{
                 // With the keyboard allowed, dragging counts only while the thumb has focus.
-                if (!_trackBar.AllowKeyboard || Focused)
+                if (!_trackBar.Focusable || Focused)
 					_trackBar.SliderPanel.SetValueFromPoint(e.X, e.Y);
 			}
 		}
@@ -922,7 +922,7 @@ internal class InputTrackBarElement : XInputElement
 			base.OnMouseDown (e);
 			if (e.Button == MouseButtons.Left)
 			{
-				if (!_trackBar.AllowKeyboard || _trackBar.NotifyValidating(true))
+				if (!_trackBar.Focusable || _trackBar.ValidateValue(true))
 				{
 					_trackBar.ThumbButton.SetHoverSuppressed(true);
 					SetValueFromPoint(e.X, e.Y);

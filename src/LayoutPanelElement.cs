@@ -33,7 +33,7 @@ internal abstract class LayoutPanelElement : XInputElement
         base.Render(a, b);
         // Layout panels get a dashed outline one zoomed pixel outside their bounds; the clip is
         // cleared so the outline is not cut, then restored.
-        if ((ak))
+        if ((IsDesignMode))
         {
             C1InputPanel inputPanel = InputComponent.InputPanel;
             Region clip = a.Clip;
@@ -54,7 +54,7 @@ internal abstract class LayoutPanelElement : XInputElement
             // style is applied.
             if ((component.XInputElement.Parent == null))
             {
-                component.al(layoutPanel.InputPanel);
+                component.AttachToPanel(layoutPanel.InputPanel);
             }
             component.XInputElement.ApplyStyle(a);
         }

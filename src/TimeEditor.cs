@@ -150,7 +150,7 @@ internal class TimeEditor : XInputElement
     {
         // While editing, this reports the working state, which may differ from the committed
         // NullableValue.
-        get { return (this.IsEditing || this.IsUIActive) ? this.info.isNull : this.NullableValue; }
+        get { return (this.IsEditing || this.HasFocus) ? this.info.isNull : this.NullableValue; }
         set
         {
             this.EndEdit(false);
@@ -304,7 +304,7 @@ internal class TimeEditor : XInputElement
                     ds.BorderBrush = colorSet.GetBrush(StyleColor.BoxDisabledBorder);
                     ds.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxDisabledBackground);
                 }
-                else if (this.wrapperPanel.IsHot || this.IsUIActive)
+                else if (this.wrapperPanel.IsHot || this.HasFocus)
                 {
                     ds.BorderBrush = colorSet.GetBrush(StyleColor.BoxHotBorder);
                     ds.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxBackground);
@@ -323,7 +323,7 @@ internal class TimeEditor : XInputElement
                 }
                 else
                 {
-                    ds.ForeColor = this.InputComponent.StyleFactory.ScanEnabledTextColor(colorSet[StyleColor.BoxText]);
+                    ds.ForeColor = this.InputComponent.StyleFactory.AdjustForeColor(colorSet[StyleColor.BoxText]);
                     ds.BackBrushProvider = colorSet.GetBrushProvider(StyleColor.BoxBackground);
                 }
                 return true;
@@ -402,7 +402,7 @@ internal class TimeEditor : XInputElement
         base.ResetStyle();
         InputStyle style = builder.CurrentStyle;
         StyleFactory factory = this.InputComponent.StyleFactory;
-        this.Style = factory.CreateElementStyle(this, builder[XCoreStyles.TopAlignedContents]);
+        this.Style = factory.GetElementStyle(this, builder[XCoreStyles.TopAlignedContents]);
         this.wrapperPanel.Style = builder[XCoreStyles.BoxElement];
         if (this.spinPanel.Visible)
         {
@@ -419,7 +419,7 @@ internal class TimeEditor : XInputElement
 
         // The alignment is changed on a copy, so the builder's UpDownTextBox style is not changed
         // for other elements.
-        Style textStyle = factory.CloneStyle(builder[XElementStyles.UpDownTextBox], true);
+        Style textStyle = factory.GetDerivedStyle(builder[XElementStyles.UpDownTextBox], true);
         switch (this.TextAlignment)
         {
             case HorizontalAlignment.Left:
@@ -462,7 +462,7 @@ internal class TimeEditor : XInputElement
         }
     }
 
-    internal override void RequestRedraw()
+    internal override void InvalidateElement()
     {
         base.Invalidate();
     }
@@ -484,13 +484,13 @@ internal class TimeEditor : XInputElement
     {
         this.EndEdit(true);
         this.Validated = true;
-        if (this.info.isDirty || this.ValidationPending)
+        if (this.info.isDirty || this.IsValidationPending)
         {
-            this.ValidationPending = false;
+            this.IsValidationPending = false;
             base.OnValidating(e);
             if (e.Cancel)
             {
-                this.ValidationPending = true;
+                this.IsValidationPending = true;
                 this.Validated = false;
                 return;
             }
@@ -522,7 +522,7 @@ internal class TimeEditor : XInputElement
 
         // Enter and Escape are only claimed while there are uncommitted edits. Otherwise they stay
         // free for the form's own handling.
-        if (this.IsUIActive && this.info.isDirty &&
+        if (this.HasFocus && this.info.isDirty &&
             (keyData == Keys.Return || keyData == Keys.Escape))
         {
             return true;
@@ -582,7 +582,7 @@ internal class TimeEditor : XInputElement
         this.Picker.PerformOwnerSpinButtonClick(se);
         if (!se.Handled)
         {
-            if (this.BeginEdit(false))
+            if (this.TestKeyMatch(false))
             {
                 this.TryIncrease();
             }
@@ -595,7 +595,7 @@ internal class TimeEditor : XInputElement
         this.Picker.PerformOwnerSpinButtonClick(se);
         if (!se.Handled)
         {
-            if (this.BeginEdit(false))
+            if (this.TestKeyMatch(false))
             {
                 this.TryDecrease();
             }
@@ -1169,7 +1169,7 @@ internal class TimeEditor : XInputElement
 
     private void OnTextBox_TextChanged(object sender, EventArgs e)
     {
-        this.InputComponent.PerformFontMetricsChanged();
+        this.InputComponent.DoOnTextChanged();
         // Text that UpdateText writes arrives here with tChangeMode set and is not parsed again.
         // Only Unknown means the text box changed on its own, for example from a paste or an
         // unhandled character.
@@ -1178,7 +1178,7 @@ internal class TimeEditor : XInputElement
             string text = this.TextBox.Text;
             if (text.Length == 0)
             {
-                if (!this.IsUIActive)
+                if (!this.HasFocus)
                 {
                     this.ValueIsNull = true;
                 }
@@ -1198,7 +1198,7 @@ internal class TimeEditor : XInputElement
             // time of day is used anyway.
             if (DateTime.TryParse(text, this.FormatInfo, DateTimeStyles.NoCurrentDateDefault, out result))
             {
-                if (!this.IsUIActive)
+                if (!this.HasFocus)
                 {
                     this.Time = result;
                 }
@@ -1254,7 +1254,7 @@ internal class TimeEditor : XInputElement
                 if (this.info.isDirty)
                 {
                     this.CancelEdition();
-                    if (this.ValidationPending)
+                    if (this.IsValidationPending)
                     {
                         this.EnsureExitNow(false);
                     }
@@ -1446,20 +1446,20 @@ internal class TimeEditor : XInputElement
     /// </summary>
     private void OnTextBox_GotFocus(object sender, EventArgs e)
     {
-        if (this.LayoutSuspended || this.InputPanelIsClosing())
+        if (this.IsFocusLocked || this.DoFocusCapture())
         {
             return;
         }
 
-        if (!this.IsUIActive)
+        if (!this.HasFocus)
         {
             // In case focus comes in unpredictable conditions, like keybd-nav.
             // This will highlight box border, etc.
-            this.IsUIActive = true;
-            this.RequestRedraw();
+            this.HasFocus = true;
+            this.InvalidateElement();
         }
 
-        if (this.IsDropping)
+        if (this.IsEnter)
         {
             this.DeferredFocusSelect = true;
             return;
@@ -1481,10 +1481,10 @@ internal class TimeEditor : XInputElement
         // Losing focus commits the active field's typed digits.
         this.EndEdit(true);
         this.TextBox.Select(0, 0);
-        if (this.IsUIActive)
+        if (this.HasFocus)
         {
-            this.IsUIActive = false;
-            this.RequestRedraw();
+            this.HasFocus = false;
+            this.InvalidateElement();
         }
     }
 

@@ -91,7 +91,7 @@ internal class MaskedTextBoxElement : XInputElement
 		}
 	}
 
-	internal override int ContentHeight
+	internal override int ElementHeight
 	{
 		get
 		{
@@ -104,7 +104,7 @@ internal class MaskedTextBoxElement : XInputElement
 		}
 	}
 
-	internal override int ContentWidth
+	internal override int ElementWidth
 	{
 		get
 		{
@@ -116,7 +116,7 @@ internal class MaskedTextBoxElement : XInputElement
 		}
 	}
 
-	internal override Element HostElement
+	internal override Element RootElement
 	{
 		get
 		{
@@ -147,7 +147,7 @@ internal class MaskedTextBoxElement : XInputElement
 			else
 			{
 				ds.BackBrushProvider = cs.GetBrushProvider(StyleColor.BoxBackground);
-				ds.ForeColor = InputComponent.Cache.AdjustForeColor(cs[StyleColor.BoxText]);
+				ds.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cs[StyleColor.BoxText]);
 				ds.BorderBrush = cs.GetBrush(HasFocus || IsHot ? StyleColor.BoxHotBorder : StyleColor.BoxBorder);
 			}
 			return true;
@@ -155,15 +155,15 @@ internal class MaskedTextBoxElement : XInputElement
 		return false;
 	}
 
-	internal override void ApplyStyles(InputPanelStyleBuilder builder)
+	internal override void ApplyStyle(InputPanelStyleBuilder builder)
 	{
-		DisallowReentry();
+		ResetStyle();
 
-		StyleFactory cache = InputComponent.Cache;
+		StyleFactory cache = InputComponent.StyleFactory;
 
-		Style = cache.GetContainerElementStyle(this, builder[XCoreStyles.TopAlignedContents]);
+		Style = cache.GetElementStyle(this, builder[XCoreStyles.TopAlignedContents]);
 
-		Style tes = cache.GetStyle(builder[XElementStyles.TextBoxElement], true);
+		Style tes = cache.GetDerivedStyle(builder[XElementStyles.TextBoxElement], true);
 		switch (_textAlign)
 		{
 			case HorizontalAlignment.Left: tes.HorizontalAlignment = Alignment.Near; break;
@@ -194,19 +194,19 @@ internal class MaskedTextBoxElement : XInputElement
 		// Validation only runs the base handlers when there is something to commit. If they
 		// cancel, the modified flag and the Validated state are restored so the next attempt runs
 		// again.
-		if (_editing || _modified)
+		if (IsValueChanged || IsValidationPending)
 		{
-			_modified = false;
+			IsValidationPending = false;
 			base.OnValidating(e);
 			if (e.Cancel)
 			{
-				_modified = true;
+				IsValidationPending = true;
 				Validated = false;
 				return;
 			}
 			// After a successful validation the current text becomes the new baseline that Escape
 			// reverts to.
-			if (_editing)
+			if (IsValueChanged)
 				BeginEditing();
 		}
 	}
@@ -215,7 +215,7 @@ internal class MaskedTextBoxElement : XInputElement
 	{
 		// While an edit is pending, Return and Escape must reach the element so they can commit or
 		// revert instead of moving focus.
-		if (_editing)
+		if (IsValueChanged)
 			if (k == Keys.Return || k == Keys.Escape)
 				return true;
 		return base.IsInputKey(k);
@@ -227,14 +227,14 @@ internal class MaskedTextBoxElement : XInputElement
 
 		C1InputPanel ip = HostControl as C1InputPanel;
 		if (ip == null || !ip.HasLostFocus)
-			InputComponent.CaptureMouse();
+			InputComponent.DoOnFocus();
 
 		_textBox.TextBox.Focus();
 	}
 
 	public override void OnLostFocus(EventArgs e)
 	{
-		InputComponent.ReleaseMouse();
+		InputComponent.DoOnLostFocus();
 	}
 
 	private InputMaskedTextBox MaskedTextBox
@@ -247,9 +247,9 @@ internal class MaskedTextBoxElement : XInputElement
 
 	private void BeginEditing()
 	{
-		// This resets _editing and snapshots the text, so Escape after this point reverts to this
+		// This resets IsValueChanged and snapshots the text, so Escape after this point reverts to this
 		// value, not an older one.
-		_editing = false;
+		IsValueChanged = false;
 		_editText = TextBox.Text;
 		InputComponent.InternalBeginEdit();
 	}
@@ -259,7 +259,7 @@ internal class MaskedTextBoxElement : XInputElement
 		// The text is only assigned when it differs, so an unchanged cancel raises no TextChanged.
 		if (TextBox.Text != _editText)
 			InputComponent.Text = _editText;
-		_editing = false;
+		IsValueChanged = false;
 		InputComponent.InternalCancelEdit();
 		// After a revert the whole text is left selected, matching the state after a commit.
 		_textBox.SelectAllText();
@@ -292,13 +292,13 @@ internal class MaskedTextBoxElement : XInputElement
 	internal void SetText(string value)
 	{
 		_editText = value;
-		_editing = false;
+		IsValueChanged = false;
 
-		// _modifying stops the TextChanged raised by this programmatic assignment from marking the
+		// IsSettingEdit stops the TextChanged raised by this programmatic assignment from marking the
 		// element as being edited.
-		_modifying = true;
+		IsSettingEdit = true;
 		TextBox.Text = value;
-		_modifying = false;
+		IsSettingEdit = false;
 	}
 
 	private void TextBox_MaskChanged(object sender, EventArgs e)
@@ -334,8 +334,8 @@ internal class MaskedTextBoxElement : XInputElement
 	private void TextBox_TextChanged(object sender, EventArgs e)
 	{
 		// Only user edits start an edit session. Text set through SetText is excluded.
-		if (!_modifying)
-			_editing = true;
+		if (!IsSettingEdit)
+			IsValueChanged = true;
 		InputComponent.InternalTextChanged();
 	}
 
@@ -346,16 +346,16 @@ internal class MaskedTextBoxElement : XInputElement
 			if (e.KeyData == Keys.Enter)
 			{
 				e.Handled = true;
-				if (_editing)
+				if (IsValueChanged)
 					AcceptChanges(true);
 			}
 			else if (e.KeyData == Keys.Escape)
 			{
 				e.Handled = true;
-				if (_editing)
+				if (IsValueChanged)
 				{
 					CancelEditing();
-					if (_modified)
+					if (IsValidationPending)
 						AcceptChanges(false);
 				}
 			}
@@ -383,7 +383,7 @@ internal class MaskedTextBoxElement : XInputElement
 	{
 		// DoFocusCapture may redirect focus, and in that case this element must not take the
 		// focused state.
-		if (IsDisabled || DoFocusCapture())
+		if (IsFocusLocked || DoFocusCapture())
 			return;
 
 		if (!HasFocus)
@@ -391,7 +391,7 @@ internal class MaskedTextBoxElement : XInputElement
 			HasFocus = true;
 			// The revert baseline is only taken on a fresh focus; an edit that is still open keeps
 			// its earlier snapshot.
-			if (!_editing)
+			if (!IsValueChanged)
 				_editText = TextBox.Text;
 			InvalidateElement();
 		}
@@ -401,7 +401,7 @@ internal class MaskedTextBoxElement : XInputElement
 		if (!InputUtil.IsMouseDownInControl(_textBox.TextBox))
 			_textBox.TextBox.SelectAll();
 		else
-			_dragging = true;
+			DeferredFocusSelect = true;
 	}
 
 	private void TextBox_LostFocus(object sender, EventArgs e)
@@ -435,9 +435,9 @@ internal class MaskedTextBoxElement : XInputElement
 		RaisePanelMouseUp(e, TextBox);
 		// Selection happens after the first left-button release that followed focus-by-click. The
 		// flag is cleared on every release.
-		if (e.Button == MouseButtons.Left && _dragging)
+		if (e.Button == MouseButtons.Left && DeferredFocusSelect)
 			_textBox.TextBox.SelectAll();
-		_dragging = false;
+		DeferredFocusSelect = false;
 	}
 }
 

@@ -225,9 +225,36 @@ namespace C1.Framework
                 {
                     Invalidate();
                 }
+                if ((changed & ElementFlags.Visible) != 0)
+                {
+                    NotifyTreeVisibility();
+                }
                 OnStateChanged(oldFlags);
             }
             return true;
+        }
+
+        /// <summary>
+        /// Tells this element and its descendants that whether they are shown may have changed
+        /// (a Visible flag changed, or the element joined or left a tree).
+        /// </summary>
+        internal void NotifyTreeVisibility()
+        {
+            OnTreeVisibilityChanged();
+            if (HasChildren)
+            {
+                foreach (Element child in _children)
+                {
+                    child.NotifyTreeVisibility();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Called when whether the element is shown may have changed.
+        /// </summary>
+        internal virtual void OnTreeVisibilityChanged()
+        {
         }
 
         /// <summary>
@@ -525,6 +552,7 @@ namespace C1.Framework
             {
                 if (_bounds.Location != value)
                 {
+                    Invalidate();
                     _bounds.Location = value;
                     Invalidate();
                 }
@@ -634,7 +662,8 @@ namespace C1.Framework
         }
 
         /// <summary>
-        /// Sets the size as a layout result, keeping AutoWidth and AutoHeight.
+        /// Sets the size as a layout result, keeping AutoWidth and AutoHeight; a new size marks
+        /// the element (only) for a new layout of its children.
         /// </summary>
         public void SetSize(int width, int height)
         {
@@ -643,6 +672,8 @@ namespace C1.Framework
             {
                 Invalidate();
                 _bounds.Size = size;
+                // The children are placed again in the new size at the next layout.
+                _flags |= ElementFlags.Dirty;
                 Invalidate();
             }
         }
@@ -743,9 +774,9 @@ namespace C1.Framework
         }
 
         /// <summary>
-        /// Lays out and places the children. The default places each visible child in the
-        /// content rectangle, aligned by the style, and sizes the element to the largest child
-        /// (or to its own measured content when it has none).
+        /// Lays out and places the children. The default sizes the element to the largest visible
+        /// child (or to its own measured content when it has none) and places each child in the
+        /// content rectangle by the style's alignments (see <see cref="BasePanel"/>).
         /// </summary>
         protected virtual void LayoutChildren(Graphics g)
         {
@@ -771,43 +802,10 @@ namespace C1.Framework
             {
                 if (child.Visible)
                 {
-                    PlaceChild(g, child, bounds, rs.HorizontalAlignment, true);
-                    PlaceChild(g, child, bounds, rs.VerticalAlignment, false);
+                    BasePanel.FitChild(g, child, bounds, rs.HorizontalAlignment, true);
+                    BasePanel.FitChild(g, child, bounds, rs.VerticalAlignment, false);
                 }
             }
-        }
-
-        /// <summary>
-        /// Places (and for spreading or stretching alignments sizes) one child along one axis of
-        /// <paramref name="bounds"/>.
-        /// </summary>
-        internal static void PlaceChild(Graphics g, Element child, Rectangle bounds, Alignment alignment, bool horizontal)
-        {
-            int start = horizontal ? bounds.X : bounds.Y;
-            int space = horizontal ? bounds.Width : bounds.Height;
-            int size = horizontal ? child.Width : child.Height;
-            bool auto = horizontal ? child.AutoWidth : child.AutoHeight;
-            if (alignment == Alignment.Stretch || (alignment == Alignment.Center && auto))
-            {
-                if (size != space)
-                {
-                    if (horizontal)
-                    {
-                        child.SetSize(space, child.Height);
-                    }
-                    else
-                    {
-                        child.SetSize(child.Width, space);
-                    }
-                    // The child lays out its own children again in its new size.
-                    child.SetFlags(ElementFlags.Dirty, true, false);
-                    child.RelayoutInPlace(g);
-                }
-                size = space;
-            }
-            int pos = start + AlignOffset(alignment, space - size);
-            child.SetFlags(ElementFlags.IsOffsetValid, true, false);
-            child.Location = horizontal ? new Point(pos, child.Top) : new Point(child.Left, pos);
         }
 
         /// <summary>
@@ -973,23 +971,27 @@ namespace C1.Framework
         }
 
         /// <summary>
-        /// Paints with a given style into a rectangle of the root's space: its back colour (when
-        /// set) and, when <paramref name="text"/> is not null, the text with its font, colour,
-        /// alignment, wrapping and hotkey prefix.
+        /// Paints with a given style into a rectangle of the root's space: the text, when there is
+        /// one, with the style's font, colour, alignment, wrapping, ellipsis and hotkey prefix;
+        /// with no text (null), the style's back colour over the whole rectangle (as for a frame
+        /// drawn behind an element).
         /// </summary>
         public void RenderContent(Style style, Graphics g, string text, Rectangle bounds)
         {
-            Color back = style.BackColor;
-            if (!back.IsEmpty && back.A > 0)
+            if (text == null)
             {
-                using (Brush brush = CreateBackBrush(style, bounds))
+                Color back = style.BackColor;
+                if (!back.IsEmpty && back.A > 0)
                 {
-                    FillRectangle(g, brush, bounds, style.Corners);
+                    using (Brush brush = CreateBackBrush(style, bounds))
+                    {
+                        FillRectangle(g, brush, bounds, style.Corners);
+                    }
                 }
             }
-            if (!string.IsNullOrEmpty(text))
+            else if (text.Length > 0)
             {
-                DrawText(g, style, text, bounds, IsEnabled);
+                DrawText(g, style, text, bounds);
             }
         }
 
@@ -1166,10 +1168,9 @@ namespace C1.Framework
 
         /// <summary>
         /// Draws text into a rectangle with a style's font, colour, alignment, wrapping, ellipsis
-        /// and hotkey prefix; disabled text is drawn greyed when the style gives no colour of its
-        /// own.
+        /// and hotkey prefix.
         /// </summary>
-        internal static void DrawText(Graphics g, Style style, string text, Rectangle rect, bool enabled)
+        internal static void DrawText(Graphics g, Style style, string text, Rectangle rect)
         {
             Color color = style.ForeColor;
             if (style.FontPadding)

@@ -110,10 +110,10 @@ namespace C1.Framework
             foreach (Element old in items)
             {
                 Detach(old);
-            }
-            if (_owner != null)
-            {
-                _owner.SetDirty();
+                if (_owner != null)
+                {
+                    _owner.OnChildRemoved(old);
+                }
             }
         }
 
@@ -151,6 +151,7 @@ namespace C1.Framework
             {
                 element.Invalidate();
                 element.SetParent(null);
+                element.NotifyTreeVisibility();
             }
         }
 
@@ -166,6 +167,7 @@ namespace C1.Framework
             }
             if (added != null)
             {
+                added.NotifyTreeVisibility();
                 added.SetDirty();
                 _owner.OnChildAdded(added);
             }

@@ -107,12 +107,32 @@ namespace C1.Framework
         {
             get
             {
-                if (_font != null) return _font;
-                if (_base != null) return _base.Font;
-                if (_inherited != null) return _inherited.Font;
-                return Control.DefaultFont;
+                Font value;
+                return TryGetFont(out value) ? value : Control.DefaultFont;
             }
             set { _font = value; }
+        }
+
+        /// <summary>
+        /// Finds the value set on this style, its base style or (inherited) the parent's style.
+        /// </summary>
+        private bool TryGetFont(out Font value)
+        {
+            if (_font != null)
+            {
+                value = _font;
+                return true;
+            }
+            if (_base != null && _base.TryGetFont(out value))
+            {
+                return true;
+            }
+            if (_inherited != null && _inherited.TryGetFont(out value))
+            {
+                return true;
+            }
+            value = default(Font);
+            return false;
         }
 
         /// <summary>
@@ -136,12 +156,32 @@ namespace C1.Framework
         {
             get
             {
-                if (_foreColor.HasValue) return _foreColor.Value;
-                if (_base != null) return _base.ForeColor;
-                if (_inherited != null) return _inherited.ForeColor;
-                return SystemColors.ControlText;
+                Color value;
+                return TryGetForeColor(out value) ? value : SystemColors.ControlText;
             }
             set { _foreColor = value.IsEmpty ? (Color?)null : value; }
+        }
+
+        /// <summary>
+        /// Finds the value set on this style, its base style or (inherited) the parent's style.
+        /// </summary>
+        private bool TryGetForeColor(out Color value)
+        {
+            if (_foreColor.HasValue)
+            {
+                value = _foreColor.Value;
+                return true;
+            }
+            if (_base != null && _base.TryGetForeColor(out value))
+            {
+                return true;
+            }
+            if (_inherited != null && _inherited.TryGetForeColor(out value))
+            {
+                return true;
+            }
+            value = default(Color);
+            return false;
         }
 
         /// <summary>
@@ -473,12 +513,32 @@ namespace C1.Framework
         {
             get
             {
-                if (_rightToLeft.HasValue) return _rightToLeft.Value;
-                if (_base != null) return _base.RightToLeft;
-                if (_inherited != null) return _inherited.RightToLeft;
-                return false;
+                bool value;
+                return TryGetRightToLeft(out value) ? value : false;
             }
             set { _rightToLeft = value; }
+        }
+
+        /// <summary>
+        /// Finds the value set on this style, its base style or (inherited) the parent's style.
+        /// </summary>
+        private bool TryGetRightToLeft(out bool value)
+        {
+            if (_rightToLeft.HasValue)
+            {
+                value = _rightToLeft.Value;
+                return true;
+            }
+            if (_base != null && _base.TryGetRightToLeft(out value))
+            {
+                return true;
+            }
+            if (_inherited != null && _inherited.TryGetRightToLeft(out value))
+            {
+                return true;
+            }
+            value = default(bool);
+            return false;
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace C1.Win.InputPanel {
         #region ** InputComponent
         internal override void CreateInputElement() {
             XInputElement = new GroupHeaderElement(this);
-            XInputElement.az = false;
+            XInputElement.RequiresFocus = false;
         }
         /// <summary>
         /// Called by the InputItemCollection object when a new InputComponent has been 

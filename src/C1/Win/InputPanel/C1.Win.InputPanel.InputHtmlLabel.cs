@@ -27,7 +27,7 @@ namespace C1.Win.InputPanel {
         #region ** InputComponent
         internal override void CreateInputElement() {
             XInputElement = new HtmlLabelElement(this);
-            XInputElement.az = false;
+            XInputElement.RequiresFocus = false;
         }
         /// <summary>
         /// Called by the <see cref="InputComponentCollection"/> object when a new <see cref="InputComponent"/> has been 

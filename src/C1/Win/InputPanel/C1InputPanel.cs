@@ -2182,7 +2182,7 @@ namespace C1.Win.InputPanel
 						// the whole component element.
 						if (elementType == InputElementType.LabelElement)
 						{
-							elm = ((XInputElement)elm).LabelElement;
+							elm = ((XInputElement)elm).ContentElement;
 						}
 						else if (elementType == InputElementType.ToolTippedElement)
 						{
@@ -3176,7 +3176,7 @@ namespace C1.Win.InputPanel
 			// 130 and y = 40 + 10 = 50.
 			if (x == -1 && y == -1)
 			{
-				Rectangle r = RectangleToScreen(GetBounds(inputComponent.XInputElement.LabelElement));
+				Rectangle r = RectangleToScreen(GetBounds(inputComponent.XInputElement.ContentElement));
 				x = r.Width >> 1;
 				x += r.X;
 				y = r.Height >> 1;

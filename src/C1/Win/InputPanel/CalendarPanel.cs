@@ -558,7 +558,7 @@ namespace C1.Win.InputPanel
             else
             {
                 this.BuildMonth(true);
-                this.datePicker.da_.au();
+                this.datePicker.PopupForm.ApplyInputPanelStyle();
             }
         }
 
@@ -807,7 +807,7 @@ namespace C1.Win.InputPanel
             {
                 this.displayDate = byYear ? this.displayDate.AddYears(step) : this.displayDate.AddMonths(step);
                 this.BuildMonth(false);
-                this.datePicker.da_.au();
+                this.datePicker.PopupForm.ApplyInputPanelStyle();
             }
         }
 

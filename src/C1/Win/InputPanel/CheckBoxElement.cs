@@ -28,7 +28,7 @@ namespace C1.Win.InputPanel
 
             // The button child holds the dock panel: the image cell is docked per Alignment and
             // the caption fills the rest.
-            this.dd_ = true;
+            this.AutoEllipsis = true;
             this.button = new CheckBoxButton(this);
 
             this.dockPanel = new DockPanel();
@@ -118,7 +118,7 @@ namespace C1.Win.InputPanel
             }
         }
 
-        internal override int PreferredHeight
+        internal override int ElementHeight
         {
             // -1 means automatic size, so the panel measures the content instead.
             get { return (this.button.AutoHeight) ? -1 : this.button.Height; }
@@ -126,18 +126,18 @@ namespace C1.Win.InputPanel
         }
 
 
-        internal override int PreferredWidth
+        internal override int ElementWidth
         {
             get { return (this.button.AutoWidth) ? -1 : this.button.Width; }
             set { this.button.Width = value; }
         }
 
-        internal override Element ImageElement
+        internal override Element ContentElement
         {
             get { return this.checkImage; }
         }
 
-        internal override Element ButtonElement
+        internal override Element RootElement
         {
             get { return this.button; }
         }
@@ -211,7 +211,7 @@ namespace C1.Win.InputPanel
                     return true;
                 case "NormalText":
                     if (this.IsEnabled)
-                        inlineStyle.ForeColor = this.InputComponent.n_.c(colors[StyleColor.Text]);
+                        inlineStyle.ForeColor = this.InputComponent.StyleFactory.AdjustForeColor(colors[StyleColor.Text]);
                     else
                         inlineStyle.ForeColor = colors[StyleColor.DisabledText];
                     return true;
@@ -221,12 +221,12 @@ namespace C1.Win.InputPanel
 
         internal override void ApplyStyle(InputPanelStyleBuilder inputElementStyles)
         {
-            this.d();
+            this.ResetStyle();
 
             var inputStyle = inputElementStyles.CurrentStyle;
-            var styleFactory = this.InputComponent.n_;
+            var styleFactory = this.InputComponent.StyleFactory;
 
-            base.Style = styleFactory.a(this, inputElementStyles[XElementStyles.CheckRadio]);
+            base.Style = styleFactory.GetElementStyle(this, inputElementStyles[XElementStyles.CheckRadio]);
             this.button.Style = inputElementStyles[XCoreStyles.SpreadContents];
             this.dockPanel.Style = inputElementStyles[XCoreStyles.SpreadContents];
             this.imageCell.Style = inputElementStyles[XCoreStyles.ImageCell];
@@ -273,10 +273,10 @@ namespace C1.Win.InputPanel
                         this.dockPanel.SetDock(this.imageCell, System.Windows.Forms.DockStyle.Top);
                     break;
             }
-            this.textElement.Style = styleFactory.b(inputElementStyles[XCoreStyles.NormalText], false);
+            this.textElement.Style = styleFactory.GetDerivedStyle(inputElementStyles[XCoreStyles.NormalText], false);
         }
 
-        internal override void DrawFocusRect(Graphics graphics, C1InputPanel inputPanel)
+        internal override void DrawFocusRectangle(Graphics graphics, C1InputPanel inputPanel)
         {
             InputStyle inputStyle = inputPanel.InputStyle;
 
@@ -302,7 +302,7 @@ namespace C1.Win.InputPanel
             // The focus notification is skipped when the panel is regaining focus as a whole,
             // rather than when focus moves between elements.
             if (inputPanel == null || inputPanel.HasLostFocus == false)
-                this.InputComponent.q();
+                this.InputComponent.DoOnFocus();
         }
 
         public override void OnLostFocus(EventArgs e)
@@ -316,7 +316,7 @@ namespace C1.Win.InputPanel
                 invalidateRect.Height += 1; // Bottom += 1
                 inputPanel.Invalidate(invalidateRect);
             }
-            this.InputComponent.r();
+            this.InputComponent.DoOnLostFocus();
         }
 
         public override bool IsInputKey(Keys keyData)
@@ -333,7 +333,7 @@ namespace C1.Win.InputPanel
 
         public override void OnKeyDown(KeyEventArgs e)
         {
-            this.InputComponent.n(e);
+            this.InputComponent.DoOnKeyDown(e);
             // The component handlers see the key first. If they mark it handled, the element does
             // no Space processing.
             if (e.Handled)
@@ -352,7 +352,7 @@ namespace C1.Win.InputPanel
 
         public override void OnKeyUp(KeyEventArgs e)
         {
-            this.InputComponent.p(e);
+            this.InputComponent.DoOnKeyUp(e);
             // A key-up without a matching key-down press, for example after focus arrived with
             // Space already held, is ignored.
             if (e.Handled || this.button.IsPressed == false)
@@ -363,7 +363,7 @@ namespace C1.Win.InputPanel
                 if (e.KeyCode == Keys.Space)
                 {
                     this.button.IsPressed = false;
-                    this.button.h();
+                    this.button.ExecuteAction();
                     e.Handled = true;
                 }
                 else if (e.KeyCode == Keys.Escape)
@@ -376,10 +376,10 @@ namespace C1.Win.InputPanel
 
         public override void OnKeyPress(KeyPressEventArgs e)
         {
-            this.InputComponent.o(e);
+            this.InputComponent.DoOnKeyPress(e);
         }
 
-        internal override bool MatchesMnemonic(char ch)
+        internal override bool IsMnemonicMatch(char ch)
         {
             // Invisible or disabled boxes never answer their mnemonic. Control.IsMnemonic looks
             // for the character after an ampersand in the caption.
@@ -388,12 +388,12 @@ namespace C1.Win.InputPanel
                 Control.IsMnemonic(ch, this.Text);
         }
 
-        internal override bool HandleMnemonic(char ch)
+        internal override bool ProcessMnemonic(char ch)
         {
             // A mnemonic behaves like a click: focus is set first, then the state toggles. It
             // bypasses the IsPressed path, so no pressed look appears.
-            this.g(true);
-            this.button.h();
+            this.TestKeyMatch(true);
+            this.button.ExecuteAction();
             return true;
         }
 
@@ -449,7 +449,7 @@ namespace C1.Win.InputPanel
             {
                 if (this.IsClickable() && !this.owner.ReadOnly)
                 {
-                    if (!this.owner.az || this.owner.Focused)
+                    if (!this.owner.RequiresFocus || this.owner.Focused)
                     {
                         if (!this.owner.ThreeState)
                             this.Checked = !this.Checked;
@@ -473,7 +473,7 @@ namespace C1.Win.InputPanel
                                     break;
                             }
                         }
-                        this.owner.CheckBoxItem.s(true);
+                        this.owner.CheckBoxItem.DoOnClick(true);
                     }
                 }
             }
@@ -488,13 +488,13 @@ namespace C1.Win.InputPanel
                     if (base.IsPressed ^ ((stateValues & ElementFlags.IsPressed) == ElementFlags.IsPressed))
                     {
                         this.owner.IsPressed = base.IsPressed;
-                        this.owner.w();
+                        this.owner.ReapplyThemeClip();
                     }
 
                     if (base.IsHot ^ ((stateValues & ElementFlags.IsHot) == ElementFlags.IsHot))
                     {
                         this.owner.IsHot = base.IsHot;
-                        this.owner.ay();
+                        this.owner.InvalidateElement();
                     }
                     this.InvalidateCheckImage();
                 }
@@ -526,7 +526,7 @@ namespace C1.Win.InputPanel
                     // over it changes the state.
                     if (InputUtil.IsElementHot(this))
                     {
-                        this.owner.g(true);
+                        this.owner.TestKeyMatch(true);
                         this.PerformAction();
                     }
                     // Pressed is cleared after PerformAction, so the style refresh caused by the

@@ -297,12 +297,12 @@ namespace C1.Win.InputPanel
 		DefaultValue(false)]
 		public bool FormattingEnabled
 		{
-			get { return XInputElement.u; }
+			get { return XInputElement.FormattingEnabled; }
 			set
 			{
-				if (XInputElement.u != value)
+				if (XInputElement.FormattingEnabled != value)
 				{
-					XInputElement.u = value;
+					XInputElement.FormattingEnabled = value;
 					UpdateItemsCountForUnboundMode();
 					NotifyFormattingEnabledChanged();
 				}
@@ -318,12 +318,12 @@ namespace C1.Win.InputPanel
 		DefaultValue(true)]
 		public bool UpdateListPosition
 		{
-			get { return XInputElement.x;}
+			get { return XInputElement.UpdateListPosition;}
 			set
 			{
-				if (XInputElement.x != value)
+				if (XInputElement.UpdateListPosition != value)
 				{
-					XInputElement.x = value;
+					XInputElement.UpdateListPosition = value;
 					SyncListPosition();
 				}
 			}
@@ -724,13 +724,13 @@ namespace C1.Win.InputPanel
 						newSel = SelectedIndex;
 
 					ComboBoxElement elem = Element;
-					((XInputElement)elem).v = true;
-					((XInputElement)elem).dk_ = false;
+					((XInputElement)elem).ItemsDirty = true;
+					((XInputElement)elem).IsItemListValid = false;
 
-					elem.q(null, false);
+					elem.SetHighlightedItem(null, false);
 					if (!UpdateListPosition)
 						elem.SelectedItem = null;
-					else if ( newSel >= 0 || !i_)
+					else if ( newSel >= 0 || !IsDataBound)
 						SelectedIndex = _dataManager.Position;
 				}
 			}
@@ -743,7 +743,7 @@ namespace C1.Win.InputPanel
 		/// </summary>
 		internal void RebuildItems()
 		{
-			if (XInputElement.v && HasDataManager)
+			if (XInputElement.ItemsDirty && HasDataManager)
 			{
 				_itemCollection.Clear();
 				System.Collections.IList managerlist = _dataManager.List;
@@ -751,8 +751,8 @@ namespace C1.Win.InputPanel
 				{
 					_itemCollection.Add(new InputOption(GetItemText(managerlist[i])){ToolTipText = GetItemToolTip(managerlist[i])});
 				}
-				XInputElement.v = false;
-				Element.m();
+				XInputElement.ItemsDirty = false;
+				Element.RebuildItemList();
 				if (_valuePropDesc != null)
 				{
 					if (_valueBeforeBindingUpdate is DBNull)
@@ -796,7 +796,7 @@ namespace C1.Win.InputPanel
 		{
 			// When a rebuild happened, it already set the selection. The manager position is only
 			// applied when the items were already in step.
-			if(!UpdateItemsCountForUnboundMode() && HasDataManager && UpdateListPosition && (SelectedIndex >= 0 || !i_))
+			if(!UpdateItemsCountForUnboundMode() && HasDataManager && UpdateListPosition && (SelectedIndex >= 0 || !IsDataBound))
 				SelectedIndex = _dataManager.Position;
 		}
 		#endregion
@@ -815,7 +815,7 @@ namespace C1.Win.InputPanel
 		{
 			get 
 			{
-				if (!((XInputElement)Element).t)
+				if (!((XInputElement)Element).IsEditable)
 					return InputComboBoxStyle.DropDownList;
 				else
 					return InputComboBoxStyle.DropDown;
@@ -862,7 +862,7 @@ namespace C1.Win.InputPanel
 		{
 			get { 
 				if (HasDataManager)
-                    Element.l(false);
+                    Element.EnsureItems(false);
 
 				return _itemCollection; 
 			}
@@ -925,13 +925,13 @@ namespace C1.Win.InputPanel
 		{
 			get 
 			{
-				return ((XInputElement)Element).dd_; 
+				return ((XInputElement)Element).AutoEllipsis; 
 			}
 			set 
 			{
 				if (AutoEllipsis != value)
 				{
-					((XInputElement)Element).dd_ = value;
+					((XInputElement)Element).AutoEllipsis = value;
 					C1InputPanel panel = InputPanel;
 					if (panel != null)
 						panel.Invalidate();
@@ -1049,11 +1049,11 @@ namespace C1.Win.InputPanel
 		{
 			get 
 			{
-				return ((XInputElement)Element).n; 
+				return ((XInputElement)Element).GripHandleVisible; 
 			}
 			set
 			{
-				((XInputElement)Element).n = value;
+				((XInputElement)Element).GripHandleVisible = value;
 			}
 		}
 
@@ -1113,14 +1113,14 @@ namespace C1.Win.InputPanel
 		{
 			get 
 			{
-				return XInputElement.aa;
+				return XInputElement.OwnReadOnly;
 			}
 			set 
 			{ 
-				if (XInputElement.aa != value)
+				if (XInputElement.OwnReadOnly != value)
 				{
-					XInputElement.aa = value;
-					ak();
+					XInputElement.OwnReadOnly = value;
+					ApplyReadOnly();
 				}
 			}
 		}
@@ -1151,7 +1151,7 @@ namespace C1.Win.InputPanel
 					try
 					{
 						_suspendItemSelection = value;
-						Element.l(false);
+						Element.EnsureItems(false);
 						// suppress item update while changing SelectedIndex which 
 						// it is done by the bindings while toggling positions.
 						if (value < 0 || value >= _itemCollection.Count)
@@ -1161,13 +1161,13 @@ namespace C1.Win.InputPanel
 							if (value != -1)
 								throw new System.IndexOutOfRangeException("The value of the SelectedIndex property is out of range.");
 							else
-								Element.n(null, true);
+								Element.SetSelectedItem(null, true);
 						}
 						else
 						{
 							InputOption option = _itemCollection[value] as InputOption;
 							if (option != null)
-								Element.n(option.a, true);
+								Element.SetSelectedItem(option.a, true);
 						}
 					}
 					finally
@@ -1198,11 +1198,11 @@ namespace C1.Win.InputPanel
 			}
 			set 
 			{ 
-				Element.l(false);
+				Element.EnsureItems(false);
 				if (value == null)
-					Element.n(null, true);
+					Element.SetSelectedItem(null, true);
 				else if (_itemCollection.IndexOf(value) >= 0)
-					Element.n(value.a, true);
+					Element.SetSelectedItem(value.a, true);
 			}
 		}
 
@@ -1222,7 +1222,7 @@ namespace C1.Win.InputPanel
 			}
 			set 
 			{
-				Element.l(false);
+				Element.EnsureItems(false);
 				if (value < 0 || value >= _itemCollection.Count)
 				{
 					if (value == -1)
@@ -1258,7 +1258,7 @@ namespace C1.Win.InputPanel
 			}
 			set 
 			{ 
-				Element.l(false);
+				Element.EnsureItems(false);
 				if (value == null)
 					Element.HighlightedItem = null;
 				else if (_itemCollection.IndexOf(value) >= 0)
@@ -1469,7 +1469,7 @@ namespace C1.Win.InputPanel
 				if (!Object.Equals(_valueBeforeBindingUpdate, selected))
 				{
 					_valueBeforeBindingUpdate = selected;
-					if (!_inBindingSource && h_ != null)
+					if (!_inBindingSource && dataBindings != null)
 					{
 						Binding bind = DataBindings["SelectedValue"];
 						if (bind != null && bind.IsBinding)
@@ -1599,7 +1599,7 @@ namespace C1.Win.InputPanel
 			// With formatting on, Format handlers may replace the value. null gives an empty
 			// string. Other non-string values use the current culture, so 3.5 gives "3,5" under a
 			// German culture.
-			if (XInputElement.u)
+			if (XInputElement.FormattingEnabled)
 			{
 				ListControlConvertEventArgs convertEvent = new ListControlConvertEventArgs(value, typeof(string), item);
 				RaiseFormat(convertEvent);
@@ -1633,7 +1633,7 @@ namespace C1.Win.InputPanel
 			return NewItemType.InputComboBox;
 		}
 
-		internal override void CreateXInputElement()
+		internal override void CreateInputElement()
 		{
 			XInputElement = new ComboBoxElement(this);
 		}
@@ -1676,7 +1676,7 @@ namespace C1.Win.InputPanel
 			get { return InputContentAlignment.Near;}
 		}
 
-		internal override Control TextControl
+		internal override Control HostedControl
 		{
 			get { return TextBox; }
 		}
@@ -1693,7 +1693,7 @@ namespace C1.Win.InputPanel
 
 		internal override ElementList GetElements()
 		{
-			return ((InputElementBase)Element).cz_.c();
+			return ((InputElementBase)Element).DropPanel.GetElements();
 		}
 		#region TypePicker method and data
 
@@ -1730,7 +1730,7 @@ namespace C1.Win.InputPanel
 		{
 			_itemCollection.Clear(true);
 
-			base.a(node, SerializationFlags.InputComboBox);
+			base.LoadCore(node, SerializationFlags.InputComboBox);
 
 			string s = XmlUtil.Read(node, "dropDownStyle", string.Empty);
 			if (s.Length > 0)
@@ -1781,7 +1781,7 @@ namespace C1.Win.InputPanel
 
 			// All attributes must be written before the first child element. XmlWriter does not
 			// allow attributes after element content has started.
-			this.b(writer, SerializationFlags.InputComboBox);
+			this.SaveCore(writer, SerializationFlags.InputComboBox);
 
 			// Default values are not written, and Load restores them when the attribute is
 			// missing.
@@ -1828,9 +1828,9 @@ namespace C1.Win.InputPanel
 				_dataManager.Position = pos;
 		}
 
-		internal override void ak()
+		internal override void ApplyReadOnly()
 		{
-			Element.ReadOnly = m_;
+			Element.ReadOnly = EffectiveReadOnly;
 		}
 
 		/// <summary>
@@ -1838,7 +1838,7 @@ namespace C1.Win.InputPanel
 		/// </summary>
 		internal void RefreshToolTips()
 		{
-			if (HasDataManager && !XInputElement.v)
+			if (HasDataManager && !XInputElement.ItemsDirty)
 			{
 				// This assumes the items match the bound list row for row. Each item index is used
 				// directly as a row index.

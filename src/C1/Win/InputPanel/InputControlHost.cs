@@ -1265,7 +1265,7 @@ namespace C1.Win.InputPanel
                     // ApplyReadOnly does not throw from here.
                     System.Reflection.PropertyInfo propReadOnly = c.GetType().GetProperty("ReadOnly", typeof(bool));
                     if (propReadOnly != null && propReadOnly.CanWrite)
-                        propReadOnly.SetValue(c, this.XInputElement._readOnly, new object[0]);
+                        propReadOnly.SetValue(c, this.EffectiveReadOnly, new object[0]);
                 }
                 catch
                 { }

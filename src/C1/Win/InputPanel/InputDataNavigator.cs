@@ -37,7 +37,7 @@ namespace C1.Win.InputPanel
         {
         }
 
-        internal override void InitializeElement()
+        internal override void CreateInputElement()
         {
             // The field is set directly rather than through CountLabelFormat. The setter would
             // call EDN.UpdateCountLabel, and the element it reaches is only created on the next
@@ -1795,7 +1795,7 @@ namespace C1.Win.InputPanel
         /// <summary>
         /// The position text box is the editor control the panel works with for this element.
         /// </summary>
-        internal override Control EditorControl
+        internal override Control HostedControl
         {
             get
             {

@@ -46,7 +46,7 @@ namespace C1.Win.InputPanel
             {
                 // Outside toggle mode and when editor.ak is false, the checked state is the
                 // pressed state.
-                if (!this.IsToggleMode && !this.editor.ak) return base.IsPressed;
+                if (!this.IsToggleMode && !this.editor.IsDesignMode) return base.IsPressed;
                 return this.isChecked;
             }
             set
@@ -56,14 +56,14 @@ namespace C1.Win.InputPanel
                     if (this.isChecked != value)
                     {
                         this.isChecked = value;
-                        // When editor.dg_ is set, the toggle image cell shows the checked state;
+                        // When editor.ElementsShown is set, the toggle image cell shows the checked state;
                         // otherwise this element is repainted.
-                        if (this.editor.dg_) ((Element)this.editor.ToggleImageCell).IsPressed = value;
+                        if (this.editor.ElementsShown) ((Element)this.editor.ToggleImageCell).IsPressed = value;
                                  else base.Invalidate();
-                        this.editor.zy.a();
+                        this.editor.InputButton.a();
                     }
                 }
-                else if (this.editor.ak)
+                else if (this.editor.IsDesignMode)
                 {
                     this.isChecked = value;
                 }
@@ -102,7 +102,7 @@ namespace C1.Win.InputPanel
                 // cancels the click.
                 if (InputUtil.IsElementHot(this))
                 {
-                    this.editor.g(true);
+                    this.editor.TestKeyMatch(true);
                     this.PerformAction();
                     base.IsPressed = false;
                 }
@@ -118,15 +118,15 @@ namespace C1.Win.InputPanel
             if (this.IsClickable())
             {
                 // The editor must be focused to act when az is set, unless dg_ is set.
-                if (this.editor.dg_ || !this.editor.az || this.editor.Focused)
+                if (this.editor.ElementsShown || !this.editor.RequiresFocus || this.editor.Focused)
                 {
                     if (this.IsToggleMode) IsChecked = !IsChecked;
-                    else if (!this.editor.dg_) base.IsPressed = false;
-                    if (!this.editor.dg_) base.IsHot = false;
+                    else if (!this.editor.ElementsShown) base.IsPressed = false;
+                    if (!this.editor.ElementsShown) base.IsHot = false;
                     this.editor.OnClick();
                     // OnClick may dispose the input component, so this is checked before hover
                     // state is touched again.
-                    if (!this.editor.dg_ && !this.editor.InputComponent.IsDisposed) base.IsHot = this.editor.Focused || InputUtil.IsElementHot(this);
+                    if (!this.editor.ElementsShown && !this.editor.InputComponent.IsDisposed) base.IsHot = this.editor.Focused || InputUtil.IsElementHot(this);
                 }
             }
         }
@@ -140,11 +140,11 @@ namespace C1.Win.InputPanel
                 if (base.IsPressed ^ (changed & Element.ElementFlags.IsPressed) == Element.ElementFlags.IsPressed)
                 {
                     this.editor.IsPressed = base.IsPressed;
-                    this.editor.w();
-                    if (!this.IsToggleMode) this.editor.zy.a();
+                    this.editor.ReapplyThemeClip();
+                    if (!this.IsToggleMode) this.editor.InputButton.a();
                 }
 
-                if (base.IsHot ^ (changed & Element.ElementFlags.IsHot) == Element.ElementFlags.IsHot) this.editor.SyncHotState();
+                if (base.IsHot ^ (changed & Element.ElementFlags.IsHot) == Element.ElementFlags.IsHot) this.editor.InvalidateElement();
             }
         }
     }

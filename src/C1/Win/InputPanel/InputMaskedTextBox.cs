@@ -26,7 +26,7 @@ namespace C1.Win.InputPanel
 		/// Every property below casts XInputElement to MaskedTextBoxElement through MaskedElement,
 		/// so the element created here must stay of that type.
 		/// </summary>
-		internal override void CreateItem()
+		internal override void CreateInputElement()
 		{
 			this.XInputElement = new MaskedTextBoxElement(this);
 		}
@@ -319,7 +319,7 @@ namespace C1.Win.InputPanel
 					this.XInputElement.OwnReadOnly = value;
 					// This pushes EffectiveReadOnly, not the value just assigned, on to the
 					// element.
-					this.onReadOnlyChanged();
+					this.ApplyReadOnly();
 				}
 			}
 		}
@@ -759,7 +759,7 @@ namespace C1.Win.InputPanel
 		/// Hosting uses the inner MaskedTextBox, so focus and input go to that control rather than
 		/// to the element.
 		/// </summary>
-		internal override Control HostControl
+		internal override Control HostedControl
 		{
 			get { return this.MaskedTextBox; }
 		}
@@ -772,7 +772,7 @@ namespace C1.Win.InputPanel
 		/// The element receives the combined EffectiveReadOnly. The ReadOnly setter calls this only
 		/// when OwnReadOnly actually changes.
 		/// </summary>
-		internal override void onReadOnlyChanged()
+		internal override void ApplyReadOnly()
 		{
 			this.MaskedElement.ReadOnly = this.EffectiveReadOnly;
 		}

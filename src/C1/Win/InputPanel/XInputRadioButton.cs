@@ -174,7 +174,7 @@ internal class XInputRadioButton : XInputElement
     /// <summary>
     /// Gets or sets element height.
     /// </summary>
-    internal override int PreferredHeight
+    internal override int ElementHeight
     {
         get
         {
@@ -190,7 +190,7 @@ internal class XInputRadioButton : XInputElement
     /// <summary>
     /// Gets or sets element width.
     /// </summary>
-    internal override int PreferredWidth
+    internal override int ElementWidth
     {
         get
         {
@@ -216,7 +216,7 @@ internal class XInputRadioButton : XInputElement
     /// <summary>
     /// Gets the inner element.
     /// </summary>
-    internal override Element BehaviorElement
+    internal override Element RootElement
     {
         get
         {
@@ -314,7 +314,7 @@ internal class XInputRadioButton : XInputElement
             case "NormalText":
                 if ( this.IsEnabled )
                 {
-                    style.ForeColor = InputComponent.StyleFactory.ContrastColor( colorSet[ StyleColor.Text ] );
+                    style.ForeColor = InputComponent.StyleFactory.AdjustForeColor( colorSet[ StyleColor.Text ] );
                 }
                 else
                 {
@@ -337,15 +337,15 @@ internal class XInputRadioButton : XInputElement
     /// Update this element with specified style.
     /// </summary>
     /// <param name="style">The <see cref="InputPanelStyleBuilder"/> object.</param>
-    internal override void ApplyStyles( InputPanelStyleBuilder style )
+    internal override void ApplyStyle( InputPanelStyleBuilder style )
     {
         // Old registrations are cleared first, because this can run again on every theme change.
-        UnregisterStyles();
+        ResetStyle();
 
         var inputStyle = style.CurrentStyle;
         var factory = InputComponent.StyleFactory;
 
-        this.Style = factory.CreateStyle( this, style[ XElementStyles.CheckRadio ] );
+        this.Style = factory.GetElementStyle( this, style[ XElementStyles.CheckRadio ] );
 
         _radioButton.Style = style[ XCoreStyles.SpreadContents ];
         _panel.Style = style[ XCoreStyles.SpreadContents ];
@@ -408,7 +408,7 @@ internal class XInputRadioButton : XInputElement
                 break;
         }
 
-        _textElement.Style = factory.CreateStyle( style[ XCoreStyles.NormalText ], false );
+        _textElement.Style = factory.GetDerivedStyle( style[ XCoreStyles.NormalText ], false );
     }
 
     /// <summary>
@@ -416,7 +416,7 @@ internal class XInputRadioButton : XInputElement
     /// </summary>
     /// <param name="graphics">The graphics.</param>
     /// <param name="panel">The panel.</param>
-    internal override void DrawFocus( Graphics graphics, C1InputPanel panel )
+    internal override void DrawFocusRectangle( Graphics graphics, C1InputPanel panel )
     {
         var inputStyle = panel.InputStyle;
         var foreColor = inputStyle.ColorSet[ StyleColor.Text ];
@@ -514,7 +514,7 @@ internal class XInputRadioButton : XInputElement
     /// <returns>
     /// true if the character was processed as a mnemonic by this element; otherwise, false.
     /// </returns>
-    internal override bool ProcessMnemonic( char charCode )
+    internal override bool IsMnemonicMatch( char charCode )
     {
         // Hidden or disabled buttons never match a mnemonic.
         return IsVisible && IsEnabled && Control.IsMnemonic( charCode, this.Text );
@@ -527,7 +527,7 @@ internal class XInputRadioButton : XInputElement
     /// <returns>
     /// true if the character was processed as a mnemonic by this element; otherwise, false.
     /// </returns>
-    internal override bool ActivateOnMnemonic( char charCode )
+    internal override bool ProcessMnemonic( char charCode )
     {
         // Runs the same path as a click, so read-only and validation rules still apply.
         _radioButton.ExecuteAction();
@@ -797,7 +797,7 @@ internal class XInputRadioButton : XInputElement
                 if ( IsHot ^ ( ( int )state & ( int )ElementFlags.xMouseOver ) == ( int )ElementFlags.xMouseOver )
                 {
                     _owner.IsHot = IsHot;
-                    _owner.OnHotChanged();
+                    _owner.InvalidateElement();
                 }
                 UpdateIconStyle();
             }

@@ -35,7 +35,7 @@ internal class XInputSeparator : XInputElement
     /// <summary>
     /// Gets or sets element height.
     /// </summary>
-    internal override int PreferredHeight
+    internal override int ElementHeight
     {
         get
         {
@@ -51,7 +51,7 @@ internal class XInputSeparator : XInputElement
     /// <summary>
     /// Gets or sets element width.
     /// </summary>
-    internal override int PreferredWidth
+    internal override int ElementWidth
     {
         get
         {
@@ -82,9 +82,9 @@ internal class XInputSeparator : XInputElement
     /// Update this element with specified style.
     /// </summary>
     /// <param name="style">The <see cref="InputPanelStyleBuilder"/> object.</param>
-    internal override void ApplyStyles( InputPanelStyleBuilder style )
+    internal override void ApplyStyle( InputPanelStyleBuilder style )
     {
-        UnregisterStyles();
+        ResetStyle();
 
         var factory = InputComponent.StyleFactory;
 
@@ -101,7 +101,7 @@ internal class XInputSeparator : XInputElement
         {
             // Outside menus it gets its own style built from middle-aligned contents. The menu
             // layout above uses the shared style directly.
-            base.Style = factory.CreateStyle( this, style[ XCoreStyles.MiddleAlignedContents ] );
+            base.Style = factory.GetElementStyle( this, style[ XCoreStyles.MiddleAlignedContents ] );
             _panel.Style = style[ XElementStyles.InputSeparator ];
         }
     }
