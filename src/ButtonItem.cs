@@ -529,7 +529,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 	public override void OnGotFocus(EventArgs e)
 	{
 		// A focused plain button shows as hot; in menu mode the hot state is driven by
-		// SyncHotState instead.
+		// InvalidateElement instead.
 		if (!ElementsShown)
 			_extBtn.IsHot = true;
 

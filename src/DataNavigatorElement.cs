@@ -1125,7 +1125,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 	{
 		// 오류 이벤트 발생
 		InputNavigatorErrorEventArgs ee = new InputNavigatorErrorEventArgs(button, ex);
-		IDN.RaiseButtonPressingError(ee);
+		IDN.RaiseError(ee);
 
 		// 오류가 Handled 되지 않았다면 예외를 넘김
 		if (!ee.Handled)
@@ -1263,7 +1263,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 					CancelEventArgs ce = new CancelEventArgs();
 					// Subscribers can veto the deletion by setting Cancel before the row is
 					// removed.
-					IDN.RaisePermanentDataDeleting(ce);
+					IDN.RaiseConfirmDelete(ce);
 
 					if (!ce.Cancel)
 					{
@@ -1296,7 +1296,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 				{
 					try
 					{
-						IDN.BeginItemEditing(position);
+						IDN.RaiseEditing(position);
 					}
 					catch (Exception ex)
 					{
@@ -1361,7 +1361,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 
 		try
 		{
-			this.IDN.RaisePermanentDataCollecting();
+			this.IDN.RaiseSaveData();
 		}
 		catch (Exception ex)
 		{
@@ -1371,7 +1371,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		// The displayed value is refreshed only while the box is usable, meaning it is enabled and
 		// there is data.
 		if (positionBox.IsEnabled)
-			RefreshValue(false);
+			UpdatePositionText();
 	}
 
 	// 편집 내용을 취소한 뒤 데이터를 다시 불러옵니다.
@@ -1383,7 +1383,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 
 		try
 		{
-			this.IDN.RaiseDataSynchronizing();
+			this.IDN.RaiseReloadData();
 		}
 		catch (Exception ex)
 		{
@@ -1391,7 +1391,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		}
 
 		if (positionBox.IsEnabled)
-			RefreshValue(false);
+			UpdatePositionText();
 	}
 	#endregion
 
@@ -1485,67 +1485,67 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 	// 첫 항목으로 이동 버튼
 	private void OnMoveFirstClick(object sender, EventArgs e)
 	{
-		IDN.RaiseButtonPressed(InputNavigatorButton.MoveFirst);
+		IDN.RaiseButtonClick(InputNavigatorButton.MoveFirst);
 	}
 
 	// 이전 항목으로 이동 버튼
 	private void OnMovePreviousClick(object sender, EventArgs e)
 	{
-		IDN.RaiseButtonPressed(InputNavigatorButton.MovePrevious);
+		IDN.RaiseButtonClick(InputNavigatorButton.MovePrevious);
 	}
 
 	// 다음 항목으로 이동 버튼
 	private void OnMoveNextClick(object sender, EventArgs e)
 	{
-		IDN.RaiseButtonPressed(InputNavigatorButton.MoveNext);
+		IDN.RaiseButtonClick(InputNavigatorButton.MoveNext);
 	}
 
 	// 끝 항목으로 이동 버튼
 	private void OnMoveLastClick(object sender, EventArgs e)
 	{
-		IDN.RaiseButtonPressed(InputNavigatorButton.MoveLast);
+		IDN.RaiseButtonClick(InputNavigatorButton.MoveLast);
 	}
 
 	// 새 항목 추가 버튼
 	private void OnAddNewClick(object sender, EventArgs e)
 	{
-		IDN.RaiseButtonPressed(InputNavigatorButton.AddNew);
+		IDN.RaiseButtonClick(InputNavigatorButton.AddNew);
 	}
 
 	// 선택된 항목 삭제 버튼
 	private void OnDeleteClick(object sender, EventArgs e)
 	{
-		IDN.RaiseButtonPressed(InputNavigatorButton.Delete);
+		IDN.RaiseButtonClick(InputNavigatorButton.Delete);
 	}
 
 	// 항목 편집 버튼
 	private void OnEditClick(object sender, EventArgs e)
 	{
-		IDN.RaiseButtonPressed(InputNavigatorButton.Edit);
+		IDN.RaiseButtonClick(InputNavigatorButton.Edit);
 	}
 
 	// 항목 적용 버튼
 	private void OnApplyClick(object sender, EventArgs e)
 	{
-		IDN.RaiseButtonPressed(InputNavigatorButton.Apply);
+		IDN.RaiseButtonClick(InputNavigatorButton.Apply);
 	}
 
 	// 항목 취소 버튼
 	private void OnCancelClick(object sender, EventArgs e)
 	{
-		IDN.RaiseButtonPressed(InputNavigatorButton.Cancel);
+		IDN.RaiseButtonClick(InputNavigatorButton.Cancel);
 	}
 
 	// 저장 버튼
 	private void OnSaveClick(object sender, EventArgs e)
 	{
-		IDN.RaiseButtonPressed(InputNavigatorButton.Save);
+		IDN.RaiseButtonClick(InputNavigatorButton.Save);
 	}
 
 	// 다시 불러오기 버튼
 	private void OnReloadClick(object sender, EventArgs e)
 	{
-		IDN.RaiseButtonPressed(InputNavigatorButton.Reload);
+		IDN.RaiseButtonClick(InputNavigatorButton.Reload);
 	}
 	#endregion
 

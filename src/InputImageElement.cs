@@ -72,7 +72,7 @@ internal class InputImageElement : XInputElement
                 // several frames, e.g. an animated GIF.
                 canAnimate = value != null ? System.Drawing.ImageAnimator.CanAnimate(value) : false;
                 imageElement.Image = value;
-                ImageComponent.a();
+                ImageComponent.RaiseImageChanged();
             }
         }
     }
@@ -89,7 +89,7 @@ internal class InputImageElement : XInputElement
             {
                 alignment = value;
                 ReapplyTheme();
-                ImageComponent.b();
+                ImageComponent.RaiseImageAlignChanged();
             }
         }
     }
@@ -106,7 +106,7 @@ internal class InputImageElement : XInputElement
             {
                 scaling = value;
                 ReapplyTheme();
-                ImageComponent.c();
+                ImageComponent.RaiseImageScalingChanged();
             }
         }
     }
@@ -156,7 +156,7 @@ internal class InputImageElement : XInputElement
     internal override void ApplyStyle(InputPanelStyleBuilder a)
     {
         ResetStyle();
-        bo b = a.CurrentStyle;
+        InputStyle b = a.CurrentStyle;
         StyleFactory c = InputComponent.StyleFactory;
         Style = c.GetElementStyle(this, a[XElementStyles.InputImage]);
         System.Drawing.Image image = imageElement.Image;

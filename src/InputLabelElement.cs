@@ -142,7 +142,7 @@ internal class InputLabelElement : XInputElement
     internal override void ApplyStyle(InputPanelStyleBuilder a)
     {
         ResetStyle();
-        bo b = a.CurrentStyle;
+        InputStyle b = a.CurrentStyle;
         StyleFactory c = InputComponent.StyleFactory;
         Style = c.GetElementStyle(this, a[XCoreStyles.SpreadContents]);
         C1.Framework.Style s = c.GetDerivedStyle(a[XCoreStyles.OuterText], true);

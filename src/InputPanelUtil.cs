@@ -932,7 +932,7 @@ internal class ControlHostInputElement : XInputElement
 
 			// Host is notified before HostedControl is cleared and the control is unparented and
 			// disposed.
-			Host.OnHoldingControl(c);
+			Host.UnsubscribeControl(c);
 			HostedControl = null;
 			c.Parent = null;
 			c.Dispose ();

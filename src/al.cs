@@ -303,22 +303,22 @@ internal class MaskedTextBoxElement : XInputElement
 
 	private void TextBox_MaskChanged(object sender, EventArgs e)
 	{
-		MaskedTextBox.OnMaskChanged(e);
+		MaskedTextBox.RaiseMaskChanged(e);
 	}
 
 	private void TextBox_IsOverwriteModeChanged(object sender, EventArgs e)
 	{
-		MaskedTextBox.OnIsOverwriteModeChanged(e);
+		MaskedTextBox.RaiseIsOverwriteModeChanged(e);
 	}
 
 	private void TextBox_MaskInputRejected(object sender, MaskInputRejectedEventArgs e)
 	{
-		MaskedTextBox.OnMaskInputRejected(e);
+		MaskedTextBox.RaiseMaskInputRejected(e);
 	}
 
 	private void TextBox_TypeValidationCompleted(object sender, TypeValidationEventArgs e)
 	{
-		MaskedTextBox.OnTypeValidationCompleted(e);
+		MaskedTextBox.RaiseTypeValidationCompleted(e);
 	}
 
 	private void TextBox_Click(object sender, EventArgs e)

@@ -180,6 +180,14 @@ namespace C1.Framework
             set { _hostControl = value; }
         }
 
+        /// <summary>
+        /// The host control, when it is an element view.
+        /// </summary>
+        internal XView HostView
+        {
+            get { return HostControl as XView; }
+        }
+
         #endregion
 
         #region Flags

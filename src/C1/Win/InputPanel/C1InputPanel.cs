@@ -2180,7 +2180,7 @@ namespace C1.Win.InputPanel
 					{
 						// Any element type other than the label or the tooltipped part measures
 						// the whole component element.
-						if (elementType == InputElementType.LabelElement)
+						if (elementType == InputElementType.ContentElement)
 						{
 							elm = ((XInputElement)elm).ContentElement;
 						}

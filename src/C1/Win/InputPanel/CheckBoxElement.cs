@@ -435,7 +435,7 @@ namespace C1.Win.InputPanel
                             // if the element is focused or still under the mouse. Otherwise the
                             // check image alone is invalidated so the new glyph is drawn.
                             base.IsHot = false;
-                            this.owner.CheckBoxItem.a(EventArgs.Empty);
+                            this.owner.CheckBoxItem.RaiseCheckedChanged(EventArgs.Empty);
                             if (this.owner.Focused || InputUtil.IsElementHot(this))
                                 base.IsHot = true;
                             else

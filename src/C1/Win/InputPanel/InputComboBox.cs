@@ -1167,7 +1167,7 @@ namespace C1.Win.InputPanel
 						{
 							InputOption option = _itemCollection[value] as InputOption;
 							if (option != null)
-								Element.SetSelectedItem(option.a, true);
+								Element.SetSelectedItem(option.ComboItem, true);
 						}
 					}
 					finally
@@ -1202,7 +1202,7 @@ namespace C1.Win.InputPanel
 				if (value == null)
 					Element.SetSelectedItem(null, true);
 				else if (_itemCollection.IndexOf(value) >= 0)
-					Element.SetSelectedItem(value.a, true);
+					Element.SetSelectedItem(value.ComboItem, true);
 			}
 		}
 
@@ -1234,7 +1234,7 @@ namespace C1.Win.InputPanel
 				{
 					InputOption option = _itemCollection[value] as InputOption;
 					if (option != null)
-						Element.HighlightedItem = option.a;
+						Element.HighlightedItem = option.ComboItem;
 				}
 			}
 		}
@@ -1262,7 +1262,7 @@ namespace C1.Win.InputPanel
 				if (value == null)
 					Element.HighlightedItem = null;
 				else if (_itemCollection.IndexOf(value) >= 0)
-					Element.HighlightedItem = value.a;
+					Element.HighlightedItem = value.ComboItem;
 			}
 		}
 		#endregion

@@ -60,7 +60,7 @@ namespace C1.Win.InputPanel
                         // otherwise this element is repainted.
                         if (this.editor.ElementsShown) ((Element)this.editor.ToggleImageCell).IsPressed = value;
                                  else base.Invalidate();
-                        this.editor.InputButton.a();
+                        this.editor.InputButton.RaiseCheckedChanged();
                     }
                 }
                 else if (this.editor.IsDesignMode)
@@ -141,7 +141,7 @@ namespace C1.Win.InputPanel
                 {
                     this.editor.IsPressed = base.IsPressed;
                     this.editor.ReapplyThemeClip();
-                    if (!this.IsToggleMode) this.editor.InputButton.a();
+                    if (!this.IsToggleMode) this.editor.InputButton.RaiseCheckedChanged();
                 }
 
                 if (base.IsHot ^ (changed & Element.ElementFlags.IsHot) == Element.ElementFlags.IsHot) this.editor.InvalidateElement();

@@ -180,14 +180,6 @@ namespace C1.Win.InputPanel
         }
 
         /// <summary>
-        /// The host control, when it is an element view.
-        /// </summary>
-        internal XView HostView
-        {
-            get { return HostControl as XView; }
-        }
-
-        /// <summary>
         /// True while the panel that shows the component is in design mode.
         /// </summary>
         internal bool IsDesignMode
@@ -840,16 +832,8 @@ namespace C1.Win.InputPanel
         }
 
         /// <summary>
-        /// Called when the hot state of the element's active part has changed; the base
-        /// repaints the element.
-        /// </summary>
-        internal virtual void SyncHotState()
-        {
-            InvalidateElement();
-        }
-
-        /// <summary>
-        /// Repaints the element.
+        /// Repaints the element after a change of its state (the hot or pressed state of one of
+        /// its parts, the focus of its editor).
         /// </summary>
         internal virtual void InvalidateElement()
         {
