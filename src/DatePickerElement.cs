@@ -1260,7 +1260,7 @@ internal class DatePickerElement : InputElementBase
 				{
 					this.ParseFormat();
 				}
-				this.DatePicker.c();
+				this.DatePicker.MaybeInvalidateLayout();
 			}
 		}
 	}
@@ -1639,7 +1639,7 @@ internal class DatePickerElement : InputElementBase
 		}
 		if (accepted)
 		{
-			((C1.Win.InputPanel.InputDatePicker)base.InputComponent).d();
+			((C1.Win.InputPanel.InputDatePicker)base.InputComponent).RaiseDateAccepted();
 		}
 	}
 
@@ -1727,7 +1727,7 @@ internal class DatePickerElement : InputElementBase
 						}
 						if (sameBinding && !timePicker.ValueIsNull)
 						{
-							return timePicker.ad_.fa_;
+							return timePicker.TimeEditor.TimeOfDay;
 						}
 					}
 				}
@@ -2000,7 +2000,7 @@ internal class DatePickerElement : InputElementBase
 	{
 		// The culture is reapplied on every rebuild, so segments follow changes to CurrentCulture.
 		this.state.ApplyCulture(System.Globalization.CultureInfo.CurrentCulture);
-		this.DatePicker.b();
+		this.DatePicker.UpdateNotNullableStateDependencies();
 		string pattern = this.format;
 		this.state.hasDay = false;
 		this.state.hasYear = false;
@@ -2210,7 +2210,7 @@ internal class DatePickerElement : InputElementBase
 				this.DeactivateSegment(false);
 				this.state.isEmpty = true;
 				this.state.isModified = true;
-				this.DatePicker.a();
+				this.DatePicker.HandleDateChanged();
 				return;
 			}
 			// NoCurrentDateDefault keeps a time-only string from being given today's date.
@@ -2224,7 +2224,7 @@ internal class DatePickerElement : InputElementBase
 				this.DeactivateSegment(false);
 				this.state.SetDate(parsed, false);
 				this.state.isModified = true;
-				this.DatePicker.a();
+				this.DatePicker.HandleDateChanged();
 				this.textElement.ApplyInitialSelection();
 				return;
 			}
@@ -2233,7 +2233,7 @@ internal class DatePickerElement : InputElementBase
 		else if (this.textChangeMode == DateTimeTextChangeMode.ValueUpdated)
 		{
 			this.SyncDropDown();
-			this.DatePicker.a();
+			this.DatePicker.HandleDateChanged();
 		}
 	}
 

@@ -740,7 +740,7 @@ internal class TimeEditor : XInputElement
                                 return DateTime.Now.Date;
                             }
 
-                            return siblingDatePicker.DatePickerElement.DatePartAsDate;
+                            return siblingDatePicker.DatePickerElement.BaseDate;
                         }
                     }
                 }

@@ -19,7 +19,8 @@ namespace InputPanel.Tests
         {
             if (_refused)
                 return;
-            Assert.Throws<LicenseException>(() => ProviderInfo.ValidateLicense(typeof(C1.Win.InputPanel.InputElementType), null, false));
+            ClearCache();
+            Assert.Throws<LicenseException>(() => ProviderInfo.ValidateLicense(typeof(C1.Win.InputPanel.C1InputPanel), null, false));
             _refused = true;
         }
 

@@ -1,0 +1,59 @@
+using System;
+using System.Windows.Forms;
+using C1.Win.InputPanel;
+
+namespace InputPanelExample
+{
+    /// <summary>
+    /// A form with one input panel holding one of each kind of component.
+    /// </summary>
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            var form = new Form { Text = "InputPanel example", Width = 480, Height = 640 };
+            var panel = new C1InputPanel { Dock = DockStyle.Fill };
+
+            panel.Items.Add(new InputGroupHeader { Text = "Contact" });
+            panel.Items.Add(new InputLabel { Text = "&Name:" });
+            panel.Items.Add(new InputTextBox { Text = "Jane Doe" });
+            panel.Items.Add(new InputLabel { Text = "&Phone:", Break = BreakType.None });
+            panel.Items.Add(new InputMaskedTextBox { Mask = "(999) 000-0000" });
+            panel.Items.Add(new InputLabel { Text = "&Age:" });
+            panel.Items.Add(new InputNumericBox { Value = 30, Minimum = 0, Maximum = 120 });
+            panel.Items.Add(new InputCheckBox { Text = "&Subscribe" });
+            panel.Items.Add(new InputRadioButton { Text = "E-mail", Checked = true });
+            panel.Items.Add(new InputRadioButton { Text = "Post", Break = BreakType.Row });
+
+            var combo = new InputComboBox();
+            combo.Items.Add(new InputOption { Text = "Red" });
+            combo.Items.Add(new InputOption { Text = "Green" });
+            combo.SelectedIndex = 0;
+            panel.Items.Add(combo);
+
+            panel.Items.Add(new InputDatePicker { Value = DateTime.Today });
+            panel.Items.Add(new InputTimePicker { Value = DateTime.Now });
+            panel.Items.Add(new InputTrackBar { Value = 5 });
+
+            var button = new InputButton { Text = "&OK" };
+            button.Click += (s, e) => MessageBox.Show("OK clicked");
+            panel.Items.Add(button);
+
+            var split = new InputSplitButton { Text = "More" };
+            split.Items.Add(new InputButton { Text = "Copy" });
+            split.Items.Add(new InputButton { Text = "Paste" });
+            panel.Items.Add(split);
+
+            var html = new InputHtmlLabel { Text = "See <a href='help'>the help</a>." };
+            html.LinkClicked += (s, e) => MessageBox.Show("Link: " + e.HRef);
+            panel.Items.Add(html);
+
+            panel.Items.Add(new InputControlHost(new ProgressBar { Value = 40 }));
+
+            form.Controls.Add(panel);
+            Application.Run(form);
+        }
+    }
+}
