@@ -445,8 +445,9 @@ namespace C1.Framework
                     {
                         ds.CopyOwnValues(frozen);
                     }
-                    else
+                    else if (style.Owner != null)
                     {
+                        // Only styles made by an owner (a style builder) take dynamic values.
                         for (Element e = this; e != null; e = e._parent)
                         {
                             if (e.UpdateStyle(ds, this))
