@@ -524,7 +524,9 @@ namespace C1.Win.InputPanel
 					errorFrameColor =
 						XmlUtil.Read(node, "errorFrameColor", errorFrameColor);
 				}
-				this.ErrorFrameColor = Color.FromArgb(errorFrameColor);
+				// The style's own color (a named one) is kept when the value is the default, so
+				// that Save, which compares the colors, leaves it out again.
+				this.ErrorFrameColor = errorFrameColor == InputStyle.ErrorFrameColor.ToArgb() ? InputStyle.ErrorFrameColor : Color.FromArgb(errorFrameColor);
 
 				TypeConverter sizeConverter = TypeDescriptor.GetConverter(typeof(Size));
 				str = XmlUtil.Read(node, "childSpacing", "4, 2");

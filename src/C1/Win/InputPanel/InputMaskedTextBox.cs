@@ -87,6 +87,9 @@ namespace C1.Win.InputPanel
 			// A missing attribute means Left, the value Save leaves out.
 			this.TextAlign = (textalign.Length > 0) ? (HorizontalAlignment)(Enum.Parse(typeof(HorizontalAlignment), textalign)) : HorizontalAlignment.Left;
 
+			// Mono's MaskedTextBox drops its text when the mask changes, so the text read by
+			// LoadCore is set again now that the mask is in place.
+			this.Text = XmlUtil.Read(xmlnode, "text", string.Empty);
 		}
 
 		/// <summary>
