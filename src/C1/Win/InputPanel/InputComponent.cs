@@ -1942,6 +1942,8 @@ namespace C1.Win.InputPanel
 				if (dataBindings == null)
 				{
 					dataBindings = new ControlBindingsCollection(this);
+					// a binding added or removed by any path (the binder, a program) is followed too
+					dataBindings.CollectionChanged += delegate { TrackBindingManager(); };
 				}
 				return dataBindings;
 			}
