@@ -725,8 +725,7 @@ internal class DatePickerElement : InputElementBase
 						// the last year in the window where the day fits is the one kept.
 						for (int year = base.state.year + 1; year - base.state.year < 4; year++)
 						{
-							daysInMonth = base.state.CurrentCalendar.GetDaysInMonth(year, this.monthValue, 0);
-							if (base.state.day <= daysInMonth)
+							if (base.state.day <= base.state.CurrentCalendar.GetDaysInMonth(year, this.monthValue, 0))
 							{
 								base.state.year = year;
 								found = true;
