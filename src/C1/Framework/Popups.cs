@@ -620,7 +620,8 @@ namespace C1.Framework
         }
 
         /// <summary>
-        /// Escape, and Enter, close the popup unless it ignores them.
+        /// Escape, and Enter, close the popup unless it ignores them. The arrow keys go on to the
+        /// content (they move through its items), not to the form's control navigation.
         /// </summary>
         protected override bool ProcessDialogKey(Keys keyData)
         {
@@ -628,6 +629,11 @@ namespace C1.Framework
             {
                 CloseSelf();
                 return true;
+            }
+            Keys code = keyData & Keys.KeyCode;
+            if (code == Keys.Left || code == Keys.Right || code == Keys.Up || code == Keys.Down)
+            {
+                return false;
             }
             return base.ProcessDialogKey(keyData);
         }

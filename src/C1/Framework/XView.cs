@@ -1009,7 +1009,8 @@ namespace C1.Framework
 
         /// <summary>
         /// Tab and Shift+Tab move the element focus while there is a next element; otherwise the
-        /// key goes on to the form.
+        /// key goes on to the form. An arrow key with Alt is no dialog key (Alt+Down opens a
+        /// drop-down): it goes to the focused element.
         /// </summary>
         protected override bool ProcessDialogKey(Keys keyData)
         {
@@ -1019,6 +1020,11 @@ namespace C1.Framework
                 {
                     return true;
                 }
+            }
+            Keys code = keyData & Keys.KeyCode;
+            if ((keyData & Keys.Alt) != 0 && (code == Keys.Up || code == Keys.Down))
+            {
+                return false;
             }
             return base.ProcessDialogKey(keyData);
         }
