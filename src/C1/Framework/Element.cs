@@ -671,12 +671,13 @@ namespace C1.Framework
         }
 
         /// <summary>
-        /// Sets the size as a layout result, keeping AutoWidth and AutoHeight; a new size marks
-        /// the element (only) for a new layout of its children.
+        /// Sets the size as a layout result, keeping AutoWidth and AutoHeight and a width or
+        /// height that was set; a new size marks the element (only) for a new layout of its
+        /// children.
         /// </summary>
         public void SetSize(int width, int height)
         {
-            Size size = new Size(Math.Max(0, width), Math.Max(0, height));
+            Size size = new Size(AutoWidth ? Math.Max(0, width) : _bounds.Width, AutoHeight ? Math.Max(0, height) : _bounds.Height);
             if (_bounds.Size != size)
             {
                 Invalidate();
@@ -1014,7 +1015,9 @@ namespace C1.Framework
             {
                 return;
             }
-            Corners corners = style.Corners;
+            // A style with Ellipse (a radio button's circle and its mark) is painted round.
+            int radius = (Math.Min(rect.Width, rect.Height) - 1) / 2;
+            Corners corners = style.Ellipse ? new Corners(radius, radius, radius, radius) : style.Corners;
             IBrushProvider provider = style.BackBrushProvider;
             if (provider != null)
             {
