@@ -292,11 +292,11 @@ namespace InputPanel.Tests
             scroll.Layout(_g);
             Assert.Same(items[1], scroll.HitTest(new Point(10, 25)));
             scroll.ScrollIntoView(items[3]);
-            Assert.Equal(new Point(0, 40), scroll.ScrollPosition);
+            Assert.Equal(new Point(0, -40), scroll.ScrollPosition);
             Assert.Same(items[3], scroll.HitTest(new Point(10, 25)));
             Assert.Null(scroll.HitTest(new Point(10, 45)));
-            scroll.ScrollPosition = new Point(0, 500);
-            Assert.Equal(new Point(0, 60), scroll.ScrollPosition);
+            scroll.ScrollPosition = new Point(0, -500);
+            Assert.Equal(new Point(0, -60), scroll.ScrollPosition);
         }
 
         /// <summary>

@@ -21,15 +21,15 @@ namespace C1.Framework
         }
 
         /// <summary>
-        /// How far the content is scrolled, from (0, 0) to the content size less the visible
-        /// size.
+        /// How far the content is scrolled, as the content moves: from (0, 0) down to minus the
+        /// content size less the visible size.
         /// </summary>
         public Point ScrollPosition
         {
-            get { return _scrollPosition; }
+            get { return new Point(-_scrollPosition.X, -_scrollPosition.Y); }
             set
             {
-                Point p = Clamp(value);
+                Point p = Clamp(new Point(-value.X, -value.Y));
                 if (p != _scrollPosition)
                 {
                     _scrollPosition = p;
@@ -137,7 +137,7 @@ namespace C1.Framework
             {
                 dy = rect.Top - view.Top;
             }
-            ScrollPosition = new Point(_scrollPosition.X + dx, _scrollPosition.Y + dy);
+            ScrollPosition = new Point(-_scrollPosition.X - dx, -_scrollPosition.Y - dy);
         }
 
         /// <summary>

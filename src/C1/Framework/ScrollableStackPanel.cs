@@ -227,7 +227,7 @@ namespace C1.Framework
         internal void ScrollBy(int steps)
         {
             Point p = _scrollablePanel.ScrollPosition;
-            p.Y += steps * _scrollStep;
+            p.Y -= steps * _scrollStep;
             ScrollPosition = p;
         }
 
@@ -235,8 +235,8 @@ namespace C1.Framework
         {
             Point p = _scrollablePanel.ScrollPosition;
             int max = Math.Max(0, _scrollablePanel.ScrollSize.Height - _scrollablePanel.ContentBounds.Height);
-            _buttonPrevious.Enabled = p.Y > 0;
-            _buttonNext.Enabled = p.Y < max;
+            _buttonPrevious.Enabled = p.Y < 0;
+            _buttonNext.Enabled = -p.Y < max;
         }
 
         /// <summary>

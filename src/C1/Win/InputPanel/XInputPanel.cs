@@ -14,6 +14,7 @@ namespace C1.Win.InputPanel
     {
         private const int WheelStep = 16;
         private const int SmoothSteps = 4;
+        private static readonly Style NearStyle = new Style { HorizontalAlignment = Alignment.Near };
 
         private C1InputPanel _panel;
         private InputPanelStyleBuilder _styleBuilder;
@@ -279,6 +280,8 @@ namespace C1.Win.InputPanel
                 ApplyStyles();
                 _panel.LayoutDirty = false;
             }
+            // ChildSpacing changes without the styles being built again.
+            _layout.Style.ChildSpacing = _panel.ZoomSize(_panel.ChildSpacing);
             SetDirty();
             _panel.PerformElementLayout();
             _panel.RaiseLayoutCompleted();
@@ -289,7 +292,6 @@ namespace C1.Win.InputPanel
             _styleBuilder.BuildStyles();
             Style = _styleBuilder[XElementStyles.InputPanel];
             Style inner = _styleBuilder[XElementStyles.InnerPanel].Clone();
-            inner.ChildSpacing = _panel.ZoomSize(_panel.ChildSpacing);
             _layout.Style = inner;
             _scrollablePanel.Style = null;
             _hScrollBar.ApplyStyle(_styleBuilder);
@@ -460,6 +462,9 @@ namespace C1.Win.InputPanel
         protected override void LayoutChildren(Graphics g)
         {
             Rectangle view = ContentBounds;
+            // An auto-sized panel takes the content's own size, so the content is not spread
+            // over the view then.
+            _scrollablePanel.Style = _panel.AutoSize ? NearStyle : null;
             int barSize = SystemInformation.VerticalScrollBarWidth;
             bool vertical = false;
             bool horizontal = false;
@@ -507,8 +512,8 @@ namespace C1.Win.InputPanel
             Size content = _scrollablePanel.ScrollSize;
             Rectangle port = _scrollablePanel.ContentBounds;
             Point pos = _scrollablePanel.ScrollPosition;
-            _vScrollBar.SetRange(Math.Max(0, content.Height - port.Height), port.Height, pos.Y);
-            _hScrollBar.SetRange(Math.Max(0, content.Width - port.Width), port.Width, pos.X);
+            _vScrollBar.SetRange(Math.Max(0, content.Height - port.Height), port.Height, -pos.Y);
+            _hScrollBar.SetRange(Math.Max(0, content.Width - port.Width), port.Width, -pos.X);
         }
 
         /// <summary>
@@ -557,11 +562,11 @@ namespace C1.Win.InputPanel
             Point pos = _scrollablePanel.ScrollPosition;
             if (_vScrollBar.Visible || !_hScrollBar.Visible)
             {
-                pos.Y += delta;
+                pos.Y -= delta;
             }
             else
             {
-                pos.X += delta;
+                pos.X -= delta;
             }
             Point before = _scrollablePanel.ScrollPosition;
             ScrollTo(pos);
@@ -762,11 +767,11 @@ namespace C1.Win.InputPanel
                 Point pos = _owner.ScrollablePanel.ScrollPosition;
                 if (Vertical)
                 {
-                    pos.Y += delta;
+                    pos.Y -= delta;
                 }
                 else
                 {
-                    pos.X += delta;
+                    pos.X -= delta;
                 }
                 _owner.ScrollTo(pos);
             }
@@ -776,11 +781,11 @@ namespace C1.Win.InputPanel
                 Point pos = _owner.ScrollablePanel.ScrollPosition;
                 if (Vertical)
                 {
-                    pos.Y = value;
+                    pos.Y = -value;
                 }
                 else
                 {
-                    pos.X = value;
+                    pos.X = -value;
                 }
                 _owner.ScrollablePanel.ScrollPosition = pos;
                 _owner.UpdateScrollBars();
