@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Windows.Forms;
 using C1.Win.InputPanel;
 
@@ -13,7 +14,7 @@ namespace InputPanelExample
         static void Main()
         {
             Application.EnableVisualStyles();
-            var form = new Form { Text = "InputPanel example", Width = 480, Height = 640 };
+            var form = new Form { Text = "InputPanel example", Width = 800, Height = 640 };
             var panel = new C1InputPanel { Dock = DockStyle.Fill };
 
             panel.Items.Add(new InputGroupHeader { Text = "Contact" });
@@ -52,7 +53,18 @@ namespace InputPanelExample
 
             panel.Items.Add(new InputControlHost(new ProgressBar { Value = 40 }));
 
+            // A second panel shows a small table: one bound component a field, and a navigator.
+            var people = new DataTable("People");
+            people.Columns.Add("Name", typeof(string));
+            people.Columns.Add("Member", typeof(bool));
+            people.Columns.Add("Born", typeof(DateTime));
+            people.Rows.Add("Ann", true, new DateTime(1990, 5, 1));
+            people.Rows.Add("Bob", false, new DateTime(1985, 11, 23));
+            var bound = new C1InputPanel { Dock = DockStyle.Right, Width = 320 };
+
             form.Controls.Add(panel);
+            form.Controls.Add(bound);
+            bound.SetDataBinding(people, "", true);
             Application.Run(form);
         }
     }

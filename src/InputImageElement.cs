@@ -248,7 +248,7 @@ internal class InputImageElement : XInputElement
         InputComponent a2 = InputComponent;
         // Animation callbacks can arrive after the component left the panel, was disposed or
         // hidden; stop then instead of invalidating a missing panel.
-        if (a2.InputPanel == null || a2.IsDisposed || a2.Owner == null || !IsVisible)
+        if (a2.InputPanel == null || a2.IsDisposed || a2.Collection == null || !IsVisible)
         {
             this.StopAnimation();
             return;
