@@ -53,6 +53,21 @@ namespace InputPanelExample
 
             panel.Items.Add(new InputControlHost(new ProgressBar { Value = 40 }));
 
+            var grid = new InputGridPanel();
+            grid.ColumnDefinitions.Add(new ColumnDefinition(SizeType.AutoSize, 0));
+            grid.ColumnDefinitions.Add(new ColumnDefinition(SizeType.Absolute, 120));
+            grid.RowDefinitions.Add(new RowDefinition());
+            grid.RowDefinitions.Add(new RowDefinition());
+            grid.Items.Add(new InputLabel { Text = "City:" });
+            grid.Items.Add(new InputTextBox { ColumnIndex = 1 });
+            grid.Items.Add(new InputCheckBox { Text = "Same as billing", RowIndex = 1, ColumnSpan = 2 });
+            panel.Items.Add(grid);
+
+            var flow = new InputFlowPanel();
+            foreach (string tag in new[] { "Home", "Work", "Family", "Friends", "Other" })
+                flow.Items.Add(new InputCheckBox { Text = tag });
+            panel.Items.Add(flow);
+
             // A second panel shows a small table: one bound component a field, and a navigator.
             var people = new DataTable("People");
             people.Columns.Add("Name", typeof(string));

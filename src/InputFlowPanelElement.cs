@@ -100,7 +100,9 @@ internal class InputFlowPanelElement : LayoutPanelElement
             int h = conv.ZoomValue(_ownerFlow.Height);
             if (_ownerFlow.Height == -1)
             {
-                // The flow is laid out once at its natural size to learn the content height.
+                // The flow is laid out once at its natural size to learn the content height; it
+                // wraps at the width chosen above.
+                _flow.SetSize(w, _flow.Height);
                 _flow.Layout(g);
                 h = _flow.Height;
                 // With a single item in the panel, the flow grows to fill the visible height but

@@ -462,7 +462,7 @@ internal class InputTrackBarElement : XInputElement
 		{
 			// Update Style
 			_sliderPanel.Style.Padding = padding;
-			SetDirty();
+			_sliderPanel.SetDirty();
 			Element p = this;
 			while (p.Parent != null)
 				p = p.Parent;
@@ -884,8 +884,8 @@ internal class InputTrackBarElement : XInputElement
 			base.OnMouseMove (e);
 			if (e.Button == MouseButtons.Left)
 			{
-                // With the keyboard allowed, dragging counts only while the thumb has focus.
-                if (!_trackBar.Focusable || Focused)
+                // With the keyboard allowed, dragging counts only while the track bar has focus.
+                if (!_trackBar.Focusable || _trackBar.Focused)
 					_trackBar.SliderPanel.SetValueFromPoint(e.X, e.Y);
 			}
 		}
@@ -897,7 +897,7 @@ internal class InputTrackBarElement : XInputElement
 
 		public override void OnMouseLeave(EventArgs e)
 		{
-			if (!Focused) 
+			if (!_trackBar.Focused)
 				IsHot = false;
 		}
 		#endregion
@@ -946,8 +946,8 @@ internal class InputTrackBarElement : XInputElement
 		}
 
         /// <summary>
-        /// The flag for the cross axis is cleared only for the duration of the base layout and then
-        /// restored. ApplyElementStyles set it, and it must still be in effect afterward.
+        /// The flag for the main axis (set by ApplyStyle for the other orientation) is cleared only
+        /// for the duration of the base layout and then restored.
         /// </summary>
         protected override void LayoutChildren(Graphics g)
  		{

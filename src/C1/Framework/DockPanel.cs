@@ -71,21 +71,25 @@ namespace C1.Framework
                 {
                     continue;
                 }
+                // A height from the row (RowSized) or a width from the column (ColumnSized) is the
+                // panel's to give, so it adds nothing to the need.
+                int width = child.GetFlags(ElementFlags.ColumnSized) ? 0 : child.Width;
+                int height = child.GetFlags(ElementFlags.RowSized) ? 0 : child.Height;
                 switch (GetDock(child))
                 {
                     case DockStyle.Left:
                     case DockStyle.Right:
-                        need.Width += child.Width;
-                        need.Height = Math.Max(need.Height, child.Height);
+                        need.Width += width;
+                        need.Height = Math.Max(need.Height, height);
                         break;
                     case DockStyle.Top:
                     case DockStyle.Bottom:
-                        need.Height += child.Height;
-                        need.Width = Math.Max(need.Width, child.Width);
+                        need.Height += height;
+                        need.Width = Math.Max(need.Width, width);
                         break;
                     default:
-                        need.Width = Math.Max(need.Width, child.Width);
-                        need.Height = Math.Max(need.Height, child.Height);
+                        need.Width = Math.Max(need.Width, width);
+                        need.Height = Math.Max(need.Height, height);
                         break;
                 }
             }

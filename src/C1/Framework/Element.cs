@@ -60,11 +60,11 @@ namespace C1.Framework
             AutoHeight = 0x0040,
             /// <summary>Both sizes are measured from the content.</summary>
             SizeToContent = AutoWidth | AutoHeight,
-            /// <summary>The width comes from the row (the parent); it is not measured from the
-            /// content even when the width is automatic.</summary>
+            /// <summary>The height comes from the row (the parent); it is not measured from the
+            /// content even when the height is automatic.</summary>
             RowSized = 0x0080,
-            /// <summary>The height comes from the column (the parent); it is not measured from
-            /// the content even when the height is automatic.</summary>
+            /// <summary>The width comes from the column (the parent); it is not measured from
+            /// the content even when the width is automatic.</summary>
             ColumnSized = 0x0100,
             /// <summary>The location has been set by the parent's layout.</summary>
             IsOffsetValid = 0x0200,
@@ -863,19 +863,19 @@ namespace C1.Framework
 
         /// <summary>
         /// Sizes the element to a content size grown by the style's padding, border and margins,
-        /// for each automatic size (every size with <paramref name="force"/>); a width that comes
-        /// from the row (RowSized) or a height that comes from the column (ColumnSized) is kept.
+        /// for each automatic size (every size with <paramref name="force"/>); a height that comes
+        /// from the row (RowSized) or a width that comes from the column (ColumnSized) is kept.
         /// </summary>
         protected void SizeToContent(Graphics g, bool force, Size contentSize)
         {
             Size size = RenderStyle.Inflate(contentSize);
             int width = _bounds.Width;
             int height = _bounds.Height;
-            if ((force || AutoWidth) && !GetFlags(ElementFlags.RowSized))
+            if ((force || AutoWidth) && !GetFlags(ElementFlags.ColumnSized))
             {
                 width = size.Width;
             }
-            if ((force || AutoHeight) && !GetFlags(ElementFlags.ColumnSized))
+            if ((force || AutoHeight) && !GetFlags(ElementFlags.RowSized))
             {
                 height = size.Height;
             }
@@ -1007,7 +1007,8 @@ namespace C1.Framework
 
         /// <summary>
         /// Paints a style's background (brush, or colours with their gradient), border and back
-        /// image into a rectangle (the bounds less the margins).
+        /// image into a rectangle (the bounds less the margins). A border without a brush is
+        /// left unpainted: the background fills only the area inside it.
         /// </summary>
         internal static void RenderBackground(Graphics g, Style style, Rectangle rect)
         {
@@ -1019,12 +1020,13 @@ namespace C1.Framework
             int radius = (Math.Min(rect.Width, rect.Height) - 1) / 2;
             Corners corners = style.Ellipse ? new Corners(radius, radius, radius, radius) : style.Corners;
             IBrushProvider provider = style.BackBrushProvider;
+            Rectangle back = style.BorderBrush == null ? style.Border.Deflate(rect) : rect;
             if (provider != null)
             {
-                Brush brush = provider.GetBrush(rect);
+                Brush brush = provider.GetBrush(back);
                 if (brush != null)
                 {
-                    FillRectangle(g, brush, rect, corners);
+                    FillRectangle(g, brush, back, corners);
                     if (provider.DisposeBrushAfterUse)
                     {
                         brush.Dispose();
@@ -1033,9 +1035,9 @@ namespace C1.Framework
             }
             else if (!style.BackColor.IsEmpty && style.BackColor.A > 0)
             {
-                using (Brush brush = CreateBackBrush(style, rect))
+                using (Brush brush = CreateBackBrush(style, back))
                 {
-                    FillRectangle(g, brush, rect, corners);
+                    FillRectangle(g, brush, back, corners);
                 }
             }
             Thickness border = style.Border;

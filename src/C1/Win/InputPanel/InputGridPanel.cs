@@ -89,7 +89,14 @@ namespace C1.Win.InputPanel
 		/// </summary>
 		internal override void OnItemsChanged()
 		{
+			// Hiding the control of a removed cell can paint the panel at once (Mono), and no paint
+			// may lay out the grid half rebuilt.
+			C1InputPanel panel = InputPanel;
+			if (panel != null)
+				panel.BeginUpdate();
 			GridElement.RebuildGrid();
+			if (panel != null)
+				panel.EndUpdate();
 			base.OnItemsChanged();
 		}
 

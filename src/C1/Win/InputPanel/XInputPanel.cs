@@ -483,6 +483,13 @@ namespace C1.Win.InputPanel
                 _hScrollBar.Visible = horizontal;
                 _scrollablePanel.Bounds = new Rectangle(port.Location, new Size(Math.Max(0, port.Width), Math.Max(0, port.Height)));
                 _layout.SetDirty(true);
+                // Grid and flow panels take their width from the viewport, so they measure again.
+                foreach (Element child in _layout.Children)
+                {
+                    XInputElement item = child as XInputElement;
+                    if (item != null && item.IsLayoutPanel)
+                        item.SetDirty(true, false);
+                }
                 _scrollablePanel.Layout(g);
                 Size content = _scrollablePanel.ScrollSize;
                 bool allowV = (_scrollBars & ScrollBars.Vertical) != 0 && !_panel.AutoSize;
