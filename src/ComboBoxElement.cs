@@ -208,7 +208,7 @@ internal class ComboBoxElement : InputElementBase
 
                 IsValueChanged = true;
                 IsTextSynced = false;
-                InputComponent.NotifyValueChanged();
+                InputComponent.DoOnTextChanged();
             }
 
             ApplyComplete();
@@ -614,7 +614,7 @@ internal class ComboBoxElement : InputElementBase
         Validated = true;
 
         System.ComponentModel.CancelEventArgs e = new System.ComponentModel.CancelEventArgs(cancel);
-        InputComponent.NotifyValidating(e);
+        InputComponent.DoOnValidating(e);
         // is cancelled
         if (e.Cancel)
             Validated = false;
@@ -627,7 +627,7 @@ internal class ComboBoxElement : InputElementBase
                 this._editBox.ApplyInitialSelection();
             }
 
-            InputComponent.NotifyValidated(System.EventArgs.Empty);
+            InputComponent.DoOnValidated(System.EventArgs.Empty);
         }
     }
 
@@ -706,7 +706,7 @@ internal class ComboBoxElement : InputElementBase
             this._curValue = this.EditBox.Text;
 
             if (notifyCommitted)
-                InputComponent.NotifyValueCommitted();
+                InputComponent.DoFinishEditing();
         }
         ResetSearchText();
     }
@@ -731,14 +731,14 @@ internal class ComboBoxElement : InputElementBase
                 if (this.EditBox.Text != _curValue)
                 {
                     SetShadowText(_curValue);
-                    InputComponent.NotifyValueChanged();
+                    InputComponent.DoOnTextChanged();
                 }
                 ApplyComplete();
             }
 
             this.IsValueChanged = false;
             this.IsTextSynced = true;
-            InputComponent.NotifyEditCancelled();
+            InputComponent.DoOnCancelEditing();
             this._editBox.ApplyInitialSelection();
 
             // A validation earlier cancelled by the handler is re-raised against the restored
@@ -818,7 +818,7 @@ internal class ComboBoxElement : InputElementBase
 
                 C1InputPanel panel = HostControl as C1InputPanel;
                 if (panel == null || !panel.HasLostFocus)
-                    InputComponent.NotifyChildActivation();
+                    InputComponent.DoOnFocus();
             }
         }
 
@@ -833,14 +833,14 @@ internal class ComboBoxElement : InputElementBase
 
         // Losing focus to the popup is not treated as leaving the element.
         if (PopupForm == null || !PopupForm.FocusMarked)
-            InputComponent.NotifyChildDeactivation();
+            InputComponent.DoOnLostFocus();
     }
 
     public override void OnKeyDown(KeyEventArgs e)
     {
         if (!IsEditable)
         {
-            InputComponent.NotifyKeyDown(e);
+            InputComponent.DoOnKeyDown(e);
             if (!e.Handled)
                 EditKeyDown(e);
         }
@@ -849,14 +849,14 @@ internal class ComboBoxElement : InputElementBase
     public override void OnKeyUp(KeyEventArgs e)
     {
         if (!IsEditable)
-            InputComponent.NotifyKeyUp(e);
+            InputComponent.DoOnKeyUp(e);
     }
 
     public override void OnKeyPress(KeyPressEventArgs e)
     {
         if (!IsEditable)
         {
-            InputComponent.NotifyKeyPress(e);
+            InputComponent.DoOnKeyPress(e);
             if (!e.Handled)
                 EditKeyPress(e);
         }
@@ -1302,7 +1302,7 @@ internal class ComboBoxElement : InputElementBase
                     // set textbox value to shadow
                     this.SetShadowText(newValue);
                     IsValueChanged = true;
-                    InputComponent.NotifyValueChanged();
+                    InputComponent.DoOnTextChanged();
                 }
             }
             // no item is selected, clear the text.
@@ -1310,7 +1310,7 @@ internal class ComboBoxElement : InputElementBase
             {
                 this.SetShadowText(string.Empty);
                 IsValueChanged = true;
-                InputComponent.NotifyValueChanged();
+                InputComponent.DoOnTextChanged();
             }
         }
         if (finish)
@@ -1730,12 +1730,12 @@ internal class ComboBoxElement : InputElementBase
 
     void EditBox_Click(object sender, EventArgs e)
     {
-        InputComponent.NotifyClick(true);
+        InputComponent.DoOnClick(true);
     }
 
     void EditBox_DoubleClick(object sender, EventArgs e)
     {
-        InputComponent.NotifyDoubleClick(true);
+        InputComponent.DoOnDoubleClick(true);
     }
 
     void EditBox_ParentChanged(object sender, EventArgs e)
@@ -1763,7 +1763,7 @@ internal class ComboBoxElement : InputElementBase
             if (!isAutocompleted)
             {
                 // update value
-                this.InputComponent.NotifyValueChanged();
+                this.InputComponent.DoOnTextChanged();
                 // update autocompletion
                 this.ApplyComplete();
                 this.IsTextSynced = false;
@@ -1842,13 +1842,13 @@ internal class ComboBoxElement : InputElementBase
             InvalidateElement();
 
             if (notifyDeactivate)
-                InputComponent.NotifyChildDeactivation();
+                InputComponent.DoOnLostFocus();
         }
     }
 
     void EditBox_KeyDown(object sender, KeyEventArgs e)
     {
-        InputComponent.NotifyKeyDown(e);
+        InputComponent.DoOnKeyDown(e);
         if (!e.Handled)
         {
             // Delete with no selection selects the next character so the deletion replaces a
@@ -1865,7 +1865,7 @@ internal class ComboBoxElement : InputElementBase
 
     void EditBox_KeyPress(object sender, KeyPressEventArgs e)
     {
-        InputComponent.NotifyKeyPress(e);
+        InputComponent.DoOnKeyPress(e);
         if (!e.Handled)
         {
             EditKeyPress(e);
@@ -1879,7 +1879,7 @@ internal class ComboBoxElement : InputElementBase
 
     void EditBox_KeyUp(object sender, KeyEventArgs e)
     {
-        InputComponent.NotifyKeyUp(e);
+        InputComponent.DoOnKeyUp(e);
     }
 
     internal void EditBox_MouseWheel(object sender, MouseEventArgs e)

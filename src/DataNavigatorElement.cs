@@ -1474,7 +1474,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		UpdatePositionText();
 		// The text goes back to the current position before editing is cancelled, so the box shows
 		// the real record again.
-		InputComponent.CancelEditing();
+		InputComponent.DoOnCancelEditing();
 
 		// 텍스트를 전부 선택합니다.
 		PositionBox.SelectAll();
@@ -1668,7 +1668,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 			// 활성화 새로고침
 			InvalidateElement();
 
-			InputComponent.OnParentChildGotFocus();
+			InputComponent.DoOnFocus();
 		}
 
 		// When focus comes from the keyboard the text is selected at once. When it comes from a
@@ -1698,7 +1698,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 			// 활성화 새로고침
 			InvalidateElement();
 
-			InputComponent.OnParentChildLostFocus();
+			InputComponent.DoOnLostFocus();
 		}
 	}
 

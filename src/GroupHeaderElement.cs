@@ -515,7 +515,7 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
 
     public override void OnClick(System.EventArgs e)
     {
-        InputComponent.SelectItem(true);
+        InputComponent.DoOnClick(true);
     }
 
     public override void OnDoubleClick(System.EventArgs e)

@@ -204,7 +204,7 @@ internal class HtmlLabelElement : XInputElement
     public override void OnClick(System.EventArgs e)
     {
         // select this item. Will not allow collapsing the group as there is no collapsible group here
-        InputComponent.SelectItem(true);
+        InputComponent.DoOnClick(true);
     }
 
     internal override bool IsMnemonicMatch(char cMnemonic)

@@ -475,7 +475,7 @@ internal class MenuItemElement : InputElementBase, IImageLayout
     {
       // Also suppressed when the host panel itself is regaining focus.
       if (panel == null || !panel.HasLostFocus)
-        InputComponent.RaiseGotFocus();
+        InputComponent.DoOnFocus();
     }
   }
 
@@ -483,7 +483,7 @@ internal class MenuItemElement : InputElementBase, IImageLayout
   {
     SetHot(false);
     if (PopupForm == null || !PopupForm.FocusMarked)
-      InputComponent.RaiseLostFocus();
+      InputComponent.DoOnLostFocus();
   }
 
   public override bool IsInputKey(Keys keyData)
@@ -497,21 +497,21 @@ internal class MenuItemElement : InputElementBase, IImageLayout
   public override void OnKeyDown(KeyEventArgs e)
   {
     // The owner sees every key first; setting Handled there stops the built-in drop-down keys.
-    InputComponent.RaiseKeyDown(e);
+    InputComponent.DoOnKeyDown(e);
     if (!e.Handled)
       HandleEnterKey(e);
   }
 
   public override void OnKeyUp(KeyEventArgs e)
   {
-    InputComponent.RaiseKeyUp(e);
+    InputComponent.DoOnKeyUp(e);
     if (!e.Handled)
       HandleKeyUp(e);
   }
 
   public override void OnKeyPress(KeyPressEventArgs e)
   {
-    InputComponent.RaiseKeyPress(e);
+    InputComponent.DoOnKeyPress(e);
   }
 
   internal override void RefreshState()

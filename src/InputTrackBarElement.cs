@@ -583,7 +583,7 @@ internal class InputTrackBarElement : XInputElement
         // The focus-got notification is skipped while the host panel is regaining focus as a
         // whole.
         if (panel == null || !panel.HasLostFocus)
-            InputComponent.ProcessFocusGot();
+            InputComponent.DoOnFocus();
     }
 
     public override void OnLostFocus(EventArgs e)
@@ -596,13 +596,13 @@ internal class InputTrackBarElement : XInputElement
             rect.Inflate(2, 2);
             panel.Invalidate(rect);
         }
-        InputComponent.ProcessFocusLost();
+        InputComponent.DoOnLostFocus();
     }
 
     public override void OnKeyDown(KeyEventArgs e)
     {
         // The component sees the key first; the track bar acts only if that left it unhandled.
-        InputComponent.ProcessKeyDown(e);
+        InputComponent.DoOnKeyDown(e);
         if (!e.Handled)
         {
             switch (e.KeyData)
@@ -639,12 +639,12 @@ internal class InputTrackBarElement : XInputElement
 
     public override void OnKeyUp(KeyEventArgs e)
     {
-        InputComponent.ProcessKeyUp(e);
+        InputComponent.DoOnKeyUp(e);
     }
 
     public override void OnKeyPress(KeyPressEventArgs e)
     {
-        InputComponent.ProcessKeyPress(e);
+        InputComponent.DoOnKeyPress(e);
     }
 
     /// <summary>

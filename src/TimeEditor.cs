@@ -537,7 +537,7 @@ internal class TimeEditor : XInputElement
         C1InputPanel panel = this.HostControl as C1InputPanel;
         if (panel == null || !panel.HasLostFocus)
         {
-            this.InputComponent.NotifyGotFocus();
+            this.InputComponent.DoOnFocus();
         }
 
         // Focus is passed on to the inner text box, which does the editing.
@@ -546,7 +546,7 @@ internal class TimeEditor : XInputElement
 
     public override void OnLostFocus(EventArgs e)
     {
-        this.InputComponent.NotifyLostFocus();
+        this.InputComponent.DoOnLostFocus();
     }
 
     internal override bool HandleMouseWheel(MouseEventArgs e)
@@ -667,7 +667,7 @@ internal class TimeEditor : XInputElement
         this.validDateTime = this.info.ToDateTime();
         this.info.isDirty = false;
         this.UpdateText(DateTimeTextChangeMode.TextUpdated);
-        this.InputComponent.OnValueCommitted();
+        this.InputComponent.DoFinishEditing();
     }
 
     /// <summary>
@@ -676,7 +676,7 @@ internal class TimeEditor : XInputElement
     private void CancelEdition()
     {
         this.MaybeUpdateValue();
-        this.InputComponent.OnEditCanceled();
+        this.InputComponent.DoOnCancelEditing();
         this.boxPanel.ApplyInitialSelection();
     }
 
@@ -1125,7 +1125,7 @@ internal class TimeEditor : XInputElement
     {
         this.Validated = true;
         CancelEventArgs e2 = new CancelEventArgs(false);
-        this.InputComponent.PerformOwnerValidating(e2);
+        this.InputComponent.DoOnValidating(e2);
         if (e2.Cancel)
         {
             // back off.
@@ -1139,7 +1139,7 @@ internal class TimeEditor : XInputElement
                 this.boxPanel.ApplyInitialSelection();
             }
 
-            this.InputComponent.PerformOwnerValidated(EventArgs.Empty);
+            this.InputComponent.DoOnValidated(EventArgs.Empty);
         }
     }
     #endregion
@@ -1159,12 +1159,12 @@ internal class TimeEditor : XInputElement
 
     private void OnTextBox_Click(object sender, EventArgs e)
     {
-        this.InputComponent.PerformOwnerClick(true);
+        this.InputComponent.DoOnClick(true);
     }
 
     private void OnTextBox_DoubleClick(object sender, EventArgs e)
     {
-        this.InputComponent.PerformOwnerDoubleClick(true);
+        this.InputComponent.DoOnDoubleClick(true);
     }
 
     private void OnTextBox_TextChanged(object sender, EventArgs e)
@@ -1227,7 +1227,7 @@ internal class TimeEditor : XInputElement
 
     private void OnTextBox_KeyDown(object sender, KeyEventArgs e)
     {
-        this.InputComponent.PerformOwnerPanelKeyDown(e);
+        this.InputComponent.DoOnKeyDown(e);
 
         if (e.Handled)
         {
@@ -1352,7 +1352,7 @@ internal class TimeEditor : XInputElement
 
     private void OnTextBox_KeyPress(object sender, KeyPressEventArgs e)
     {
-        this.InputComponent.PerformOwnerPanelKeyPress(e);
+        this.InputComponent.DoOnKeyPress(e);
 
         if (e.Handled)
         {
@@ -1437,7 +1437,7 @@ internal class TimeEditor : XInputElement
 
     private void OnTextBox_KeyUp(object sender, KeyEventArgs e)
     {
-        this.InputComponent.PerformOwnerPanelKeyUp(e);
+        this.InputComponent.DoOnKeyUp(e);
     }
 
     /// <summary>

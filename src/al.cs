@@ -251,7 +251,7 @@ internal class MaskedTextBoxElement : XInputElement
 		// value, not an older one.
 		IsValueChanged = false;
 		_editText = TextBox.Text;
-		InputComponent.InternalBeginEdit();
+		InputComponent.DoFinishEditing();
 	}
 
 	private void CancelEditing()
@@ -260,7 +260,7 @@ internal class MaskedTextBoxElement : XInputElement
 		if (TextBox.Text != _editText)
 			InputComponent.Text = _editText;
 		IsValueChanged = false;
-		InputComponent.InternalCancelEdit();
+		InputComponent.DoOnCancelEditing();
 		// After a revert the whole text is left selected, matching the state after a commit.
 		_textBox.SelectAllText();
 	}
@@ -272,7 +272,7 @@ internal class MaskedTextBoxElement : XInputElement
 		// The component's validation may cancel the commit. The text is then kept, nothing is
 		// rebaselined, and Validated reports false.
 		CancelEventArgs args = new CancelEventArgs(false);
-		InputComponent.InternalValidateEDTR(args);
+		InputComponent.DoOnValidating(args);
 		if (args.Cancel)
 		{
 			Validated = false;
@@ -286,7 +286,7 @@ internal class MaskedTextBoxElement : XInputElement
 			BeginEditing();
 			_textBox.SelectAllText();
 		}
-		InputComponent.InternalEndEdit(EventArgs.Empty);
+		InputComponent.DoOnValidated(EventArgs.Empty);
 	}
 
 	internal void SetText(string value)
@@ -323,12 +323,12 @@ internal class MaskedTextBoxElement : XInputElement
 
 	private void TextBox_Click(object sender, EventArgs e)
 	{
-		InputComponent.InternalRaisePanelClick(true);
+		InputComponent.DoOnClick(true);
 	}
 
 	private void TextBox_DoubleClick(object sender, EventArgs e)
 	{
-		InputComponent.InternalRaisePanelDoubleClick(true);
+		InputComponent.DoOnDoubleClick(true);
 	}
 
 	private void TextBox_TextChanged(object sender, EventArgs e)
@@ -336,12 +336,12 @@ internal class MaskedTextBoxElement : XInputElement
 		// Only user edits start an edit session. Text set through SetText is excluded.
 		if (!IsSettingEdit)
 			IsValueChanged = true;
-		InputComponent.InternalTextChanged();
+		InputComponent.DoOnTextChanged();
 	}
 
 	private void TextBox_KeyDown(object sender, KeyEventArgs e)
 	{
-		InputComponent.InternalRaisePanelKeyDown(e);
+		InputComponent.DoOnKeyDown(e);
 		if (!e.Handled)
 			if (e.KeyData == Keys.Enter)
 			{
@@ -363,12 +363,12 @@ internal class MaskedTextBoxElement : XInputElement
 
 	private void TextBox_KeyUp(object sender, KeyEventArgs e)
 	{
-		InputComponent.InternalRaisePanelKeyUp(e);
+		InputComponent.DoOnKeyUp(e);
 	}
 
 	private void TextBox_KeyPress(object sender, KeyPressEventArgs e)
 	{
-		InputComponent.InternalRaisePanelKeyPress(e);
+		InputComponent.DoOnKeyPress(e);
 		if (!e.Handled)
 		{
 			int c = (int)(e.KeyChar);

@@ -969,7 +969,7 @@ namespace C1.Win.InputPanel
         }
         private void Control_Click(Object sender, EventArgs e)
         {
-            this.OnClick(false);
+            this.DoOnClick(false);
         }
         private void Control_BackColorChanged(object sender, EventArgs e)
         {
@@ -981,7 +981,7 @@ namespace C1.Win.InputPanel
         }
         private void Control_DoubleClick(object sender, EventArgs e)
         {
-            this.OnDoubleClick(false);
+            this.DoOnDoubleClick(false);
         }
         private void Control_DragDrop(object sender, DragEventArgs e)
         {
@@ -1063,7 +1063,7 @@ namespace C1.Win.InputPanel
                     this.XInputElement.SettingFocusInsideOtherControl = false;
                 }
                 // Reached only once the element holds focus, or when there is no element to move.
-                this.OnGotFocus();
+                this.DoOnFocus();
             }
         }
         /// <summary>
@@ -1078,7 +1078,7 @@ namespace C1.Win.InputPanel
         private void Control_LostFocus(object sender, EventArgs e)
         {
             // LostFocus is relayed without a disposal check, unlike most handlers here.
-            this.OnLostFocus();
+            this.DoOnLostFocus();
         }
         private void Control_KeyDown(object sender, KeyEventArgs e)
         {
@@ -1146,7 +1146,7 @@ namespace C1.Win.InputPanel
         {
             // Text changes are relayed for any change of the control's Text, including changes
             // made through the Text property above.
-            this.OnTextChanged();
+            this.DoOnTextChanged();
         }
         private void Control_VisibleChanged(object sender, EventArgs e)
         {

@@ -211,7 +211,7 @@ namespace C1.Win.InputPanel
 		/// Called by the element after the user changed the value (thumb, track, buttons, keys,
 		/// wheel): the new value is committed to the bound data.
 		/// </summary>
-		internal new void NotifyValueChanged()
+		internal void NotifyValueChanged()
 		{
 			DoFinishEditing();
 		}

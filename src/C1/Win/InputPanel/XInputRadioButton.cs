@@ -449,7 +449,7 @@ internal class XInputRadioButton : XInputElement
         // The component is not notified when the host panel reports that it has lost focus.
         if ( panel is null || !panel.HasLostFocus )
         {
-            InputComponent.OnElementGotFocus();
+            InputComponent.DoOnFocus();
         }
     }
 
@@ -464,7 +464,7 @@ internal class XInputRadioButton : XInputElement
             rect.Height += 1;
             panel.Invalidate( rect );
         }
-        InputComponent.OnElementLostFocus();
+        InputComponent.DoOnLostFocus();
     }
 
     public override bool IsInputKey( Keys keyData )
@@ -480,7 +480,7 @@ internal class XInputRadioButton : XInputElement
     public override void OnKeyDown( KeyEventArgs e )
     {
         // Component handlers run first; if they handle the key, the button does not move.
-        InputComponent.OnElementKeyDown( e );
+        InputComponent.DoOnKeyDown( e );
         if ( e.Handled )
         {
             return;
@@ -503,7 +503,7 @@ internal class XInputRadioButton : XInputElement
 
     public override void OnKeyPress( KeyPressEventArgs e )
     {
-        InputComponent.OnElementKeyPress( e );
+        InputComponent.DoOnKeyPress( e );
         base.OnKeyPress( e );
     }
 

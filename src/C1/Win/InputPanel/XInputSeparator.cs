@@ -117,7 +117,7 @@ internal class XInputSeparator : XInputElement
     public override void OnClick( System.EventArgs e )
     {
         // A click is passed to the component; the base handler is not called.
-        InputComponent.OnElementClick( true );
+        InputComponent.DoOnClick( true );
     }
 
     #endregion
