@@ -49,7 +49,7 @@ namespace C1.Win.InputPanel {
             // The flags pick which shared attributes the base loader reads; Save passes the
             // same set, so a change on one side must be made on the other or values stop
             // round-tripping.
-            Load(node, SerializationFlags.Synchronizable | SerializationFlags.Enabled | SerializationFlags.AccentColor | SerializationFlags.WriteOnDesigner | SerializationFlags.WriteOnRuntime);
+            LoadCore(node, SerializationFlags.Synchronizable | SerializationFlags.Enabled | SerializationFlags.AccentColor | SerializationFlags.WriteOnDesigner | SerializationFlags.WriteOnRuntime);
 
             // "backColor0x" is tried first because Save writes only that key; "backColor" is a
             // decimal form still accepted on load, and with neither present the color falls back
@@ -133,7 +133,7 @@ namespace C1.Win.InputPanel {
             // Load does not check the element name, so the "groupHeader" tag only matters to the
             // reader of the parent document.
             writer.WriteStartElement("groupHeader");
-            Save(writer, SerializationFlags.Synchronizable | SerializationFlags.Enabled | SerializationFlags.AccentColor | SerializationFlags.WriteOnDesigner | SerializationFlags.WriteOnRuntime);
+            SaveCore(writer, SerializationFlags.Synchronizable | SerializationFlags.Enabled | SerializationFlags.AccentColor | SerializationFlags.WriteOnDesigner | SerializationFlags.WriteOnRuntime);
 
             // Only a non-empty color is written, and always in eight-digit hex such as "FF336699",
             // which is the form Load tries first.

@@ -49,7 +49,7 @@ namespace C1.Win.InputPanel {
         internal override void Load(XmlNode node) {
             // Only the Synchronizable group of shared attributes is read; Save writes the same group, so
             // both must change together.
-            Load(node, SerializationFlags.Synchronizable);
+            LoadCore(node, SerializationFlags.Synchronizable);
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace C1.Win.InputPanel {
         /// <param name="writer">The XML text writer.</param>
         internal override void Save(XmlWriter writer) {
             writer.WriteStartElement("htmlLabel");
-            Save(writer, SerializationFlags.Synchronizable);
+            SaveCore(writer, SerializationFlags.Synchronizable);
             writer.WriteEndElement();
         }
         #endregion

@@ -2183,19 +2183,6 @@ namespace C1.Win.InputPanel
 			}
 		}
 
-		/// <summary>Reads the shared attributes (<see cref="LoadCore"/>).</summary>
-		internal void Load(XmlNode node, SerializationFlags flags) { LoadCore(node, flags); }
-		/// <summary>Writes the shared attributes (<see cref="SaveCore"/>).</summary>
-		internal void Save(XmlWriter writer, SerializationFlags flags) { SaveCore(writer, flags); }
-		/// <summary>Reads the shared attributes (<see cref="LoadCore"/>).</summary>
-		internal void LoadComponent(XmlNode node, SerializationFlags flags) { LoadCore(node, flags); }
-		/// <summary>Writes the shared attributes (<see cref="SaveCore"/>).</summary>
-		internal void SaveComponent(XmlWriter writer, SerializationFlags flags) { SaveCore(writer, flags); }
-		/// <summary>Reads the shared attributes (<see cref="LoadCore"/>).</summary>
-		internal void LoadComponentInternal(XmlNode node, SerializationFlags flags) { LoadCore(node, flags); }
-		/// <summary>Writes the shared attributes (<see cref="SaveCore"/>).</summary>
-		internal void SaveComponentInternal(XmlWriter writer, SerializationFlags flags) { SaveCore(writer, flags); }
-
 		/// <summary>
 		/// The XML node names of the component types, indexed by <see cref="NewItemType"/>.
 		/// </summary>

@@ -73,7 +73,7 @@ namespace C1.Win.InputPanel
         /// members.</param>
         protected virtual void LoadControlHostProperties(System.Xml.XmlNode node)
         {
-            LoadComponent(node, 
+            LoadCore(node, 
                 SerializationFlags.Synchronizable |
                 SerializationFlags.WriteOnDesigner);
         }
@@ -86,7 +86,7 @@ namespace C1.Win.InputPanel
         /// this <see cref="InputControlHost"/> class will be serialized.</param>
         protected virtual void SaveControlHostProperties(System.Xml.XmlWriter writer)
         {
-            SaveComponent(writer, 
+            SaveCore(writer, 
                 SerializationFlags.Synchronizable |
                 SerializationFlags.WriteOnDesigner);
         }

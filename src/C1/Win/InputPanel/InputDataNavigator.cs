@@ -189,7 +189,7 @@ namespace C1.Win.InputPanel
         /// </summary>
         internal override void Load(XmlNode node)
         {
-            this.LoadComponentInternal(node, SerializationFlags.Enabled | SerializationFlags.AccentColor);
+            this.LoadCore(node, SerializationFlags.Enabled | SerializationFlags.AccentColor);
             TypeConverter conv;
             string s = XmlUtil.Read(node, "navigatorItems", string.Empty);
             if (s.Length > 0)
@@ -312,7 +312,7 @@ namespace C1.Win.InputPanel
 
             // Only the Enabled and AccentColor common settings are stored, and Load reads the same
             // two flags.
-            this.SaveComponentInternal(writer, SerializationFlags.Enabled | SerializationFlags.AccentColor);
+            this.SaveCore(writer, SerializationFlags.Enabled | SerializationFlags.AccentColor);
 
             TypeConverter conv;
             // All is the implied value and is left out, matching the All fallback in Load.
