@@ -99,8 +99,14 @@ namespace InputPanel.Tests
         /// <summary>Presses and releases a key in the focused control of the form.</summary>
         private void Press(Keys key)
         {
-            Dispatch(_form.ActiveControl, WM_KEYDOWN, (int)key, 0);
-            Dispatch(_form.ActiveControl, WM_KEYUP, (int)key, 0);
+            PressIn(_form.ActiveControl, key);
+        }
+
+        /// <summary>Presses and releases a key in the control (a popup's view that has the focus).</summary>
+        private static void PressIn(Control control, Keys key)
+        {
+            Dispatch(control, WM_KEYDOWN, (int)key, 0);
+            Dispatch(control, WM_KEYUP, (int)key, 0);
         }
 
         /// <summary>Types the characters into the focused control of the form.</summary>
@@ -296,6 +302,43 @@ namespace InputPanel.Tests
             Assert.Equal(DateTime.Today, picker.Value);
             Assert.Equal(1, changed);
             Assert.True(popup.Visible);
+        }
+
+        [Fact]
+        public void EscapeInTheOpenCalendarRestoresTheDateFromBeforeItOpened()
+        {
+            var picker = CreateDatePicker("dd.MM.yyyy", new DateTime(2020, 1, 15));
+
+            Press(Keys.F4);
+            PopupFormBase popup = PopupFormBase.Current;
+            ClickIn(popup.View, Find(popup.View, e => e is ButtonElement && !(e is RepeatButtonElement)));
+            Assert.Equal(DateTime.Today, picker.Value);
+            Assert.True(popup.View.Focused);
+            PressIn(popup.View, Keys.Escape);
+
+            Assert.Equal(new DateTime(2020, 1, 15), picker.Value);
+            Assert.False(popup.Visible);
+            Assert.Null(PopupFormBase.Current);
+        }
+
+        [Fact]
+        public void ArrowKeysThenEnterInTheCalendarPickADay()
+        {
+            var picker = CreateDatePicker("dd.MM.yyyy", new DateTime(2020, 1, 15));
+            int accepted = 0;
+            picker.DateAccepted += (s, e) => accepted++;
+
+            Press(Keys.F4);
+            PopupFormBase popup = PopupFormBase.Current;
+            Assert.True(popup.View.Focused);
+            foreach (Keys key in new[] { Keys.Down, Keys.Right, Keys.Right, Keys.Up, Keys.Left, Keys.Enter })
+                PressIn(popup.View, key);
+
+            Assert.Equal(new DateTime(2020, 1, 16), picker.Value);
+            Assert.Equal("16.01.2020", picker.Text);
+            Assert.Equal(1, accepted);
+            Assert.False(popup.Visible);
+            Assert.Null(PopupFormBase.Current);
         }
 
         [Fact]
