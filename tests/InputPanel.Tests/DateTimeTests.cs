@@ -342,6 +342,27 @@ namespace InputPanel.Tests
         }
 
         [Fact]
+        public void AfterADayIsPickedInTheCalendarTheFocusIsBackInThePicker()
+        {
+            var picker = new InputDatePicker { Format = InputDateFormat.Custom, CustomFormat = "dd.MM.yyyy" };
+            var panel = CreatePanel(picker);
+            picker.Value = new DateTime(2020, 1, 15);
+            Assert.True(picker.Focus());
+
+            Press(Keys.F4);
+            PopupFormBase popup = PopupFormBase.Current;
+            Assert.True(popup.View.Focused);
+            ClickIn(popup.View, Find(popup.View, DayCell(20)));
+            Application.DoEvents();
+
+            Assert.False(popup.View.Focused);
+            Assert.Same(picker, panel.FocusedComponent);
+            Assert.True(_form.ActiveControl is TextBox && _form.ActiveControl.Focused);
+            Type("07");
+            Assert.Equal(new DateTime(2020, 1, 7), picker.Value);
+        }
+
+        [Fact]
         public void ANullDateShowsNoTextUntilADigitIsTyped()
         {
             var picker = CreateDatePicker("dd.MM.yyyy", new DateTime(2020, 1, 15));

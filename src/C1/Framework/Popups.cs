@@ -817,14 +817,16 @@ namespace C1.Framework
     }
 
     /// <summary>
-    /// A drop-down popup sized to its content (a calendar), opened under its anchor. Its content
-    /// takes Enter and Escape (to accept or cancel the pick).
+    /// A drop-down popup sized to its content (a calendar), opened under its anchor. It takes the
+    /// focus, given back to the owner when it closes; its content takes Enter and Escape (to
+    /// accept or cancel the pick).
     /// </summary>
     public class SimpleDropDownPopup : PopupFormBase
     {
         public SimpleDropDownPopup(Element owner)
             : base(owner)
         {
+            Activatable = true;
             IgnoresEnter = true;
             IgnoresEscape = true;
         }
