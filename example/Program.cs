@@ -75,7 +75,7 @@ namespace InputPanelExample
             people.Columns.Add("Born", typeof(DateTime));
             people.Rows.Add("Ann", true, new DateTime(1990, 5, 1));
             people.Rows.Add("Bob", false, new DateTime(1985, 11, 23));
-            var bound = new C1InputPanel { Dock = DockStyle.Right, Width = 320 };
+            var bound = new C1InputPanel { Dock = DockStyle.Right, Width = 360 };
 
             form.Controls.Add(panel);
             form.Controls.Add(bound);
