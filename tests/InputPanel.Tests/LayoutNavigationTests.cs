@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using C1.Framework;
 using C1.Win.InputPanel;
 using Xunit;
 
@@ -579,6 +580,123 @@ namespace InputPanel.Tests
 
                 using (var bmp = Paint(panel))
                     Assert.True(CountPixels(bmp, panel.GetItemBounds(header), Color.FromArgb(0, 0, 255)) >= 100);
+            }
+        }
+
+        /// <summary>Lays the panel out and paints it once, as a shown form would.</summary>
+        private static void LayOutAndPaint(TestPanel panel)
+        {
+            panel.PerformLayout();
+            Application.DoEvents();
+            using (var bmp = new Bitmap(panel.Width, panel.Height))
+                panel.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+        }
+
+        [Fact]
+        public void RightToLeftMirrorsARowSoItStartsAtTheRightEdge()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var panel = Create(form);
+                var label = new InputLabel { Text = "Name:" };
+                var box = new InputTextBox();
+                panel.Items.Add(label);
+                panel.Items.Add(box);
+                LayOutAndPaint(panel);
+                Rectangle ltrLabel = panel.GetItemBounds(label);
+                Rectangle ltrBox = panel.GetItemBounds(box);
+                Assert.True(ltrLabel.Right <= ltrBox.Left, ltrLabel + " " + ltrBox);
+
+                panel.RightToLeft = RightToLeft.Yes;
+                LayOutAndPaint(panel);
+                Rectangle label2 = panel.GetItemBounds(label);
+                Rectangle box2 = panel.GetItemBounds(box);
+                Assert.True(box2.Right <= label2.Left, label2 + " " + box2);
+                Assert.Equal(ltrLabel.Left, panel.ClientSize.Width - label2.Right);
+                Assert.Equal(ltrBox.Left - ltrLabel.Right, label2.Left - box2.Right);
+                Assert.Equal(ltrLabel.Top, label2.Top);
+            }
+        }
+
+        [Fact]
+        public void InRightToLeftATrackBarThumbSitsAsFarFromTheRightAsItSatFromTheLeft()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var panel = Create(form);
+                var track = new InputTrackBar { MinimumValue = 0, MaximumValue = 10, Value = 2 };
+                panel.Items.Add(track);
+                LayOutAndPaint(panel);
+                Rectangle bar = panel.GetItemBounds(track);
+                int fromLeft = panel.GetItemBounds(track, InputElementType.ContentElement).Left - bar.Left;
+
+                panel.RightToLeft = RightToLeft.Yes;
+                LayOutAndPaint(panel);
+                bar = panel.GetItemBounds(track);
+                Rectangle thumb = panel.GetItemBounds(track, InputElementType.ContentElement);
+                Assert.Equal(fromLeft, bar.Right - thumb.Right);
+
+                // A click on the thumb keeps its value; one near the left end is near the maximum.
+                panel.Click(Center(thumb));
+                Assert.Equal(2, track.Value);
+                panel.Click(new Point(bar.Left + bar.Width / 4, Center(bar).Y));
+                Assert.True(track.Value >= 8, track.Value.ToString());
+                LayOutAndPaint(panel);
+                Assert.True(Center(panel.GetItemBounds(track, InputElementType.ContentElement)).X < Center(bar).X);
+            }
+        }
+
+        /// <summary>The first point of a drop-down's view whose element matches, found by hit tests.</summary>
+        private static Point HitPoint(XView view, Func<Element, bool> match)
+        {
+            for (int y = 0; y < view.Height; y += 2)
+                for (int x = 0; x < view.Width; x += 2)
+                    if (match(view.HitTest(new Point(x, y))))
+                        return new Point(x + 2, y + 2);
+            throw new InvalidOperationException("not found");
+        }
+
+        [Fact]
+        public void InARightToLeftPanelTheDropDownsRunFromTheRightToo()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var panel = Create(form);
+                panel.RightToLeft = RightToLeft.Yes;
+                var picker = new InputDatePicker { Value = new DateTime(2020, 1, 15) };
+                var combo = new InputComboBox { Break = BreakType.Row };
+                combo.Items.Add(new InputOption { Text = "one" });
+                panel.Items.Add(picker);
+                panel.Items.Add(combo);
+                LayOutAndPaint(panel);
+                try
+                {
+                    // The drop-down buttons sit at the left ends of the boxes.
+                    Rectangle box = panel.GetItemBounds(picker);
+                    panel.Click(new Point(box.Left + 4, Center(box).Y));
+                    XView calendar = PopupFormBase.Current.View;
+                    Func<int, Func<Element, bool>> day = d => e => e is ValueElement && Equals(((ValueElement)e).Value, d);
+                    Assert.True(HitPoint(calendar, day(16)).X < HitPoint(calendar, day(15)).X);
+                    PopupFormBase.CloseAll();
+
+                    box = panel.GetItemBounds(combo);
+                    panel.Click(new Point(box.Left + 4, Center(box).Y));
+                    XView list = PopupFormBase.Current.View;
+                    using (var bmp = new Bitmap(list.Width, list.Height))
+                    {
+                        list.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+                        int left = bmp.Width;
+                        for (int x = 0; x < bmp.Width; x++)
+                            for (int y = 0; y < bmp.Height; y++)
+                                if (bmp.GetPixel(x, y).GetBrightness() < 0.3f)
+                                    left = Math.Min(left, x);
+                        Assert.True(left > bmp.Width / 2, left + " of " + bmp.Width);
+                    }
+                }
+                finally
+                {
+                    PopupFormBase.CloseAll();
+                }
             }
         }
     }

@@ -171,8 +171,7 @@ namespace C1.Framework
         /// <summary>
         /// Lays the visible children out in a line (across when <paramref name="horizontal"/>,
         /// else down) from the content origin, with the style's child spacing between them (none
-        /// after a child of zero length), and sizes the panel to the line; in right-to-left layout
-        /// a line across runs from the right.
+        /// after a child of zero length), and sizes the panel to the line.
         /// </summary>
         internal void LayoutLine(Graphics g, bool horizontal)
         {
@@ -204,22 +203,12 @@ namespace C1.Framework
                 pos -= gap;
             }
             SizeToContent(g, false, horizontal ? new Size(pos, cross) : new Size(cross, pos));
-            if (horizontal && RightToLeft)
-            {
-                Rectangle content = ContentBounds;
-                foreach (Element child in Children)
-                {
-                    if (child.Visible)
-                    {
-                        child.Left = content.X + content.Right - child.Left - child.Width;
-                    }
-                }
-            }
         }
 
         /// <summary>
         /// Aligns a line laid out by <see cref="LayoutLine"/>: the whole line along its direction,
-        /// each child across it.
+        /// each child across it; in right-to-left layout a line across is then mirrored in the
+        /// panel's width, so that it runs from the right and its padding and alignment swap sides.
         /// </summary>
         internal void AlignLine(bool horizontal)
         {
@@ -236,6 +225,10 @@ namespace C1.Framework
                 for (int i = 0; i < count; i++)
                 {
                     AlignVertically(bounds, rs.VerticalAlignment, i, 1);
+                    if (RightToLeft && Children[i].Visible)
+                    {
+                        Children[i].Left = Width - Children[i].Left - Children[i].Width;
+                    }
                 }
             }
             else

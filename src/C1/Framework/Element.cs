@@ -485,7 +485,23 @@ namespace C1.Framework
                 if (_rightToLeft != value)
                 {
                     _rightToLeft = value;
+                    SetDescendantsDirty();
                     SetDirty();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Marks every descendant for a new layout (they take the direction from here).
+        /// </summary>
+        private void SetDescendantsDirty()
+        {
+            if (HasChildren)
+            {
+                foreach (Element child in _children)
+                {
+                    child._flags |= ElementFlags.Dirty;
+                    child.SetDescendantsDirty();
                 }
             }
         }
@@ -1226,7 +1242,11 @@ namespace C1.Framework
                     flags |= TextFormatFlags.HorizontalCenter;
                     break;
                 case Alignment.Far:
-                    flags |= TextFormatFlags.Right;
+                    flags |= style.RightToLeft ? TextFormatFlags.Left : TextFormatFlags.Right;
+                    break;
+                default:
+                    // As with a right-to-left string format, the start is at the right.
+                    flags |= style.RightToLeft ? TextFormatFlags.Right : TextFormatFlags.Left;
                     break;
             }
             switch (style.VerticalAlignment)

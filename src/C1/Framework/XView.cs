@@ -131,10 +131,23 @@ namespace C1.Framework
                 if (_element != null)
                 {
                     _element.HostControl = this;
+                    _element.RightToLeft = RightToLeft == RightToLeft.Yes;
                     _element.SetDirty();
                 }
                 _layoutPending = true;
                 Invalidate();
+            }
+        }
+
+        /// <summary>
+        /// The root element takes the view's direction.
+        /// </summary>
+        protected override void OnRightToLeftChanged(EventArgs e)
+        {
+            base.OnRightToLeftChanged(e);
+            if (_element != null)
+            {
+                _element.RightToLeft = RightToLeft == RightToLeft.Yes;
             }
         }
 
