@@ -410,7 +410,7 @@ namespace InputPanel.Tests
         }
 
         [Fact]
-        public void ASeparatorTakesARowOfItsOwnBetweenTheGroupIndents()
+        public void ASeparatorTakesARowOfItsOwnBetweenTheGroupIndentsAndPaintsItsLineAcrossIt()
         {
             using (var form = new Form { Width = 400, Height = 300 })
             {
@@ -430,6 +430,10 @@ namespace InputPanel.Tests
                 Assert.Equal(a.Left, s.Left);
                 Assert.True(s.Width > panel.ClientSize.Width - 40, s.ToString());
                 Assert.Equal(a.Left, b.Left);
+                // Its line is painted across the row in the separator colour.
+                Color line = panel.InputStyle.ColorSet[StyleColor.ItemSeparator];
+                using (var bmp = Paint(panel))
+                    Assert.True(CountPixels(bmp, s, line) >= s.Width - 2, s + " " + CountPixels(bmp, s, line));
             }
         }
 

@@ -1034,11 +1034,19 @@ namespace C1.Win.InputPanel
 		}
 
 		/// <summary>
-		/// Gets the horizontal alignment in force: the one set, or Near.
+		/// Gets the horizontal alignment used when <see cref="HorizontalAlign"/> is not set.
+		/// </summary>
+		internal virtual InputContentAlignment NotSetHorizontalAlign
+		{
+			get { return InputContentAlignment.Near; }
+		}
+
+		/// <summary>
+		/// Gets the horizontal alignment in force: the one set, or the component's default.
 		/// </summary>
 		internal InputContentAlignment EffectiveHorizontalAlign
 		{
-			get { return _horizontalAlign != InputContentAlignment.NotSet ? _horizontalAlign : InputContentAlignment.Near; }
+			get { return _horizontalAlign != InputContentAlignment.NotSet ? _horizontalAlign : NotSetHorizontalAlign; }
 		}
 
 		/// <summary>

@@ -44,6 +44,23 @@ namespace C1.Win.InputPanel
 		}
 
 		/// <summary>
+		/// Unless an alignment is set, the element's own style keeps its contents' alignment, so
+		/// a line of automatic length spreads over the separator's width.
+		/// </summary>
+		internal override InputContentAlignment NotSetHorizontalAlign
+		{
+			get { return InputContentAlignment.NotSet; }
+		}
+
+		/// <summary>
+		/// The line is 1 pixel thick unless ElementHeight is set; in a menu the menu's style sizes it.
+		/// </summary>
+		protected override int DefaultElementHeight
+		{
+			get { return Owner is InputMenu ? -1 : 1; }
+		}
+
+		/// <summary>
 		/// The groups of shared attributes a separator reads and writes; it has no text.
 		/// </summary>
 		private const SerializationFlags SharedAttributes = SerializationFlags.Enabled | SerializationFlags.WriteOnRuntime;
