@@ -623,6 +623,28 @@ namespace InputPanel.Tests
         }
 
         [Fact]
+        public void InRightToLeftAWideLabelsTextAndAGroupHeadersBarSitAtTheRight()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var panel = Create(form);
+                panel.RightToLeft = RightToLeft.Yes;
+                var header = new InputGroupHeader { Text = "Group" };
+                var label = new InputLabel { Text = "Name:", Width = 150 };
+                panel.Items.Add(header);
+                panel.Items.Add(label);
+                LayOutAndPaint(panel);
+                foreach (InputComponent item in new InputComponent[] { header, label })
+                {
+                    Rectangle whole = panel.GetItemBounds(item);
+                    Rectangle content = panel.GetItemBounds(item, InputElementType.ContentElement);
+                    Assert.True(content.Width < whole.Width, content + " " + whole);
+                    Assert.Equal(whole.Right, content.Right);
+                }
+            }
+        }
+
+        [Fact]
         public void InRightToLeftATrackBarThumbSitsAsFarFromTheRightAsItSatFromTheLeft()
         {
             using (var form = new Form { Width = 400, Height = 300 })

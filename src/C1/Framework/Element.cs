@@ -802,7 +802,8 @@ namespace C1.Framework
         /// <summary>
         /// Lays out and places the children. The default sizes the element to the largest visible
         /// child (or to its own measured content when it has none) and places each child in the
-        /// content rectangle by the style's alignments (see <see cref="BasePanel"/>).
+        /// content rectangle by the style's alignments (see <see cref="BasePanel"/>), mirrored in
+        /// the element's width in right-to-left layout, as a row is.
         /// </summary>
         protected virtual void LayoutChildren(Graphics g)
         {
@@ -830,6 +831,10 @@ namespace C1.Framework
                 {
                     BasePanel.FitChild(g, child, bounds, rs.HorizontalAlignment, true);
                     BasePanel.FitChild(g, child, bounds, rs.VerticalAlignment, false);
+                    if (RightToLeft)
+                    {
+                        child.Left = Width - child.Left - child.Width;
+                    }
                 }
             }
         }

@@ -7,14 +7,14 @@ namespace C1.Framework
     {
         /// <summary>Not set: the base style decides; placed at the start.</summary>
         Default = 0,
-        /// <summary>At the start (left or top).</summary>
+        /// <summary>At the start (left, or right in right-to-left layout; top).</summary>
         Near = 1,
         /// <summary>Same as <see cref="Near"/>.</summary>
         Left = Near,
         /// <summary>Centred; child elements that size to their content are spread over the
         /// whole content area of a fixed-size parent.</summary>
         Center = 2,
-        /// <summary>At the end (right or bottom).</summary>
+        /// <summary>At the end (right, or left in right-to-left layout; bottom).</summary>
         Far = 3,
         /// <summary>Same as <see cref="Far"/>.</summary>
         Right = Far,
