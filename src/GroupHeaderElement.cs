@@ -465,7 +465,7 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
             // The shared theme style is cloned before its alignment is changed, so other headers
             // using it are not altered.
             var tempStyle = _flowOuterPanel.Style.Clone();
-            tempStyle.HorizontalAlignment = _enumTextAlign == HorizontalAlignment.Right ? Alignment.Right : Alignment.Center;
+            tempStyle.HorizontalAlignment = _enumTextAlign == HorizontalAlignment.Right ? Alignment.Right : Alignment.Middle;
             _flowOuterPanel.Style = tempStyle;
         }
 

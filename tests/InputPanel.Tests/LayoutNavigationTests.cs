@@ -587,6 +587,46 @@ namespace InputPanel.Tests
             }
         }
 
+        [Fact]
+        public void AGroupHeadersBarSpansTheHeaderAndTextAlignMovesItsTextAlongIt()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var panel = Create(form);
+                Color bar = Color.FromArgb(0, 128, 0);
+                var header = new InputGroupHeader { Text = "Group", BackColor = bar };
+                panel.Items.Add(header);
+                foreach (HorizontalAlignment align in new[] { HorizontalAlignment.Left, HorizontalAlignment.Center, HorizontalAlignment.Right })
+                {
+                    header.TextAlign = align;
+                    LayOutAndPaint(panel);
+                    Rectangle whole = panel.GetItemBounds(header);
+                    Assert.Equal(whole, panel.GetItemBounds(header, InputElementType.ContentElement));
+                    int left = int.MaxValue, right = -1;
+                    using (var bmp = Paint(panel))
+                    {
+                        // The bar's colour runs across the header above the text.
+                        Assert.True(CountPixels(bmp, new Rectangle(whole.X, whole.Y, whole.Width, 1), bar) >= whole.Width - 2);
+                        for (int x = whole.Left; x < whole.Right; x++)
+                            for (int y = whole.Top + 1; y < whole.Bottom - 1; y++)
+                                if (bmp.GetPixel(x, y).ToArgb() != bar.ToArgb())
+                                {
+                                    left = Math.Min(left, x);
+                                    right = Math.Max(right, x);
+                                }
+                    }
+                    string text = align + " " + whole + " " + left + ".." + right;
+                    Assert.True(right > left && right - left < whole.Width / 3, text);
+                    if (align == HorizontalAlignment.Left)
+                        Assert.True(left < whole.Left + 20, text);
+                    else if (align == HorizontalAlignment.Right)
+                        Assert.True(right >= whole.Right - 20, text);
+                    else
+                        Assert.True(Math.Abs(left + right - whole.Left - whole.Right) <= 6, text);
+                }
+            }
+        }
+
         /// <summary>Lays the panel out and paints it once, as a shown form would.</summary>
         private static void LayOutAndPaint(TestPanel panel)
         {
@@ -638,7 +678,8 @@ namespace InputPanel.Tests
                 {
                     Rectangle whole = panel.GetItemBounds(item);
                     Rectangle content = panel.GetItemBounds(item, InputElementType.ContentElement);
-                    Assert.True(content.Width < whole.Width, content + " " + whole);
+                    // A header's bar spans the header, so only the label's content is narrower.
+                    Assert.True(content.Width < whole.Width || item == header, content + " " + whole);
                     Assert.Equal(whole.Right, content.Right);
                 }
             }

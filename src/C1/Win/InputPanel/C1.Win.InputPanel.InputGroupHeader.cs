@@ -38,6 +38,13 @@ namespace C1.Win.InputPanel {
         public override void InitializeNewItem(InputComponentCollection collection) {
             Text = Strings.Group;
         }
+
+        /// <summary>
+        /// The header keeps its template's alignment, which spreads its bar over the header.
+        /// </summary>
+        internal override InputContentAlignment NotSetHorizontalAlign {
+            get { return InputContentAlignment.NotSet; }
+        }
 		#endregion
 
         #region ** InputComponent serialization
