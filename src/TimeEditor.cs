@@ -454,7 +454,7 @@ internal class TimeEditor : XInputElement
             // The box's inner height is split between the buttons with the up button taking the
             // odd pixel. With 21 pixels left after the -1, up gets 11 and down gets 10.
             int height = this.wrapperPanel.Height;
-            height = this.wrapperPanel.Style.DeflateHeight(height);
+            height = this.wrapperPanel.RenderStyle.DeflateHeight(height);
             this.spinPanel.Height = height;
             height = this.spinPanel.Style.DeflateHeight(height) - 1;
             this.spinUpButton.Height = height - (height >> 1);

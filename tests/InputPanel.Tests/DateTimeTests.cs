@@ -289,6 +289,19 @@ namespace InputPanel.Tests
         }
 
         [Fact]
+        public void TheCalendarHasItsBackgroundTheFirstTimeItOpens()
+        {
+            var picker = CreateDatePicker("dd.MM.yyyy", new DateTime(2020, 1, 15));
+
+            Press(Keys.F4);
+            Color first = PopupFormBase.Current.View.BackColor;
+            PressIn(PopupFormBase.Current.View, Keys.Escape);
+            Press(Keys.F4);
+
+            Assert.Equal(PopupFormBase.Current.View.BackColor, first);
+        }
+
+        [Fact]
         public void TheTodayButtonOfTheCalendarPicksToday()
         {
             var picker = CreateDatePicker("dd.MM.yyyy", new DateTime(2020, 1, 15));
@@ -441,6 +454,23 @@ namespace InputPanel.Tests
 
             Assert.Equal(new TimeSpan(9, 20, 30), picker.Value.TimeOfDay);
             Assert.Equal(new[] { 1, -1, -1 }, clicks);
+        }
+
+        [Fact]
+        public void TheTimePickerKeepsItsHeightWhenItsValueChanges()
+        {
+            var picker = CreateTimePicker("HH:mm", new TimeSpan(10, 20, 0));
+            C1InputPanel panel = picker.InputPanel;
+            int height = panel.GetItemBounds(picker).Height;
+
+            for (int i = 0; i < 2; i++)
+            {
+                Press(Keys.Up);
+                panel.PerformLayout();
+                Application.DoEvents();
+            }
+            Assert.Equal(new TimeSpan(12, 20, 0), picker.Value.TimeOfDay);
+            Assert.Equal(height, panel.GetItemBounds(picker).Height);
         }
 
         // The rules of the segments and fields

@@ -185,6 +185,27 @@ namespace InputPanel.Tests
         }
 
         [Fact]
+        public void TheArrowKeysTakeTheFocusToTheRadioButtonTheyCheck()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var mail = new InputRadioButton { Text = "E-mail", Checked = true };
+                var post = new InputRadioButton { Text = "Post" };
+                var phone = new InputRadioButton { Text = "Phone" };
+                var panel = Panel(form, mail, post, phone);
+
+                Assert.True(mail.Focus());
+                Key(panel, Keys.Down);
+                Assert.Same(post, panel.FocusedComponent);
+                Key(panel, Keys.Down);
+                Assert.True(phone.Checked);
+                Key(panel, Keys.Up);
+                Assert.True(post.Checked);
+                Assert.Same(post, panel.FocusedComponent);
+            }
+        }
+
+        [Fact]
         public void AnOptionChosenByMouseOrKeysDeselectsTheOtherOptionsOfItsComboBox()
         {
             using (var form = new Form { Width = 400, Height = 300 })
@@ -286,6 +307,21 @@ namespace InputPanel.Tests
                 panel.ReadOnly = true;
                 Click(panel, check);
                 Assert.False(check.Checked);
+            }
+        }
+
+        [Fact]
+        public void ABoxDisabledAfterItIsShownRefusesTyping()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var box = new InputTextBox { Text = "Jane" };
+                var panel = Panel(form, box);
+
+                box.Enabled = false;
+                panel.Refresh();
+                Type(box.TextBox, "Ann");
+                Assert.Equal("Jane", box.Text);
             }
         }
 

@@ -513,6 +513,29 @@ namespace InputPanel.Tests
         }
 
         [Fact]
+        public void ContentScrolledToItsEndStaysThereWhenThePanelIsLaidOutAgain()
+        {
+            using (var form = new Form { Width = 300, Height = 150 })
+            {
+                var panel = Create(form);
+                panel.Items.Add(new InputTextBox { Width = 500 });
+                for (int i = 0; i < 20; i++)
+                    panel.Items.Add(new InputLabel { Text = "Label " + i, Break = BreakType.Row });
+                panel.PerformLayout();
+                Application.DoEvents();
+                var blank = new Point(panel.ClientSize.Width - 30, 10);
+                for (int i = 0; i < 40; i++)
+                    panel.Wheel(blank, -120);
+                int end = panel.ScrollPosition.Y;
+                Assert.Equal(panel.ScrollLimits.Y, end);
+
+                panel.PerformLayout();
+                Application.DoEvents();
+                Assert.Equal(end, panel.ScrollPosition.Y);
+            }
+        }
+
+        [Fact]
         public void ForceScrollBarsShowsThemForContentThatFitsAndAClickOnAnArrowScrolls()
         {
             using (var form = new Form { Width = 300, Height = 150 })

@@ -15,6 +15,7 @@ namespace C1.Framework
     {
         private Control _control;
         private bool _settingFont;
+        private bool _styledEnabled;
 
         public ControlHostElement()
         {
@@ -107,6 +108,12 @@ namespace C1.Framework
                 host.Controls.Add(outer);
                 ApplyStyle();
             }
+            else if (_styledEnabled != IsEnabled)
+            {
+                // The element or an ancestor was enabled or disabled since the style was applied.
+                ApplyStyle();
+            }
+            _styledEnabled = IsEnabled;
             Rectangle bounds = RenderStyle.Deflate(GetBounds(null));
             if (outer.Bounds != bounds)
             {

@@ -499,6 +499,11 @@ namespace C1.Framework
                 view.TextRenderingHint = host.TextRenderingHint;
                 view.RightToLeft = host.RightToLeft;
             }
+            if (view.Element == null && owner != null && owner.DropPanel != null)
+            {
+                // The first opening: the view is given the panel it shows only later.
+                view.BackColor = Color.FromArgb(255, Element.GetBackColor(owner.DropPanel));
+            }
             if (view.Element != null)
             {
                 view.BackColor = Color.FromArgb(255, Element.GetBackColor(view.Element));

@@ -468,6 +468,8 @@ namespace C1.Win.InputPanel
             int barSize = SystemInformation.VerticalScrollBarWidth;
             bool vertical = false;
             bool horizontal = false;
+            // The passes clamp the scroll position to their own sizes; it is set back afterwards.
+            Point scroll = _scrollablePanel.ScrollPosition;
             for (int pass = 0; pass < 3; pass++)
             {
                 Rectangle port = view;
@@ -503,6 +505,7 @@ namespace C1.Win.InputPanel
                 vertical = needV;
                 horizontal = needH;
             }
+            _scrollablePanel.ScrollPosition = scroll;
             Rectangle sp = _scrollablePanel.Bounds;
             _vScrollBar.Bounds = new Rectangle(sp.Right, sp.Top, barSize, sp.Height);
             _hScrollBar.Bounds = new Rectangle(sp.Left, sp.Bottom, sp.Width, barSize);

@@ -582,7 +582,7 @@ internal class XInputRadioButton : XInputElement
         }
         if ( prevIndex >= 0 )
         {
-            ( ( XInputRadioButton )element )._radioButton.ExecuteAction();
+            element.Focus();
         }
     }
 
@@ -611,7 +611,7 @@ internal class XInputRadioButton : XInputElement
         }
         if ( nextIndex < buttonList.Count )
         {
-            ( ( XInputRadioButton )element )._radioButton.ExecuteAction();
+            element.Focus();
         }
     }
 
