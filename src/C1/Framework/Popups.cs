@@ -595,11 +595,14 @@ namespace C1.Framework
             Unregister();
             _isOpen = false;
             _isPositioning = false;
+            // A popup that took the focus though it should not (a window system may activate it
+            // anyway) gives it back too.
+            bool hadFocus = ContainsFocus;
             if (!IsDisposed)
             {
                 Hide();
             }
-            if (restoreFocus && _focusMarked && _ownerElement != null)
+            if (restoreFocus && (_focusMarked || hadFocus) && _ownerElement != null)
             {
                 Control host = _ownerElement.HostControl;
                 if (host != null && host.CanFocus)
