@@ -314,6 +314,8 @@ internal class MenuItemElement : InputElementBase, IImageLayout
     InputStyle istyle = ((InputPanelStyleBuilder)style.Owner).CurrentStyle;
     StyleColorSet cset = istyle.ColorSet;
     string name = style.Name;
+    // Hover and the drop-down's keys make the drop-down element hot, not this one.
+    bool hot = DropDownElement.IsHot;
     switch (name)
     {
       case "MenuDockPanel":
@@ -323,7 +325,7 @@ internal class MenuItemElement : InputElementBase, IImageLayout
           style.BorderBrush = cset.GetBrush(StyleColor.ButtonPressedBorder);
           style.BackBrushProvider = istyle.BrushSet.GetBrushProvider(StyleBrush.ButtonPressed);
         }
-        else if (IsHot)
+        else if (hot)
         {
           style.BorderBrush = cset.GetBrush(StyleColor.ButtonHotBorder);
           style.BackBrushProvider = istyle.BrushSet.GetBrushProvider(StyleBrush.ButtonHot);
@@ -343,13 +345,13 @@ internal class MenuItemElement : InputElementBase, IImageLayout
         // With neither pressed nor hot, the MenuItem back brush is left as it is.
         if (Pressed)
           style.BackBrushProvider = istyle.BrushSet.GetBrushProvider(StyleBrush.MenuPressed);
-        else if (IsHot)
+        else if (hot)
           style.BackBrushProvider = istyle.BrushSet.GetBrushProvider(StyleBrush.MenuHot);
         break;
       case "NormalText":
         if (Pressed)
           style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cset[StyleColor.ButtonPressedText]);
-        else if (IsHot)
+        else if (hot)
           style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cset[StyleColor.ButtonHotText]);
         else if (IsEnabled)
           style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cset[StyleColor.ButtonText]);
@@ -359,7 +361,7 @@ internal class MenuItemElement : InputElementBase, IImageLayout
       case "MenuText":
         if (Pressed)
           style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cset[StyleColor.MenuPressedText]);
-        else if (IsHot)
+        else if (hot)
           style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cset[StyleColor.MenuHotText]);
         else if (IsEnabled)
           style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cset[StyleColor.MenuText]);
@@ -374,7 +376,7 @@ internal class MenuItemElement : InputElementBase, IImageLayout
           color = StyleColor.DropDownArrowPressed;
         else if (!IsEnabled)
           color = StyleColor.DropDownArrowDisabled;
-        else if (IsHot)
+        else if (hot)
           color = StyleColor.DropDownArrowHot;
         else
           color = StyleColor.DropDownArrow;
@@ -386,7 +388,7 @@ internal class MenuItemElement : InputElementBase, IImageLayout
           arrowColor = StyleColor.PressedSubmenuArrow;
         else if (!IsEnabled)
           arrowColor = StyleColor.DisabledSubmenuArrow;
-        else if (IsHot)
+        else if (hot)
           arrowColor = StyleColor.HotSubmenuArrow;
         else
           arrowColor = StyleColor.SubmenuArrow;

@@ -418,7 +418,10 @@ namespace C1.Win.SuperTooltip
                 return;
             }
             Point pt = control.PointToClient(Control.MousePosition);
-            pt.Y += Cursor.Current != null ? Cursor.Current.Size.Height * 3 / 4 : 16;
+            // Below the pointer, or the tip comes under it and the control's MouseLeave hides it
+            // (a cursor can report no size).
+            int below = Cursor.Current != null ? Cursor.Current.Size.Height * 3 / 4 : 0;
+            pt.Y += below > 0 ? below : 16;
             ShowCore(text, control, pt, _autoPopDelay, false);
         }
 

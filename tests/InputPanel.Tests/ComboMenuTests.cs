@@ -37,6 +37,12 @@ namespace InputPanel.Tests
                 OnKeyDown(new KeyEventArgs(keyData));
             }
 
+            internal void Hover(Point p)
+            {
+                Cursor.Position = PointToScreen(p);
+                OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, 0));
+            }
+
             internal void ClickPoint(Point p)
             {
                 Cursor.Position = PointToScreen(p);
@@ -267,6 +273,35 @@ namespace InputPanel.Tests
         }
 
         [Fact]
+        public void TheWheelOverTheOpenListScrollsIt()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var panel = CreatePanel(form);
+                var combo = new InputComboBox { DropDownStyle = InputComboBoxStyle.DropDownList, MaxDropDownItems = 5 };
+                for (int i = 0; i < 20; i++)
+                    combo.Items.Add(new InputOption("Item " + i));
+                panel.Items.Add(combo);
+                panel.PerformLayout();
+                Application.DoEvents();
+                Assert.True(combo.Focus());
+
+                panel.Key(Keys.F4);
+                var view = PopupFormBase.Current.View;
+                Size size = view.ClientSize;
+                Point p = new Point(size.Width / 2, size.Height / 2);
+                Cursor.Position = view.PointToScreen(p);
+                // Mono's window procedure reads the wheel's point as a client point.
+                const int WM_MOUSEWHEEL = 0x20A;
+                for (int i = 0; i < 3; i++)
+                    Send(view, WM_MOUSEWHEEL, -120 << 16, (p.Y << 16) | p.X);
+                // The top row is no longer the first item.
+                ClickAt(view, new Point(size.Width / 2, 2));
+                Assert.True(combo.SelectedIndex > 0, combo.Text);
+            }
+        }
+
+        [Fact]
         public void EnterOpensTheMenuDownMovesToAnItemAndEnterClicksIt()
         {
             using (var form = new Form { Width = 400, Height = 300 })
@@ -378,6 +413,37 @@ namespace InputPanel.Tests
                 Send(PopupFormBase.Current.View, WM_CHAR, 27);
                 Assert.False(menu.DroppedDown);
                 Assert.Null(PopupFormBase.Current);
+            }
+        }
+
+        [Fact]
+        public void AMenuButtonLightsUpWhileThePointerIsOnIt()
+        {
+            using (var form = new Form { Width = 300, Height = 200 })
+            {
+                var panel = CreatePanel(form);
+                var menu = new InputMenu { Text = "Menu" };
+                menu.Items.Add(new InputButton { Text = "Alpha" });
+                panel.Items.Add(menu);
+                panel.PerformLayout();
+                Rectangle r = panel.GetItemBounds(menu);
+                // Inside the border, left of the text.
+                Point inside = new Point(r.Left + 3, r.Top + r.Height / 2);
+                Func<int> shade = () =>
+                {
+                    using (var bmp = new Bitmap(panel.Width, panel.Height))
+                    {
+                        panel.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+                        return bmp.GetPixel(inside.X, inside.Y).ToArgb();
+                    }
+                };
+                panel.Hover(new Point(r.Right + 60, r.Bottom + 40));
+                int normal = shade();
+
+                panel.Hover(inside);
+                Assert.NotEqual(normal, shade());
+                panel.Hover(new Point(r.Right + 60, r.Bottom + 40));
+                Assert.Equal(normal, shade());
             }
         }
 

@@ -308,6 +308,33 @@ namespace InputPanel.Tests
         }
 
         [Fact]
+        public void AHostedControlReachingUnderTheScrollBarIsCutAtIt()
+        {
+            using (var form = new Form { Width = 110, Height = 150 })
+            {
+                var panel = Create(form);
+                var box = new TextBox();
+                panel.Items.Add(new InputControlHost(box));
+                for (int i = 0; i < 20; i++)
+                    panel.Items.Add(new InputLabel { Text = "Label " + i, Break = BreakType.Row });
+                panel.PerformLayout();
+                panel.Refresh();
+                Application.DoEvents();
+
+                // The box sits in a holder that the panel places; the holder is cut.
+                Control holder = box.Parent;
+                Assert.True(holder.Right > panel.ClientSize.Width - 8, holder.Bounds + " " + panel.ClientSize);
+                Assert.NotNull(holder.Region);
+                using (Graphics g = holder.CreateGraphics())
+                {
+                    RectangleF shown = holder.Region.GetBounds(g);
+                    // The vertical scroll bar takes the panel's right edge; the box stops before it.
+                    Assert.True(holder.Left + shown.Right < panel.ClientSize.Width - 8, holder.Left + " " + shown + " " + panel.ClientSize);
+                }
+            }
+        }
+
+        [Fact]
         public void AToggleButtonIsCheckedAndUncheckedByClicks()
         {
             using (var form = new Form { Width = 400, Height = 300 })

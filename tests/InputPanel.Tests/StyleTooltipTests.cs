@@ -256,6 +256,53 @@ namespace InputPanel.Tests
         }
     
 
+        [Fact]
+        public void ANavigatorButtonShowsItsOwnToolTipWhenThePointerRestsOnIt()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                Licence.BeginBehindCheck();
+                var panel = new MousePanel { Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                form.Show();
+                panel.ToolTipSettings.InitialDelay = 50;
+                panel.ToolTipSettings.ShowAlways = true;
+                var table = new System.Data.DataTable();
+                table.Columns.Add("Name", typeof(string));
+                table.Rows.Add("Ann");
+                table.Rows.Add("Bob");
+                panel.SetDataBinding(table, "", true);
+                InputDataNavigator nav = null;
+                foreach (InputComponent c in panel.Items)
+                    nav = nav ?? c as InputDataNavigator;
+                nav.MoveNextToolTip = "To the next row";
+                panel.PerformLayout();
+                Application.DoEvents();
+
+                // On the first row the first two buttons are off; the pointer goes along the
+                // navigator past them and the position box until it rests on the next button.
+                Rectangle r = panel.GetItemBounds(nav);
+                Form tip = null;
+                for (int x = r.Left + 2; tip == null && x < r.Right; x += 4)
+                {
+                    Point p = new Point(x, r.Top + r.Height / 2);
+                    Cursor.Position = panel.PointToScreen(p);
+                    panel.Move(p);
+                    DateTime end = DateTime.UtcNow.AddMilliseconds(120);
+                    while (tip == null && DateTime.UtcNow < end)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(10);
+                        tip = FindTooltipWindow(form);
+                    }
+                }
+                Assert.NotNull(tip);
+                var html = (C1.Framework.Html.HtmlElement)((XView)tip.Controls[0]).Element;
+                Assert.Equal("To the next row", html.Html);
+                panel.GetEffectiveTooltip().Hide();
+            }
+        }
+
         // The rules the jobs rest on: style recomputation, and theme key mapping.
 
         [Fact]

@@ -16,6 +16,7 @@ namespace C1.Framework
         private Control _control;
         private bool _settingFont;
         private bool _styledEnabled;
+        private Rectangle _cut;
 
         public ControlHostElement()
         {
@@ -118,6 +119,22 @@ namespace C1.Framework
             if (outer.Bounds != bounds)
             {
                 outer.Bounds = bounds;
+            }
+            // A scrolling ancestor shows only its inside: the control is cut to it, so it covers
+            // neither the scroll bars nor what lies beyond.
+            Rectangle visible = bounds;
+            for (Element p = Parent; p != null; p = p.Parent)
+            {
+                if (p.ClipsChildren)
+                {
+                    visible.Intersect(p.GetBounds(null));
+                }
+            }
+            visible.Offset(-bounds.X, -bounds.Y);
+            if (visible != _cut || (outer.Region == null) != (visible.Size == bounds.Size))
+            {
+                _cut = visible;
+                outer.Region = visible.Size == bounds.Size ? null : new Region(visible);
             }
             _control.Visible = true;
             outer.Visible = true;

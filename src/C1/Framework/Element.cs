@@ -393,6 +393,15 @@ namespace C1.Framework
             set { _toolTipText = value ?? string.Empty; }
         }
 
+        /// <summary>
+        /// Text the host shows while the pointer rests over the element (its tooltip text unless
+        /// a subclass knows better).
+        /// </summary>
+        internal virtual string HoverToolTipText
+        {
+            get { return ToolTipText; }
+        }
+
         #endregion
 
         #region Style

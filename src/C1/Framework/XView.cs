@@ -1225,7 +1225,7 @@ namespace C1.Framework
             {
                 for (Element e = _hovered ?? _element; e != null; e = e.Parent)
                 {
-                    string t = e.ToolTipText;
+                    string t = e.HoverToolTipText;
                     if (!string.IsNullOrEmpty(t))
                     {
                         text = t;

@@ -46,6 +46,15 @@ namespace C1.Win.InputPanel
         }
 
         /// <summary>
+        /// The wheel over the open list scrolls it as the wheel in the edit box does.
+        /// </summary>
+        public override bool OnMouseWheel(System.Windows.Forms.MouseEventArgs e)
+        {
+            _owner.EditBox_MouseWheel(this, e);
+            return true;
+        }
+
+        /// <summary>
         /// Sizes the viewport to the combo box's width (at least) and to its page of rows, so a
         /// longer list scrolls.
         /// </summary>

@@ -738,6 +738,18 @@ namespace C1.Win.InputPanel
             }
         }
 
+        /// <summary>
+        /// On hover, the hot part's tooltip or the cut text comes first, as in ShowToolTip.
+        /// </summary>
+        internal override string HoverToolTipText
+        {
+            get
+            {
+                string text = ToolTippedText;
+                return text.Length != 0 ? text : ToolTipText;
+            }
+        }
+
         private static Element FindToolTipPart(Element element)
         {
             if (element.HasChildren)
