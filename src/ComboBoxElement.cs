@@ -53,6 +53,7 @@ internal class ComboBoxElement : InputElementBase
     protected override void Initialize()
     {
         base.Initialize();
+        AutoEllipsis = true;
 
         _isDockFill = true;
         _isFill = true;

@@ -140,6 +140,9 @@ namespace InputPanel.Tests
                 var combo = Item<InputComboBox>(copy, 9);
                 Assert.Equal(2, combo.Items.Count);
                 Assert.Equal("Green", combo.Items[1].Text);
+                // A value equal to its default is not written, and a loaded one keeps the default.
+                Assert.DoesNotContain("autoEllipsis", saved);
+                Assert.True(combo.AutoEllipsis);
                 var menu = Item<InputMenu>(copy, 11);
                 Assert.Equal("One.txt", Assert.IsType<InputMenu>(menu.Items[1]).Items[0].Text);
                 Assert.Equal(30, copy.Items[13].Height);
