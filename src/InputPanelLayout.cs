@@ -165,11 +165,12 @@ internal class InputPanelLayout : BasePanel
                     xinputElement.Visible = (visibility == C1.Win.InputPanel.Visibility.Visible);
                 }
                 flag2 = false;
+                // Placed first: flow and grid panels measure their width from their left edge.
+                xinputElement.Location = location;
                 if (xinputElement.IsDirty)
                 {
                     xinputElement.Layout(a);
                 }
-                xinputElement.Location = location;
                 // num4 tracks the lowest point in the current group, num5 the lowest point in the
                 // current column.
                 num4 = System.Math.Max(num4, location.Y + xinputElement.Height);

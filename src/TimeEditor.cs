@@ -442,9 +442,10 @@ internal class TimeEditor : XInputElement
         {
             // The spin parts are marked dirty before the base layout so they are laid out again
             // against the new box size.
-            this.spinUpButton.SetFlags(ElementFlags.Dirty, true);
-            this.spinDownButton.SetFlags(ElementFlags.Dirty, true);
-            this.spinPanel.SetFlags(ElementFlags.Dirty, true);
+            // Their heights go back to automatic, so the box can shrink again (a smaller font).
+            this.spinUpButton.SetFlags(ElementFlags.Dirty | ElementFlags.AutoHeight, true, false);
+            this.spinDownButton.SetFlags(ElementFlags.Dirty | ElementFlags.AutoHeight, true, false);
+            this.spinPanel.SetFlags(ElementFlags.Dirty | ElementFlags.AutoHeight, true, false);
         }
 
         base.LayoutChildren(g);
@@ -459,6 +460,8 @@ internal class TimeEditor : XInputElement
             height = this.spinPanel.Style.DeflateHeight(height) - 1;
             this.spinUpButton.Height = height - (height >> 1);
             this.spinDownButton.Height = height >> 1;
+            // Laid out again with these heights.
+            base.LayoutChildren(g);
         }
     }
 

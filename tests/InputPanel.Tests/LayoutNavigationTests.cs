@@ -816,5 +816,81 @@ namespace InputPanel.Tests
                 }
             }
         }
+
+        [Fact]
+        public void RightToLeftOnThePanelReachesTheTypingBox()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var panel = PanelTests.CreatePanel(form);
+                panel.Items.Add(new InputTextBox { Text = "Jane" });
+                panel.Refresh();
+                Application.DoEvents();
+                TextBox typing = null;
+                foreach (Control c in panel.Controls)
+                    typing = typing ?? (c as TextBox ?? (c.Controls.Count > 0 ? c.Controls[0] as TextBox : null));
+                Assert.NotNull(typing);
+
+                panel.RightToLeft = RightToLeft.Yes;
+                panel.Refresh();
+                Application.DoEvents();
+                Assert.Equal(RightToLeft.Yes, typing.RightToLeft);
+            }
+        }
+
+        [Fact]
+        public void RightToLeftFlowPanelEndsAtTheRightEdgeAndStaysInTheViewAfterZoomingBack()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var panel = PanelTests.CreatePanel(form);
+                var header = new InputGroupHeader { Text = "Tags" };
+                var name = new InputLabel { Text = "Name:", Break = BreakType.Row };
+                var flow = new InputFlowPanel();
+                var home = new InputCheckBox { Text = "Home" };
+                flow.Items.Add(home);
+                panel.Items.Add(header);
+                panel.Items.Add(name);
+                panel.Items.Add(flow);
+                panel.RightToLeft = RightToLeft.Yes;
+                panel.UpdateFontZoom(1.5f);
+                panel.Refresh();
+                panel.UpdateFontZoom(1f);
+                panel.Refresh();
+                Application.DoEvents();
+
+                Assert.True(panel.GetItemBounds(header).Right <= panel.ClientSize.Width);
+                Assert.True(Math.Abs(panel.GetItemBounds(home).Right - panel.GetItemBounds(name).Right) < 10);
+            }
+        }
+
+        [Fact]
+        public void RightToLeftAWideListDropsDownUnderTheCombosRightEdge()
+        {
+            using (var form = new Form { Width = 500, Height = 400 })
+            {
+                var panel = Create(form);
+                var combo = new InputComboBox { DropDownStyle = InputComboBoxStyle.DropDownList, Width = 60 };
+                combo.Items.Add(new InputOption { Text = "A much longer option than the box" });
+                panel.Items.Add(combo);
+                panel.RightToLeft = RightToLeft.Yes;
+                panel.PerformLayout();
+                Application.DoEvents();
+                Assert.True(combo.Focus());
+                try
+                {
+                    panel.Press(Keys.F4);
+                    Assert.NotNull(PopupFormBase.Current);
+                    Rectangle box = panel.RectangleToScreen(panel.GetItemBounds(combo));
+                    Rectangle list = PopupFormBase.Current.Bounds;
+                    Assert.True(list.Width > box.Width + 20);
+                    Assert.True(Math.Abs(list.Right - box.Right) < 8);
+                }
+                finally
+                {
+                    PopupFormBase.CloseAll();
+                }
+            }
+        }
     }
 }

@@ -215,6 +215,13 @@ namespace InputPanel.Tests
             {
                 OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, 0));
             }
+
+            internal void Key(Keys keyData)
+            {
+                var msg = new Message();
+                if (!ProcessCmdKey(ref msg, keyData) && (IsInputKey(keyData) || !ProcessDialogKey(keyData)))
+                    OnKeyDown(new KeyEventArgs(keyData));
+            }
         }
 
         [Fact]
@@ -465,6 +472,66 @@ namespace InputPanel.Tests
                 Assert.Equal(1234, loaded.ToolTipSettings.InitialDelay);
                 Assert.Equal(Color.FromArgb(255, 200, 220, 240).ToArgb(), loaded.ToolTipSettings.BackColor.ToArgb());
                 Assert.True(loaded.ToolTipSettings.IsBalloon);
+            }
+        }
+
+        [Fact]
+        public void FontZoomReachesTheTypingBoxAndZoomingBackRestoresTheTimePickersHeight()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var panel = PanelTests.CreatePanel(form);
+                panel.InputStyle = new InputStyle();
+                var box = new InputTextBox { Text = "Jane" };
+                var time = new InputTimePicker { Value = DateTime.Today };
+                panel.Items.Add(box);
+                panel.Items.Add(time);
+                Paint(panel).Dispose();
+                TextBox typing = null;
+                foreach (Control c in panel.Controls)
+                    typing = typing ?? (c as TextBox ?? (c.Controls.Count > 0 ? c.Controls[0] as TextBox : null));
+                Assert.NotNull(typing);
+                float size = typing.Font.Size;
+                int height = panel.GetItemBounds(time).Height;
+
+                panel.UpdateFontZoom(1.5f);
+                Paint(panel).Dispose();
+                Assert.True(typing.Font.Size > size);
+
+                panel.UpdateFontZoom(1f);
+                Paint(panel).Dispose();
+                Assert.Equal(height, panel.GetItemBounds(time).Height);
+            }
+        }
+
+        [Fact]
+        public void ADroppedDownListShowsTheStylesDropDownBackground()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                Licence.BeginBehindCheck();
+                var panel = new MousePanel { Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                form.Show();
+                panel.InputStyle = new InputStyle { ThemeLightness = ThemeLightness.DarkGray };
+                var combo = new InputComboBox { DropDownStyle = InputComboBoxStyle.DropDownList };
+                combo.Items.Add(new InputOption { Text = "Red" });
+                combo.Items.Add(new InputOption { Text = "Green" });
+                panel.Items.Add(combo);
+                panel.PerformLayout();
+                Application.DoEvents();
+                Assert.True(combo.Focus());
+                try
+                {
+                    panel.Key(Keys.F4);
+                    PopupFormBase popup = PopupFormBase.Current;
+                    Assert.NotNull(popup);
+                    Assert.Equal(panel.InputStyle.ColorSet[StyleColor.DropDownBackground].ToArgb(), popup.View.BackColor.ToArgb());
+                }
+                finally
+                {
+                    PopupFormBase.CloseAll();
+                }
             }
         }
     }

@@ -15,7 +15,7 @@ namespace C1.Framework
     {
         private Control _control;
         private bool _settingFont;
-        private bool _styledEnabled;
+        private object _styled;
         private Rectangle _cut;
 
         public ControlHostElement()
@@ -104,17 +104,19 @@ namespace C1.Framework
                 outer.Visible = false;
                 return;
             }
+            // Enabled state, colours (theme), font (zoom) and direction as last applied.
+            object styled = Tuple.Create(IsEnabled, GetForeColor(this, false), GetBackColor(this), GetFont(this), RightToLeft);
             if (outer.Parent != host)
             {
                 host.Controls.Add(outer);
                 ApplyStyle();
             }
-            else if (_styledEnabled != IsEnabled)
+            else if (!styled.Equals(_styled))
             {
-                // The element or an ancestor was enabled or disabled since the style was applied.
+                // The element or an ancestor changed state or style since the style was applied.
                 ApplyStyle();
             }
-            _styledEnabled = IsEnabled;
+            _styled = styled;
             Rectangle bounds = RenderStyle.Deflate(GetBounds(null));
             if (outer.Bounds != bounds)
             {

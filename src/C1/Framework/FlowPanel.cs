@@ -75,7 +75,8 @@ namespace C1.Framework
                 extent = Math.Max(extent, pos - gap);
                 line += lineThickness;
             }
-            SizeToContent(g, false, across ? new Size(extent, line) : new Size(line, extent));
+            // Right to left keeps the width it wraps in, so the lines are mirrored to its right edge.
+            SizeToContent(g, false, across ? new Size(RightToLeft && limit > 0 ? limit : extent, line) : new Size(line, extent));
             if (across && RightToLeft)
             {
                 Rectangle content = ContentBounds;

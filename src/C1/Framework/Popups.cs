@@ -353,6 +353,11 @@ namespace C1.Framework
                 Activate();
                 view.Focus();
             }
+            else if (ContainsFocus && host != null && host.CanFocus)
+            {
+                // A window system that focuses it anyway: the owner keeps the keyboard.
+                host.Focus();
+            }
             view.PerformElementLayout();
             OnOpened();
         }
@@ -439,7 +444,8 @@ namespace C1.Framework
             }
             else
             {
-                x = bounds.Left;
+                // Right to left, it lines up with the anchor's right edge.
+                x = _ownerElement != null && _ownerElement.RightToLeft ? bounds.Right - width : bounds.Left;
                 if (x + width > work.Right)
                 {
                     x = work.Right - width;

@@ -234,6 +234,14 @@ namespace C1.Win.InputPanel
             if (dropPanel != null && builder != null && builder.CurrentStyle != null)
             {
                 dropPanel.ApplyStyle(builder);
+                // Its panel style sets no background: the drop-down shows the style's own one.
+                Style style = dropPanel.Style;
+                if (style != null && style.BackColor.IsEmpty && style.BackBrushProvider == null)
+                {
+                    style = style.Clone();
+                    style.BackColor = builder.CurrentStyle.ColorSet[StyleColor.DropDownBackground];
+                    dropPanel.Style = style;
+                }
             }
         }
 
