@@ -619,6 +619,30 @@ namespace InputPanel.Tests
         }
 
         [Fact]
+        public void ADisabledHtmlLabelPaintsItsPlainTextInTheDisabledTextColour()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var panel = Create(form);
+                var html = new InputHtmlLabel { Text = "WWW <b>MMM</b> plain", Enabled = false };
+                panel.Items.Add(html);
+                panel.PerformLayout();
+                Application.DoEvents();
+
+                // The darkest pixels of the (smoothed) text are the grey itself, none darker.
+                Color grey = panel.InputStyle.ColorSet[StyleColor.DisabledText];
+                using (var bmp = Paint(panel))
+                {
+                    Rectangle r = panel.GetItemBounds(html);
+                    Assert.True(CountPixels(bmp, r, grey) > 0, grey.ToString());
+                    for (int x = r.Left; x < r.Right; x++)
+                        for (int y = r.Top; y < r.Bottom; y++)
+                            Assert.True(bmp.GetPixel(x, y).G >= grey.G, bmp.GetPixel(x, y).ToString());
+                }
+            }
+        }
+
+        [Fact]
         public void AGroupHeaderPaintsItsImage()
         {
             using (var form = new Form { Width = 400, Height = 300 })
