@@ -18,6 +18,8 @@ namespace C1.Win.InputPanel
 	[DefaultEvent("Click")]
 	public class InputButton : AcceleratedItem
 	{
+		private DialogResult _dialogResult = DialogResult.None;
+
 		/// <summary>
 		/// Initializes a new instance of the <see cref="InputButton"/> class.
 		/// </summary>
@@ -317,7 +319,5 @@ namespace C1.Win.InputPanel
 		{
 			get { return (ButtonItem)XInputElement; }
 		}
-
-		private DialogResult _dialogResult = DialogResult.None;
 	}
 }

@@ -452,6 +452,36 @@ namespace C1.Win.InputPanel
 		}
 
 		/// <summary>
+		/// Loads the items (<see cref="GetComponents"/>) from the element children of the
+		/// component's node, in document order; the current items are dropped first.
+		/// </summary>
+		internal void LoadItems(XmlNode node)
+		{
+			InputComponentCollection items = GetComponents();
+			items.Clear(true);
+			foreach (XmlNode child in node.ChildNodes)
+			{
+				if (child.NodeType != XmlNodeType.Element)
+					continue;
+				InputComponent item = InputComponent.Create(child, InputPanel);
+				items.Add(item);
+				item.Load(child);
+			}
+		}
+
+		/// <summary>
+		/// Writes the items (<see cref="GetComponents"/>) as child elements of the component's
+		/// node, in collection order.
+		/// </summary>
+		internal void SaveItems(XmlWriter writer)
+		{
+			foreach (InputComponent item in GetComponents())
+			{
+				item.Save(writer);
+			}
+		}
+
+		/// <summary>
 		/// Returns the element list that holds the elements of this component's items, or null
 		/// when the component places them itself.
 		/// </summary>

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.ComponentModel.Design;
-using System.Xml;
 using C1.Framework;
 using C1.Win.InputPanel.Localization;
 
@@ -58,34 +57,6 @@ namespace C1.Win.InputPanel
 		internal override string GetEditorCaption()
 		{
 			return DesignStrings.Misc.PanelCollectionEditor;
-		}
-
-		/// <summary>
-		/// Loads the items from the element children of the panel's node, in document order; the
-		/// current items are dropped first.
-		/// </summary>
-		internal void LoadItems(XmlNode node)
-		{
-			_items.Clear(true);
-			foreach (XmlNode child in node.ChildNodes)
-			{
-				if (child.NodeType != XmlNodeType.Element)
-					continue;
-				InputComponent item = InputComponent.Create(child, InputPanel);
-				_items.Add(item);
-				item.Load(child);
-			}
-		}
-
-		/// <summary>
-		/// Writes the items as child elements of the panel's node, in collection order.
-		/// </summary>
-		internal void SaveItems(XmlWriter writer)
-		{
-			foreach (InputComponent item in _items)
-			{
-				item.Save(writer);
-			}
 		}
 	}
 }

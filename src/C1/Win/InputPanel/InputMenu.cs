@@ -256,12 +256,11 @@ namespace C1.Win.InputPanel
 			SerializationFlags.Enabled | SerializationFlags.WriteOnDesigner | SerializationFlags.WriteOnRuntime;
 
 		/// <summary>
-		/// The items are dropped first and then read from the element children of the node, in
-		/// document order. A missing attribute restores the default that Save leaves out.
+		/// Reads the attributes (a missing one restores the default that Save leaves out), then
+		/// the items from the element children of the node, in document order.
 		/// </summary>
 		internal override void Load(XmlNode node)
 		{
-			_items.Clear(true);
 			LoadCore(node, SharedAttributes);
 
 			TypeConverter converter = TypeDescriptor.GetConverter(typeof(Size));
@@ -274,15 +273,7 @@ namespace C1.Win.InputPanel
 			ImageIndex = XmlUtil.Read(node, "imageIndex", -1);
 			ImageKey = XmlUtil.Read(node, "imageKey", string.Empty);
 			Image = XmlUtil.ReadImage(node, "image");
-
-			foreach (XmlNode child in node.ChildNodes)
-			{
-				if (child.NodeType != XmlNodeType.Element)
-					continue;
-				InputComponent item = InputComponent.Create(child, InputPanel);
-				_items.Add(item);
-				item.Load(child);
-			}
+			LoadItems(node);
 		}
 
 		/// <summary>
@@ -309,11 +300,7 @@ namespace C1.Win.InputPanel
 			XmlUtil.Write(writer, "imageIndex", ImageIndex, -1);
 			XmlUtil.Write(writer, "imageKey", ImageKey, string.Empty);
 			XmlUtil.WriteImage(writer, "image", Image);
-
-			foreach (InputComponent item in _items)
-			{
-				item.Save(writer);
-			}
+			SaveItems(writer);
 			writer.WriteEndElement();
 		}
 
