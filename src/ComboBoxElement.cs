@@ -552,7 +552,7 @@ internal class ComboBoxElement : InputElementBase
         {
             Rectangle r = panel.GetBounds(_controlPanel);
             r.Width -= _dropDownPanel.Width; // skip drop down button
-            if (this.IsRightToLeft)
+            if (this.RightToLeft)
                 r.Offset(_dropDownPanel.Width, 0);
             r.Inflate(-2, -2);
             ControlPaint.DrawFocusRectangle(g, r, Color.Black, Color.White);

@@ -1027,7 +1027,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		bool isData = cm.Count > 0 && !(cm.Position < 0);
 		bool pTop = isData && cm.Position == 0;
 		bool pBtm = isData && cm.Position == (cm.Count - 1);
-		bool readOnly = InputComponent.IsReadOnly;
+		bool readOnly = InputComponent.EffectiveReadOnly;
 
 		this.Enabled = this.ElementEnabled;
 

@@ -455,7 +455,7 @@ internal class MenuItemElement : InputElementBase, IImageLayout
       rc.Width -= ArrowCell.Width;
       // With right-to-left the arrow sits on the left, so the frame shifts right by the arrow
       // width.
-      if (IsRightToLeft)
+      if (RightToLeft)
         rc.Offset(ArrowCell.Width, 0);
       // Shrunk by 2 pixels per side to sit inside the 1-pixel border set for MenuDockPanel.
       rc.Inflate(-2, -2);

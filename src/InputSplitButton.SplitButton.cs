@@ -719,7 +719,7 @@ internal class LinkElement : InputComponentPanel
                 Element.ElementFlags.Pressed))
             {
                 this._owner.IsPressed = base.IsPressed;
-                this._owner.ReapplyThemeClip();
+                this._owner.Invalidate();
             }
 
             if (base.IsHot != ((oldState & Element.ElementFlags.MouseHover) ==

@@ -183,7 +183,7 @@ internal class TimeEditor : XInputElement
 
                 // While the component is loading the mask is not parsed. ResetFormat parses it
                 // later.
-                if (!this.InputComponent.IsLoading)
+                if (!this.InputComponent.IsInitializing)
                 {
                     this.ReparseMask();
                 }

@@ -7,11 +7,5 @@ namespace C1.Win.InputPanel
 	/// </summary>
 	public abstract class AcceleratedItem : InputComponent
 	{
-		/// <summary>
-		/// Initializes the component with its element.
-		/// </summary>
-		protected AcceleratedItem()
-		{
-		}
 	}
 }

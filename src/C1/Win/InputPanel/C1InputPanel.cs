@@ -283,7 +283,7 @@ namespace C1.Win.InputPanel
 		ElementList IInputComponent.GetElements()
 		{
 			// The designer's element list is the content panel's children, not the root element's.
-			return ((Element)XInputPanel.ContentPanel).Children;
+			return ((Element)XInputPanel.ContentElement).Children;
 		}
 
 		NewItemType[] IInputComponent.GetEditorNewItemTypes()
@@ -2039,7 +2039,7 @@ namespace C1.Win.InputPanel
 						string text = xe.ToolTippedText;
 						if (text.Length == 0)
 						{
-							text = xe.AdornerText;
+							text = xe.ErrorMessage;
 						}
 						if (text.Length == 0)
 						{

@@ -488,7 +488,7 @@ namespace C1.Win.InputPanel
                     if (base.IsPressed ^ ((stateValues & ElementFlags.IsPressed) == ElementFlags.IsPressed))
                     {
                         this.owner.IsPressed = base.IsPressed;
-                        this.owner.ReapplyThemeClip();
+                        this.owner.Invalidate();
                     }
 
                     if (base.IsHot ^ ((stateValues & ElementFlags.IsHot) == ElementFlags.IsHot))

@@ -256,22 +256,6 @@ namespace C1.Win.InputPanel
 		}
 
 		/// <summary>
-		/// The same as <see cref="IsInitializing"/>, as the time picker element names it.
-		/// </summary>
-		internal bool IsLoading
-		{
-			get { return IsInitializing; }
-		}
-
-		/// <summary>
-		/// The same as <see cref="IsInitializing"/>, as the radio button element names it.
-		/// </summary>
-		internal bool FormLoading
-		{
-			get { return IsInitializing; }
-		}
-
-		/// <summary>
 		/// Gets the style factory that makes the styles of this component's elements.
 		/// </summary>
 		internal StyleFactory StyleFactory
@@ -621,8 +605,8 @@ namespace C1.Win.InputPanel
 		}
 
 		/// <summary>
-		/// The same as <see cref="IsComponentEnabled"/>, as the panel names it before showing a
-		/// component's tooltip.
+		/// Gets a value indicating whether the panel may show the component's tooltip: the
+		/// component is enabled (<see cref="IsComponentEnabled"/>) and the panel shows tooltips.
 		/// </summary>
 		internal bool IsToolTipEnabled
 		{
@@ -775,14 +759,6 @@ namespace C1.Win.InputPanel
 		internal bool EffectiveReadOnly
 		{
 			get { return _element.OwnReadOnly || (_inputPanel != null && _inputPanel.ReadOnly); }
-		}
-
-		/// <summary>
-		/// The same as <see cref="EffectiveReadOnly"/>, as the navigator element names it.
-		/// </summary>
-		internal bool IsReadOnly
-		{
-			get { return EffectiveReadOnly; }
 		}
 
 		/// <summary>

@@ -79,18 +79,6 @@ namespace C1.Win.InputPanel
 		}
 
 		/// <summary>
-		/// Adds the components of an array to the end of the collection.
-		/// </summary>
-		/// <param name="components">The components to add.</param>
-		public void AddRange(InputComponent[] components)
-		{
-			foreach (InputComponent component in components)
-			{
-				Add(component);
-			}
-		}
-
-		/// <summary>
 		/// Inserts a component into the collection at the specified index.
 		/// </summary>
 		/// <param name="index">The zero-based index at which the component is inserted.</param>

@@ -6,11 +6,5 @@ namespace C1.Win.InputPanel
 	/// </summary>
 	public abstract class InputDropDown : InputComponent
 	{
-		/// <summary>
-		/// Initializes the component with its element and its items.
-		/// </summary>
-		protected InputDropDown()
-		{
-		}
 	}
 }

@@ -140,7 +140,7 @@ namespace C1.Win.InputPanel
                 if (base.IsPressed ^ (changed & Element.ElementFlags.IsPressed) == Element.ElementFlags.IsPressed)
                 {
                     this.editor.IsPressed = base.IsPressed;
-                    this.editor.ReapplyThemeClip();
+                    this.editor.Invalidate();
                     if (!this.IsToggleMode) this.editor.InputButton.RaiseCheckedChanged();
                 }
 

@@ -14,13 +14,6 @@ namespace C1.Win.InputPanel
 		private InputComponentCollection _items;
 
 		/// <summary>
-		/// Initializes the layout panel with its element and its empty item collection.
-		/// </summary>
-		protected InputLayoutPanelBase()
-		{
-		}
-
-		/// <summary>
 		/// Gets the components laid out by this panel.
 		/// </summary>
 		[C1Category("Behavior")]

@@ -192,14 +192,6 @@ namespace C1.Win.InputPanel
         }
 
         /// <summary>
-        /// True for right-to-left layout.
-        /// </summary>
-        internal bool IsRightToLeft
-        {
-            get { return RightToLeft; }
-        }
-
-        /// <summary>
         /// The InputStyle of the panel the component is on (the shared instance when it is on
         /// none).
         /// </summary>
@@ -701,14 +693,6 @@ namespace C1.Win.InputPanel
         }
 
         /// <summary>
-        /// The text of the error adorner, shown as a tooltip when there is no other one.
-        /// </summary>
-        internal string AdornerText
-        {
-            get { return _errorMessage; }
-        }
-
-        /// <summary>
         /// The full text of a text part that was cut to fit; empty when everything fits.
         /// </summary>
         internal string AutoToolTipText
@@ -832,15 +816,6 @@ namespace C1.Win.InputPanel
             }
             ApplyStyle(builder);
             SetDirty();
-        }
-
-        /// <summary>
-        /// Repaints the element, so that the state-dependent values of its styles (hot, pressed,
-        /// checked) are taken again.
-        /// </summary>
-        internal void ReapplyThemeClip()
-        {
-            Invalidate();
         }
 
         /// <summary>

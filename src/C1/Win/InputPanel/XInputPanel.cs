@@ -78,14 +78,6 @@ namespace C1.Win.InputPanel
         }
 
         /// <summary>
-        /// Same as <see cref="ContentElement"/> (the designer lists its children).
-        /// </summary>
-        internal InputPanelLayout ContentPanel
-        {
-            get { return _layout; }
-        }
-
-        /// <summary>
         /// The scrolling viewport around the content.
         /// </summary>
         internal InputScrollablePanel ScrollablePanel

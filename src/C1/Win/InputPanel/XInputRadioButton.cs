@@ -667,7 +667,7 @@ internal class XInputRadioButton : XInputElement
                 }
                 // While the form is loading, other buttons are not unchecked and the group lists
                 // are not rebuilt.
-                if ( !_owner.InputComponent.FormLoading )
+                if ( !_owner.InputComponent.IsInitializing )
                 {
                     var inputRadio = _owner.RadioButton;
                     if ( value )
@@ -791,7 +791,7 @@ internal class XInputRadioButton : XInputElement
                 if ( IsPressed ^ ( ( int )state & ( int )ElementFlags.xPressed ) == ( int )ElementFlags.xPressed )
                 {
                     _owner.IsPressed = IsPressed;
-                    _owner.ReapplyThemeClip();
+                    _owner.Invalidate();
                 }
                 // The hot flag is mirrored to the owner the same way.
                 if ( IsHot ^ ( ( int )state & ( int )ElementFlags.xMouseOver ) == ( int )ElementFlags.xMouseOver )
