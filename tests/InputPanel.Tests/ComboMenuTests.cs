@@ -22,55 +22,36 @@ namespace InputPanel.Tests
             PopupFormBase.CloseAll();
         }
 
-        /// <summary>
-        /// A panel that takes keys as WinForms hands them to the focused control (command key,
-        /// then dialog key unless it is an input key, then KeyDown) and clicks with the pointer
-        /// on the point.
-        /// </summary>
-        private class KeyPanel : C1InputPanel
+        private static PanelTests.TestPanel CreatePanel(Form form)
         {
-            internal void Key(Keys keyData)
-            {
-                var msg = new Message();
-                if (ProcessCmdKey(ref msg, keyData) || (!IsInputKey(keyData) && ProcessDialogKey(keyData)))
-                    return;
-                OnKeyDown(new KeyEventArgs(keyData));
-            }
-
-            internal void Hover(Point p)
-            {
-                Cursor.Position = PointToScreen(p);
-                OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, 0));
-            }
-
-            internal void ClickPoint(Point p)
-            {
-                Cursor.Position = PointToScreen(p);
-                OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, 0));
-                OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
-                OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
-            }
+            return PanelTests.CreatePanel<PanelTests.TestPanel>(form);
         }
 
-        private static KeyPanel CreatePanel(Form form)
+        /// <summary>Adds the component to the panel, lays the panel out and lets it settle.</summary>
+        private static T Add<T>(PanelTests.TestPanel panel, T item) where T : InputComponent
         {
-            Licence.BeginBehindCheck();
-            var panel = new KeyPanel { Dock = DockStyle.Fill };
-            form.Controls.Add(panel);
-            form.Show();
-            return panel;
+            panel.Items.Add(item);
+            panel.PerformLayout();
+            Application.DoEvents();
+            return item;
         }
 
-        private static InputComboBox Combo(KeyPanel panel, InputComboBoxStyle style)
+        private static InputComboBox Combo(PanelTests.TestPanel panel, InputComboBoxStyle style)
         {
             var combo = new InputComboBox { DropDownStyle = style };
             combo.Items.Add(new InputOption("Apple"));
             combo.Items.Add(new InputOption("Banana"));
             combo.Items.Add(new InputOption("Cherry"));
-            panel.Items.Add(combo);
-            panel.PerformLayout();
-            Application.DoEvents();
-            return combo;
+            return Add(panel, combo);
+        }
+
+        /// <summary>A list-only combo of 20 items that shows 5 at a time.</summary>
+        private static InputComboBox LongCombo(PanelTests.TestPanel panel)
+        {
+            var combo = new InputComboBox { DropDownStyle = InputComboBoxStyle.DropDownList, MaxDropDownItems = 5 };
+            for (int i = 0; i < 20; i++)
+                combo.Items.Add(new InputOption("Item " + i));
+            return Add(panel, combo);
         }
 
         /// <summary>
@@ -254,12 +235,7 @@ namespace InputPanel.Tests
             using (var form = new Form { Width = 400, Height = 300 })
             {
                 var panel = CreatePanel(form);
-                var combo = new InputComboBox { DropDownStyle = InputComboBoxStyle.DropDownList, MaxDropDownItems = 5 };
-                for (int i = 0; i < 20; i++)
-                    combo.Items.Add(new InputOption("Item " + i));
-                panel.Items.Add(combo);
-                panel.PerformLayout();
-                Application.DoEvents();
+                var combo = LongCombo(panel);
                 Assert.True(combo.Focus());
 
                 panel.Key(Keys.F4);
@@ -278,12 +254,7 @@ namespace InputPanel.Tests
             using (var form = new Form { Width = 400, Height = 300 })
             {
                 var panel = CreatePanel(form);
-                var combo = new InputComboBox { DropDownStyle = InputComboBoxStyle.DropDownList, MaxDropDownItems = 5 };
-                for (int i = 0; i < 20; i++)
-                    combo.Items.Add(new InputOption("Item " + i));
-                panel.Items.Add(combo);
-                panel.PerformLayout();
-                Application.DoEvents();
+                var combo = LongCombo(panel);
                 Assert.True(combo.Focus());
 
                 panel.Key(Keys.F4);
@@ -313,9 +284,7 @@ namespace InputPanel.Tests
                 menu.Items.Add(open);
                 menu.Items.Add(new InputSeparator());
                 menu.Items.Add(save);
-                panel.Items.Add(menu);
-                panel.PerformLayout();
-                Application.DoEvents();
+                Add(panel, menu);
                 int opened = 0, saved = 0;
                 open.Click += (s, e) => opened++;
                 save.Click += (s, e) => saved++;
@@ -346,13 +315,11 @@ namespace InputPanel.Tests
                 var zoom = new InputButton { Text = "Zoom" };
                 menu.Items.Add(wrap);
                 menu.Items.Add(zoom);
-                panel.Items.Add(menu);
-                panel.PerformLayout();
-                Application.DoEvents();
+                Add(panel, menu);
                 int zooms = 0;
                 zoom.Click += (s, e) => zooms++;
                 Rectangle r = panel.GetItemBounds(menu);
-                var button = new Point(r.Left + r.Width / 2, r.Top + r.Height / 2);
+                var button = PanelTests.Center(r);
 
                 panel.ClickPoint(button);
                 Assert.True(menu.DroppedDown);
@@ -383,9 +350,7 @@ namespace InputPanel.Tests
                 recent.Items.Add(first);
                 menu.Items.Add(new InputButton { Text = "New" });
                 menu.Items.Add(recent);
-                panel.Items.Add(menu);
-                panel.PerformLayout();
-                Application.DoEvents();
+                Add(panel, menu);
                 int clicks = 0;
                 first.Click += (s, e) => clicks++;
                 Assert.True(menu.Focus());
@@ -431,9 +396,8 @@ namespace InputPanel.Tests
                 Point inside = new Point(r.Left + 3, r.Top + r.Height / 2);
                 Func<int> shade = () =>
                 {
-                    using (var bmp = new Bitmap(panel.Width, panel.Height))
+                    using (var bmp = PanelTests.Paint(panel))
                     {
-                        panel.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
                         return bmp.GetPixel(inside.X, inside.Y).ToArgb();
                     }
                 };
@@ -455,9 +419,7 @@ namespace InputPanel.Tests
                 var panel = CreatePanel(form);
                 var split = new InputSplitButton { Text = "Print" };
                 split.Items.Add(new InputButton { Text = "Preview" });
-                panel.Items.Add(split);
-                panel.PerformLayout();
-                Application.DoEvents();
+                Add(panel, split);
                 int clicks = 0;
                 split.Click += (s, e) => clicks++;
                 Rectangle r = panel.GetItemBounds(split);
@@ -486,9 +448,7 @@ namespace InputPanel.Tests
                 combo.Items.Add(new InputOption("Banana"));
                 combo.Items.Add(new InputGroupHeader { Text = "Nuts" });
                 combo.Items.Add(new InputOption("Cashew"));
-                panel.Items.Add(combo);
-                panel.PerformLayout();
-                Application.DoEvents();
+                Add(panel, combo);
                 int changed = 0, canceled = 0;
                 combo.SelectedIndexChanged += (s, e) => changed++;
                 combo.ChangeCanceled += (s, e) => canceled++;
@@ -566,9 +526,7 @@ namespace InputPanel.Tests
                         menu.Items.Add(new InputSeparator());
                 }
                 ((InputButton)menu.Items[3]).Enabled = false; // Copy
-                panel.Items.Add(menu);
-                panel.PerformLayout();
-                Application.DoEvents();
+                Add(panel, menu);
                 Assert.True(menu.Focus());
 
                 Action<Keys> key = k => Send(PopupFormBase.Current.View, WM_KEYDOWN, (int)k);

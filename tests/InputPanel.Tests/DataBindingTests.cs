@@ -17,14 +17,11 @@ namespace InputPanel.Tests
     public class DataBindingTests
     {
         /// <summary>A panel that takes the mouse as WinForms hands it to the control.</summary>
-        class TestPanel : C1InputPanel
+        class TestPanel : PanelTests.TestPanel
         {
             public void Click(Point p)
             {
-                Cursor.Position = PointToScreen(p);   // a real click has the pointer there
-                OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, 0));
-                OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
-                OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
+                ClickPoint(p);
                 Application.DoEvents();
             }
 
@@ -42,11 +39,7 @@ namespace InputPanel.Tests
 
         static TestPanel CreatePanel(Form form)
         {
-            Licence.BeginBehindCheck();
-            var panel = new TestPanel { Dock = DockStyle.Fill };
-            form.Controls.Add(panel);
-            form.Show();
-            return panel;
+            return PanelTests.CreatePanel<TestPanel>(form);
         }
 
         static DataTable MakeTable()

@@ -73,10 +73,7 @@ namespace InputPanel.Tests
 
         private TestPanel CreatePanel(InputComponent component)
         {
-            Licence.BeginBehindCheck();
-            var panel = new TestPanel { Dock = DockStyle.Fill };
-            _form.Controls.Add(panel);
-            _form.Show();
+            var panel = PanelTests.CreatePanel<TestPanel>(_form);
             panel.Items.Add(component);
             panel.PerformLayout();
             Application.DoEvents();
@@ -142,42 +139,6 @@ namespace InputPanel.Tests
         {
             Dispatch(control, WM_LBUTTONDOWN, 1, (p.Y << 16) | p.X);
             Dispatch(control, WM_LBUTTONUP, 0, (p.Y << 16) | p.X);
-        }
-
-        /// <summary>
-        /// The points of the view, scanned row by row, where an element that matches is shown.
-        /// </summary>
-        private static System.Collections.Generic.List<Point> FindAll(XView view, Func<Element, bool> match)
-        {
-            var found = new System.Collections.Generic.List<Point>();
-            var seen = new System.Collections.Generic.List<Element>();
-            for (int y = 0; y < view.Height; y += 2)
-                for (int x = 0; x < view.Width; x += 2)
-                {
-                    Element e = view.HitTest(new Point(x, y));
-                    if (e != null && !seen.Contains(e) && match(e))
-                    {
-                        seen.Add(e);
-                        found.Add(new Point(x + 2, y + 2));
-                    }
-                }
-            return found;
-        }
-
-        private static Point Find(XView view, Func<Element, bool> match)
-        {
-            var found = FindAll(view, match);
-            Assert.NotEmpty(found);
-            return found[0];
-        }
-
-        /// <summary>
-        /// The calendar cell showing the day: the 42 days shown hold a day from 15 to 22 only
-        /// once, in the month shown.
-        /// </summary>
-        private static Func<Element, bool> DayCell(int day)
-        {
-            return e => e is ValueElement && Equals(((ValueElement)e).Value, day);
         }
 
         private InputDatePicker CreateDatePicker(string format, DateTime value)
@@ -259,7 +220,7 @@ namespace InputPanel.Tests
             Assert.NotNull(popup);
             Assert.True(popup.Visible);
 
-            ClickIn(popup.View, Find(popup.View, DayCell(20)));
+            ClickIn(popup.View, PanelTests.Find(popup.View, PanelTests.DayCell(20)));
             Application.DoEvents();
 
             Assert.Equal(new DateTime(2020, 1, 20), picker.Value);
@@ -278,12 +239,12 @@ namespace InputPanel.Tests
             Press(Keys.F4);
             XView calendar = PopupFormBase.Current.View;
             // Left to right: previous year, previous month, next month, next year.
-            var arrows = FindAll(calendar, e => e is RepeatButtonElement);
+            var arrows = PanelTests.FindAll(calendar, e => e is RepeatButtonElement);
             Assert.Equal(4, arrows.Count);
             ClickIn(calendar, arrows[2]);
             ClickIn(calendar, arrows[3]);
             Assert.Equal(new DateTime(2020, 1, 15), picker.Value);
-            ClickIn(calendar, Find(calendar, DayCell(20)));
+            ClickIn(calendar, PanelTests.Find(calendar, PanelTests.DayCell(20)));
 
             Assert.Equal(new DateTime(2021, 2, 20), picker.Value);
         }
@@ -310,7 +271,7 @@ namespace InputPanel.Tests
 
             Press(Keys.F4);
             PopupFormBase popup = PopupFormBase.Current;
-            ClickIn(popup.View, Find(popup.View, e => e is ButtonElement && !(e is RepeatButtonElement)));
+            ClickIn(popup.View, PanelTests.Find(popup.View, e => e is ButtonElement && !(e is RepeatButtonElement)));
 
             Assert.Equal(DateTime.Today, picker.Value);
             Assert.Equal(1, changed);
@@ -324,7 +285,7 @@ namespace InputPanel.Tests
 
             Press(Keys.F4);
             PopupFormBase popup = PopupFormBase.Current;
-            ClickIn(popup.View, Find(popup.View, e => e is ButtonElement && !(e is RepeatButtonElement)));
+            ClickIn(popup.View, PanelTests.Find(popup.View, e => e is ButtonElement && !(e is RepeatButtonElement)));
             Assert.Equal(DateTime.Today, picker.Value);
             Assert.True(popup.View.Focused);
             PressIn(popup.View, Keys.Escape);
@@ -365,7 +326,7 @@ namespace InputPanel.Tests
             Press(Keys.F4);
             PopupFormBase popup = PopupFormBase.Current;
             Assert.True(popup.View.Focused);
-            ClickIn(popup.View, Find(popup.View, DayCell(20)));
+            ClickIn(popup.View, PanelTests.Find(popup.View, PanelTests.DayCell(20)));
             Application.DoEvents();
 
             Assert.False(popup.View.Focused);

@@ -50,7 +50,7 @@ namespace InputPanel.Tests
         private static void Click(C1InputPanel panel, InputComponent item)
         {
             Rectangle r = panel.GetItemBounds(item);
-            Click(panel, new Point(r.Left + r.Width / 2, r.Top + r.Height / 2));
+            Click(panel, PanelTests.Center(r));
         }
 
         /// <summary>A left click at a point of a control, with the mouse moved there first.</summary>
@@ -461,9 +461,8 @@ namespace InputPanel.Tests
                 var radio = new InputRadioButton { Text = "Post" };
                 var panel = Panel(form, check, radio);
 
-                using (var bmp = new Bitmap(panel.Width, panel.Height))
+                using (var bmp = PanelTests.Paint(panel))
                 {
-                    panel.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
                     Assert.True(GlyphHasCorner(bmp, panel.GetItemBounds(check)));
                     Assert.False(GlyphHasCorner(bmp, panel.GetItemBounds(radio)));
                 }

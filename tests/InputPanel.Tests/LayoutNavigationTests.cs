@@ -11,7 +11,7 @@ namespace InputPanel.Tests
     public class LayoutNavigationTests
     {
         /// <summary>A panel whose protected input handlers the tests call as WinForms would.</summary>
-        private class TestPanel : C1InputPanel
+        private class TestPanel : PanelTests.TestPanel
         {
             internal bool Mnemonic(char c) { return ProcessMnemonic(c); }
             internal void Wheel(Point p, int delta)
@@ -32,12 +32,8 @@ namespace InputPanel.Tests
             }
             internal void Click(Point p)
             {
-                // The pointer is where the click is, as it is for a real click.
-                Cursor.Position = PointToScreen(p);
+                ClickPoint(p);
                 var e = new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0);
-                OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, 0));
-                OnMouseDown(e);
-                OnMouseUp(e);
                 OnClick(e);
                 OnMouseClick(e);
             }
@@ -54,16 +50,7 @@ namespace InputPanel.Tests
 
         private static TestPanel Create(Form form)
         {
-            Licence.BeginBehindCheck();
-            var panel = new TestPanel { Dock = DockStyle.Fill };
-            form.Controls.Add(panel);
-            form.Show();
-            return panel;
-        }
-
-        private static Point Center(Rectangle r)
-        {
-            return new Point(r.Left + r.Width / 2, r.Top + r.Height / 2);
+            return PanelTests.CreatePanel<TestPanel>(form);
         }
 
         [Fact]
@@ -131,7 +118,7 @@ namespace InputPanel.Tests
                 int clicks = 0;
                 button.Click += (s, e) => clicks++;
 
-                panel.Click(Center(panel.GetItemBounds(button)));
+                panel.Click(PanelTests.Center(panel.GetItemBounds(button)));
                 Assert.Equal(1, clicks);
                 Assert.Same(button, panel.FocusedComponent);
                 panel.Press(Keys.Space);
@@ -253,8 +240,8 @@ namespace InputPanel.Tests
                 panel.PerformLayout();
                 Application.DoEvents();
 
-                Assert.Same(label, panel.GetItemAt(Center(panel.GetItemBounds(label))));
-                Assert.Same(button, panel.GetItemAt(Center(panel.GetItemBounds(button))));
+                Assert.Same(label, panel.GetItemAt(PanelTests.Center(panel.GetItemBounds(label))));
+                Assert.Same(button, panel.GetItemAt(PanelTests.Center(panel.GetItemBounds(button))));
                 Assert.Null(panel.GetItemAt(new Point(panel.ClientSize.Width - 5, panel.ClientSize.Height - 5)));
             }
         }
@@ -346,7 +333,7 @@ namespace InputPanel.Tests
                 Application.DoEvents();
                 int changes = 0;
                 button.CheckedChanged += (s, e) => changes++;
-                Point p = Center(panel.GetItemBounds(button));
+                Point p = PanelTests.Center(panel.GetItemBounds(button));
 
                 panel.Click(p);
                 Assert.True(button.Checked);
@@ -373,7 +360,7 @@ namespace InputPanel.Tests
                 int changes = 0;
                 header.CollapsedChanged += (s, e) => changes++;
                 int nextTop = panel.GetItemBounds(next).Top;
-                Point p = Center(panel.GetItemBounds(header));
+                Point p = PanelTests.Center(panel.GetItemBounds(header));
 
                 panel.DoubleClick(p);
                 Assert.True(header.Collapsed);
@@ -384,13 +371,6 @@ namespace InputPanel.Tests
                 Assert.Equal(nextTop, panel.GetItemBounds(next).Top);
                 Assert.Equal(2, changes);
             }
-        }
-
-        private static Bitmap Paint(Control control)
-        {
-            var bmp = new Bitmap(control.Width, control.Height);
-            control.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
-            return bmp;
         }
 
         [Fact]
@@ -406,7 +386,7 @@ namespace InputPanel.Tests
                 panel.PerformLayout();
                 Application.DoEvents();
 
-                using (var bmp = Paint(panel))
+                using (var bmp = PanelTests.Paint(panel))
                 {
                     Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), bmp.GetPixel(1, panel.Height / 2).ToArgb());
                     Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), bmp.GetPixel(panel.Width / 2, panel.Height - 2).ToArgb());
@@ -431,7 +411,7 @@ namespace InputPanel.Tests
 
                 Rectangle r = panel.GetItemBounds(picture);
                 Assert.True(r.Width >= 40 && r.Height >= 40, r.ToString());
-                using (var bmp = Paint(panel))
+                using (var bmp = PanelTests.Paint(panel))
                     Assert.True(CountPixels(bmp, r, Color.FromArgb(255, 0, 0)) > 30 * 30);
             }
         }
@@ -459,7 +439,7 @@ namespace InputPanel.Tests
                 Assert.Equal(a.Left, b.Left);
                 // Its line is painted across the row in the separator colour.
                 Color line = panel.InputStyle.ColorSet[StyleColor.ItemSeparator];
-                using (var bmp = Paint(panel))
+                using (var bmp = PanelTests.Paint(panel))
                     Assert.True(CountPixels(bmp, s, line) >= s.Width - 2, s + " " + CountPixels(bmp, s, line));
             }
         }
@@ -524,7 +504,7 @@ namespace InputPanel.Tests
                     panel.Items.Add(new InputLabel { Text = "Label " + i, Break = BreakType.Row });
                 panel.PerformLayout();
                 Application.DoEvents();
-                Point p = Center(panel.GetItemBounds(track));
+                Point p = PanelTests.Center(panel.GetItemBounds(track));
                 track.Focus();
                 Assert.Same(track, panel.FocusedComponent);
 
@@ -613,7 +593,7 @@ namespace InputPanel.Tests
                 panel.PerformLayout();
                 Application.DoEvents();
 
-                using (var bmp = Paint(panel))
+                using (var bmp = PanelTests.Paint(panel))
                     Assert.True(CountPixels(bmp, panel.GetItemBounds(html), Color.FromArgb(255, 0, 0)) > 10);
             }
         }
@@ -631,7 +611,7 @@ namespace InputPanel.Tests
 
                 // The darkest pixels of the (smoothed) text are the grey itself, none darker.
                 Color grey = panel.InputStyle.ColorSet[StyleColor.DisabledText];
-                using (var bmp = Paint(panel))
+                using (var bmp = PanelTests.Paint(panel))
                 {
                     Rectangle r = panel.GetItemBounds(html);
                     Assert.True(CountPixels(bmp, r, grey) > 0, grey.ToString());
@@ -656,7 +636,7 @@ namespace InputPanel.Tests
                 panel.PerformLayout();
                 Application.DoEvents();
 
-                using (var bmp = Paint(panel))
+                using (var bmp = PanelTests.Paint(panel))
                     Assert.True(CountPixels(bmp, panel.GetItemBounds(header), Color.FromArgb(0, 0, 255)) >= 100);
             }
         }
@@ -673,11 +653,11 @@ namespace InputPanel.Tests
                 foreach (HorizontalAlignment align in new[] { HorizontalAlignment.Left, HorizontalAlignment.Center, HorizontalAlignment.Right })
                 {
                     header.TextAlign = align;
-                    LayOutAndPaint(panel);
+                    PanelTests.Settle(panel);
                     Rectangle whole = panel.GetItemBounds(header);
                     Assert.Equal(whole, panel.GetItemBounds(header, InputElementType.ContentElement));
                     int left = int.MaxValue, right = -1;
-                    using (var bmp = Paint(panel))
+                    using (var bmp = PanelTests.Paint(panel))
                     {
                         // The bar's colour runs across the header above the text.
                         Assert.True(CountPixels(bmp, new Rectangle(whole.X, whole.Y, whole.Width, 1), bar) >= whole.Width - 2);
@@ -701,15 +681,6 @@ namespace InputPanel.Tests
             }
         }
 
-        /// <summary>Lays the panel out and paints it once, as a shown form would.</summary>
-        private static void LayOutAndPaint(TestPanel panel)
-        {
-            panel.PerformLayout();
-            Application.DoEvents();
-            using (var bmp = new Bitmap(panel.Width, panel.Height))
-                panel.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
-        }
-
         [Fact]
         public void RightToLeftMirrorsARowSoItStartsAtTheRightEdge()
         {
@@ -720,13 +691,13 @@ namespace InputPanel.Tests
                 var box = new InputTextBox();
                 panel.Items.Add(label);
                 panel.Items.Add(box);
-                LayOutAndPaint(panel);
+                PanelTests.Settle(panel);
                 Rectangle ltrLabel = panel.GetItemBounds(label);
                 Rectangle ltrBox = panel.GetItemBounds(box);
                 Assert.True(ltrLabel.Right <= ltrBox.Left, ltrLabel + " " + ltrBox);
 
                 panel.RightToLeft = RightToLeft.Yes;
-                LayOutAndPaint(panel);
+                PanelTests.Settle(panel);
                 Rectangle label2 = panel.GetItemBounds(label);
                 Rectangle box2 = panel.GetItemBounds(box);
                 Assert.True(box2.Right <= label2.Left, label2 + " " + box2);
@@ -747,7 +718,7 @@ namespace InputPanel.Tests
                 var label = new InputLabel { Text = "Name:", Width = 150 };
                 panel.Items.Add(header);
                 panel.Items.Add(label);
-                LayOutAndPaint(panel);
+                PanelTests.Settle(panel);
                 foreach (InputComponent item in new InputComponent[] { header, label })
                 {
                     Rectangle whole = panel.GetItemBounds(item);
@@ -767,34 +738,24 @@ namespace InputPanel.Tests
                 var panel = Create(form);
                 var track = new InputTrackBar { MinimumValue = 0, MaximumValue = 10, Value = 2 };
                 panel.Items.Add(track);
-                LayOutAndPaint(panel);
+                PanelTests.Settle(panel);
                 Rectangle bar = panel.GetItemBounds(track);
                 int fromLeft = panel.GetItemBounds(track, InputElementType.ContentElement).Left - bar.Left;
 
                 panel.RightToLeft = RightToLeft.Yes;
-                LayOutAndPaint(panel);
+                PanelTests.Settle(panel);
                 bar = panel.GetItemBounds(track);
                 Rectangle thumb = panel.GetItemBounds(track, InputElementType.ContentElement);
                 Assert.Equal(fromLeft, bar.Right - thumb.Right);
 
                 // A click on the thumb keeps its value; one near the left end is near the maximum.
-                panel.Click(Center(thumb));
+                panel.Click(PanelTests.Center(thumb));
                 Assert.Equal(2, track.Value);
-                panel.Click(new Point(bar.Left + bar.Width / 4, Center(bar).Y));
+                panel.Click(new Point(bar.Left + bar.Width / 4, PanelTests.Center(bar).Y));
                 Assert.True(track.Value >= 8, track.Value.ToString());
-                LayOutAndPaint(panel);
-                Assert.True(Center(panel.GetItemBounds(track, InputElementType.ContentElement)).X < Center(bar).X);
+                PanelTests.Settle(panel);
+                Assert.True(PanelTests.Center(panel.GetItemBounds(track, InputElementType.ContentElement)).X < PanelTests.Center(bar).X);
             }
-        }
-
-        /// <summary>The first point of a drop-down's view whose element matches, found by hit tests.</summary>
-        private static Point HitPoint(XView view, Func<Element, bool> match)
-        {
-            for (int y = 0; y < view.Height; y += 2)
-                for (int x = 0; x < view.Width; x += 2)
-                    if (match(view.HitTest(new Point(x, y))))
-                        return new Point(x + 2, y + 2);
-            throw new InvalidOperationException("not found");
         }
 
         [Fact]
@@ -809,23 +770,21 @@ namespace InputPanel.Tests
                 combo.Items.Add(new InputOption { Text = "one" });
                 panel.Items.Add(picker);
                 panel.Items.Add(combo);
-                LayOutAndPaint(panel);
+                PanelTests.Settle(panel);
                 try
                 {
                     // The drop-down buttons sit at the left ends of the boxes.
                     Rectangle box = panel.GetItemBounds(picker);
-                    panel.Click(new Point(box.Left + 4, Center(box).Y));
+                    panel.Click(new Point(box.Left + 4, PanelTests.Center(box).Y));
                     XView calendar = PopupFormBase.Current.View;
-                    Func<int, Func<Element, bool>> day = d => e => e is ValueElement && Equals(((ValueElement)e).Value, d);
-                    Assert.True(HitPoint(calendar, day(16)).X < HitPoint(calendar, day(15)).X);
+                    Assert.True(PanelTests.Find(calendar, PanelTests.DayCell(16)).X < PanelTests.Find(calendar, PanelTests.DayCell(15)).X);
                     PopupFormBase.CloseAll();
 
                     box = panel.GetItemBounds(combo);
-                    panel.Click(new Point(box.Left + 4, Center(box).Y));
+                    panel.Click(new Point(box.Left + 4, PanelTests.Center(box).Y));
                     XView list = PopupFormBase.Current.View;
-                    using (var bmp = new Bitmap(list.Width, list.Height))
+                    using (var bmp = PanelTests.Paint(list))
                     {
-                        list.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
                         int left = bmp.Width;
                         for (int x = 0; x < bmp.Width; x++)
                             for (int y = 0; y < bmp.Height; y++)

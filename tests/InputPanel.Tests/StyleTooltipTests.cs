@@ -19,9 +19,7 @@ namespace InputPanel.Tests
         private static Bitmap Paint(C1InputPanel panel)
         {
             Application.DoEvents();
-            var bmp = new Bitmap(panel.Width, panel.Height);
-            panel.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
-            return bmp;
+            return PanelTests.Paint(panel);
         }
 
         private static bool Differs(Bitmap a, Bitmap b, Rectangle r)
@@ -206,33 +204,12 @@ namespace InputPanel.Tests
             }
         }
 
-        /// <summary>
-        /// A panel that takes the pointer's moves as WinForms delivers them.
-        /// </summary>
-        private sealed class MousePanel : C1InputPanel
-        {
-            internal void Move(Point p)
-            {
-                OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, 0));
-            }
-
-            internal void Key(Keys keyData)
-            {
-                var msg = new Message();
-                if (!ProcessCmdKey(ref msg, keyData) && (IsInputKey(keyData) || !ProcessDialogKey(keyData)))
-                    OnKeyDown(new KeyEventArgs(keyData));
-            }
-        }
-
         [Fact]
         public void AComponentsToolTipTextShowsWhenThePointerRestsOnIt()
         {
             using (var form = new Form { Width = 400, Height = 300 })
             {
-                Licence.BeginBehindCheck();
-                var panel = new MousePanel { Dock = DockStyle.Fill };
-                form.Controls.Add(panel);
-                form.Show();
+                var panel = PanelTests.CreatePanel<PanelTests.TestPanel>(form);
                 panel.ToolTipSettings.InitialDelay = 50;
                 panel.ToolTipSettings.ShowAlways = true;
                 panel.ToolTipSettings.BackColor = Color.FromArgb(255, 240, 200);
@@ -242,9 +219,9 @@ namespace InputPanel.Tests
                 Application.DoEvents();
 
                 Rectangle r = panel.GetItemBounds(button);
-                Point p = new Point(r.Left + r.Width / 2, r.Top + r.Height / 2);
+                Point p = PanelTests.Center(r);
                 Cursor.Position = panel.PointToScreen(p);
-                panel.Move(p);
+                panel.Hover(p);
 
                 Form tip = null;
                 DateTime end = DateTime.UtcNow.AddSeconds(3);
@@ -268,10 +245,7 @@ namespace InputPanel.Tests
         {
             using (var form = new Form { Width = 400, Height = 300 })
             {
-                Licence.BeginBehindCheck();
-                var panel = new MousePanel { Dock = DockStyle.Fill };
-                form.Controls.Add(panel);
-                form.Show();
+                var panel = PanelTests.CreatePanel<PanelTests.TestPanel>(form);
                 panel.ToolTipSettings.InitialDelay = 50;
                 panel.ToolTipSettings.ShowAlways = true;
                 var table = new System.Data.DataTable();
@@ -294,7 +268,7 @@ namespace InputPanel.Tests
                 {
                     Point p = new Point(x, r.Top + r.Height / 2);
                     Cursor.Position = panel.PointToScreen(p);
-                    panel.Move(p);
+                    panel.Hover(p);
                     DateTime end = DateTime.UtcNow.AddMilliseconds(120);
                     while (tip == null && DateTime.UtcNow < end)
                     {
@@ -509,10 +483,7 @@ namespace InputPanel.Tests
         {
             using (var form = new Form { Width = 400, Height = 300 })
             {
-                Licence.BeginBehindCheck();
-                var panel = new MousePanel { Dock = DockStyle.Fill };
-                form.Controls.Add(panel);
-                form.Show();
+                var panel = PanelTests.CreatePanel<PanelTests.TestPanel>(form);
                 panel.InputStyle = new InputStyle { ThemeLightness = ThemeLightness.DarkGray };
                 var combo = new InputComboBox { DropDownStyle = InputComboBoxStyle.DropDownList };
                 combo.Items.Add(new InputOption { Text = "Red" });

@@ -46,12 +46,6 @@ namespace InputPanel.Tests
                 if (IsInputKey(key) || !ProcessDialogKey(key))
                     OnKeyDown(new KeyEventArgs(key));
             }
-
-            internal void PaintNow()
-            {
-                using (var bmp = new Bitmap(Width, Height))
-                    DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
-            }
         }
 
         /// <summary>
@@ -67,30 +61,14 @@ namespace InputPanel.Tests
 
         private static TestPanel CreatePanel(Form form)
         {
-            Licence.BeginBehindCheck();
-            var panel = new TestPanel { Dock = DockStyle.Fill };
-            form.Controls.Add(panel);
-            form.Show();
-            return panel;
-        }
-
-        private static void Settle(TestPanel panel)
-        {
-            panel.PerformLayout();
-            Application.DoEvents();
-            panel.PaintNow();
-        }
-
-        private static Point Centre(Rectangle r)
-        {
-            return new Point(r.Left + r.Width / 2, r.Top + r.Height / 2);
+            return PanelTests.CreatePanel<TestPanel>(form);
         }
 
         private static InputTrackBar AddTrackBar(TestPanel panel, int value)
         {
             var track = new InputTrackBar { MinimumValue = 0, MaximumValue = 10, Value = value };
             panel.Items.Add(track);
-            Settle(panel);
+            PanelTests.Settle(panel);
             return track;
         }
 
@@ -102,7 +80,7 @@ namespace InputPanel.Tests
                 var panel = CreatePanel(form);
                 var track = new InputTrackBar { MinimumValue = 0, MaximumValue = 20, StepFrequency = 2, Value = 4 };
                 panel.Items.Add(track);
-                Settle(panel);
+                PanelTests.Settle(panel);
                 int changes = 0;
                 track.ValueChanged += (s, e) => changes++;
                 Assert.True(track.Focus());
@@ -134,15 +112,15 @@ namespace InputPanel.Tests
                 int changes = 0;
                 track.ValueChanged += (s, e) => changes++;
 
-                Point middle = Centre(panel.GetItemBounds(track));
+                Point middle = PanelTests.Center(panel.GetItemBounds(track));
                 panel.Down(middle);
                 panel.Up(middle);
                 Assert.Equal(5, track.Value);
                 Assert.Equal(1, changes);
 
-                Settle(panel);
+                PanelTests.Settle(panel);
                 Rectangle thumb = panel.GetItemBounds(track, InputElementType.ContentElement);
-                Assert.True(Math.Abs(Centre(thumb).X - middle.X) <= 2, thumb + " " + middle);
+                Assert.True(Math.Abs(PanelTests.Center(thumb).X - middle.X) <= 2, thumb + " " + middle);
             }
         }
 
@@ -156,10 +134,10 @@ namespace InputPanel.Tests
                 int changes = 0;
                 track.ValueChanged += (s, e) => changes++;
                 Rectangle bar = panel.GetItemBounds(track);
-                Point grip = Centre(panel.GetItemBounds(track, InputElementType.ContentElement));
+                Point grip = PanelTests.Center(panel.GetItemBounds(track, InputElementType.ContentElement));
 
                 panel.Down(grip);
-                panel.Drag(new Point(Centre(bar).X, grip.Y));
+                panel.Drag(new Point(PanelTests.Center(bar).X, grip.Y));
                 Assert.Equal(5, track.Value);
                 panel.Drag(grip);
                 panel.Up(grip);
@@ -193,23 +171,23 @@ namespace InputPanel.Tests
                 var panel = CreatePanel(form);
                 var track = new InputTrackBar { Orientation = Orientation.Vertical, Value = 0 };
                 panel.Items.Add(track);
-                Settle(panel);
+                PanelTests.Settle(panel);
                 Rectangle bar = panel.GetItemBounds(track);
                 Assert.True(bar.Height > bar.Width, bar.ToString());
-                Assert.True(Centre(panel.GetItemBounds(track, InputElementType.ContentElement)).Y > Centre(bar).Y);
+                Assert.True(PanelTests.Center(panel.GetItemBounds(track, InputElementType.ContentElement)).Y > PanelTests.Center(bar).Y);
 
-                var nearTop = new Point(Centre(bar).X, bar.Top + bar.Height / 4);
+                var nearTop = new Point(PanelTests.Center(bar).X, bar.Top + bar.Height / 4);
                 panel.Down(nearTop);
                 panel.Up(nearTop);
                 Assert.True(track.Value >= 7, track.Value.ToString());
-                Settle(panel);
-                Assert.True(Centre(panel.GetItemBounds(track, InputElementType.ContentElement)).Y < Centre(bar).Y);
+                PanelTests.Settle(panel);
+                Assert.True(PanelTests.Center(panel.GetItemBounds(track, InputElementType.ContentElement)).Y < PanelTests.Center(bar).Y);
 
                 // Turned horizontal, it is as thin as one made horizontal.
                 var plain = new InputTrackBar();
                 panel.Items.Add(plain);
                 track.Orientation = Orientation.Horizontal;
-                Settle(panel);
+                PanelTests.Settle(panel);
                 Assert.Equal(panel.GetItemBounds(plain).Size, panel.GetItemBounds(track).Size);
             }
         }
@@ -221,15 +199,14 @@ namespace InputPanel.Tests
             {
                 var panel = CreatePanel(form);
                 var track = AddTrackBar(panel, 10);
-                int right = Centre(panel.GetItemBounds(track, InputElementType.ContentElement)).X;
+                int right = PanelTests.Center(panel.GetItemBounds(track, InputElementType.ContentElement)).X;
                 track.Value = 0;
-                Settle(panel);
+                PanelTests.Settle(panel);
                 Rectangle thumb = panel.GetItemBounds(track, InputElementType.ContentElement);
-                int left = Centre(thumb).X;
+                int left = PanelTests.Center(thumb).X;
 
-                using (var bmp = new Bitmap(panel.Width, panel.Height))
+                using (var bmp = PanelTests.Paint(panel))
                 {
-                    panel.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
                     Color back = bmp.GetPixel(panel.Width - 2, panel.Height - 2);
                     Func<int, int> marks = x =>
                     {
@@ -262,7 +239,7 @@ namespace InputPanel.Tests
                 var host = new InputControlHost(bar) { Width = 120, Height = 20 };
                 panel.Items.Add(label);
                 panel.Items.Add(host);
-                Settle(panel);
+                PanelTests.Settle(panel);
 
                 Assert.Same(panel, bar.Parent.Parent);
                 Assert.Equal(panel.GetItemBounds(host, InputElementType.ContentElement), bar.Parent.Bounds);
@@ -270,7 +247,7 @@ namespace InputPanel.Tests
                 int left = bar.Parent.Left;
 
                 label.Text = "A much longer caption:";
-                Settle(panel);
+                PanelTests.Settle(panel);
                 Assert.True(bar.Parent.Left > left);
                 Assert.Equal(panel.GetItemBounds(host, InputElementType.ContentElement), bar.Parent.Bounds);
             }
@@ -289,7 +266,7 @@ namespace InputPanel.Tests
                 panel.Items.Add(first);
                 panel.Items.Add(host);
                 panel.Items.Add(last);
-                Settle(panel);
+                PanelTests.Settle(panel);
                 int entered = 0;
                 host.GotFocus += (s, e) => entered++;
                 Assert.True(first.Focus());
@@ -323,7 +300,7 @@ namespace InputPanel.Tests
                 grid.Items.Add(b);
                 grid.Items.Add(wide);
                 panel.Items.Add(grid);
-                Settle(panel);
+                PanelTests.Settle(panel);
 
                 Rectangle ra = panel.GetItemBounds(a), rb = panel.GetItemBounds(b), rw = panel.GetItemBounds(wide);
                 Assert.Equal(new Rectangle(ra.Left + 100, ra.Top, 100, 30), rb);
@@ -347,7 +324,7 @@ namespace InputPanel.Tests
                 panel.Items.Add(flow);
                 var below = new InputLabel { Text = "Below" };
                 panel.Items.Add(below);
-                Settle(panel);
+                PanelTests.Settle(panel);
 
                 Rectangle r0 = panel.GetItemBounds(items[0]), r1 = panel.GetItemBounds(items[1]), r2 = panel.GetItemBounds(items[2]);
                 Assert.Equal(new Point(r0.Right + 10, r0.Top), r1.Location);
@@ -355,7 +332,7 @@ namespace InputPanel.Tests
                 Assert.True(panel.GetItemBounds(flow).Right <= panel.ClientSize.Width);
 
                 form.Width = 230;
-                Settle(panel);
+                PanelTests.Settle(panel);
                 r0 = panel.GetItemBounds(items[0]);
                 r2 = panel.GetItemBounds(items[2]);
                 Assert.Equal(new Point(r0.Left, r0.Bottom + 6), r2.Location);
@@ -373,7 +350,7 @@ namespace InputPanel.Tests
                 var panel = CreatePanel(form);
                 var track = new InputTrackBar { MinimumValue = 1, MaximumValue = 20, StepFrequency = 3, Value = 5 };
                 panel.Items.Add(track);
-                Settle(panel);
+                PanelTests.Settle(panel);
                 Assert.True(track.Focus());
 
                 // Steps count from the minimum: a value between steps goes to the next or the
@@ -431,7 +408,7 @@ namespace InputPanel.Tests
                 foreach (var item in new InputComponent[] { a, taken, outside, spread, box })
                     grid.Items.Add(item);
                 panel.Items.Add(grid);
-                Settle(panel);
+                PanelTests.Settle(panel);
 
                 // Percent columns share what the others leave; a span stops at the grid's edge.
                 Rectangle ra = panel.GetItemBounds(a), rs = panel.GetItemBounds(spread);
@@ -443,7 +420,7 @@ namespace InputPanel.Tests
 
                 // An item moved to another cell is shown there.
                 box.ColumnIndex = 1;
-                Settle(panel);
+                PanelTests.Settle(panel);
                 Assert.Equal(new Point(ra.Left + 100, ra.Top + 30), panel.GetItemBounds(box).Location);
             }
         }

@@ -19,13 +19,5 @@ namespace C1.Framework
         {
             _base = baseStyle;
         }
-
-        /// <summary>
-        /// The style this one overrides.
-        /// </summary>
-        public Style BaseStyle
-        {
-            get { return _base; }
-        }
     }
 }

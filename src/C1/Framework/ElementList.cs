@@ -12,20 +12,13 @@ namespace C1.Framework
     {
         private readonly Element _owner;
 
-        /// <summary>
-        /// A list that is not the children of an element (adding to it leaves the parents alone).
-        /// </summary>
-        public ElementList()
-        {
-        }
-
         internal ElementList(Element owner)
         {
             _owner = owner;
         }
 
         /// <summary>
-        /// The element whose children these are, or null.
+        /// The element whose children these are.
         /// </summary>
         public Element Owner
         {
@@ -49,11 +42,6 @@ namespace C1.Framework
             }
         }
 
-        public int Add(Element element)
-        {
-            return Add((object)element);
-        }
-
         public override int Add(object value)
         {
             Element element = (Element)value;
@@ -63,11 +51,6 @@ namespace C1.Framework
             return index;
         }
 
-        public void Insert(int index, Element element)
-        {
-            Insert(index, (object)element);
-        }
-
         public override void Insert(int index, object value)
         {
             Element element = (Element)value;
@@ -75,11 +58,6 @@ namespace C1.Framework
             // Detaching from a previous place in this same list may have moved the index.
             base.Insert(Math.Min(index, Count), element);
             Changed(null, element);
-        }
-
-        public void Remove(Element element)
-        {
-            Remove((object)element);
         }
 
         public override void Remove(object obj)
@@ -110,21 +88,8 @@ namespace C1.Framework
             foreach (Element old in items)
             {
                 Detach(old);
-                if (_owner != null)
-                {
-                    _owner.OnChildRemoved(old);
-                }
+                Changed(old, null);
             }
-        }
-
-        public bool Contains(Element element)
-        {
-            return base.Contains(element);
-        }
-
-        public int IndexOf(Element element)
-        {
-            return base.IndexOf(element);
         }
 
         private void Attach(Element element)
@@ -132,10 +97,6 @@ namespace C1.Framework
             if (element == null)
             {
                 throw new ArgumentNullException("element");
-            }
-            if (_owner == null)
-            {
-                return;
             }
             Element oldParent = element.Parent;
             if (oldParent != null)
@@ -147,7 +108,7 @@ namespace C1.Framework
 
         private void Detach(Element element)
         {
-            if (_owner != null && element != null && element.Parent == _owner)
+            if (element != null && element.Parent == _owner)
             {
                 element.Invalidate();
                 element.SetParent(null);
@@ -157,10 +118,6 @@ namespace C1.Framework
 
         private void Changed(Element removed, Element added)
         {
-            if (_owner == null)
-            {
-                return;
-            }
             if (removed != null)
             {
                 _owner.OnChildRemoved(removed);

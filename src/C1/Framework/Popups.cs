@@ -750,11 +750,7 @@ namespace C1.Framework
         private static void OnMouseDownAnywhere(IntPtr hwnd)
         {
             Control target = Control.FromChildHandle(hwnd);
-            Control top = target;
-            while (top != null && top.Parent != null)
-            {
-                top = top.Parent;
-            }
+            Control top = target == null ? null : target.TopLevelControl;
             Point pt = Control.MousePosition;
             for (int i = _openPopups.Count - 1; i >= 0; i--)
             {
