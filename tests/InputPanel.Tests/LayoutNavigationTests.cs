@@ -374,6 +374,58 @@ namespace InputPanel.Tests
         }
 
         [Fact]
+        public void AGroupHeaderSpansThePanelAgainAfterItNarrowsOrWidens()
+        {
+            using (var form = new Form { Width = 520, Height = 300 })
+            {
+                var panel = Create(form);
+                var header = new InputGroupHeader { Text = "Contact" };
+                panel.Items.Add(header);
+                panel.Items.Add(new InputTextBox());
+                PanelTests.Settle(panel);
+                int margin = panel.ClientSize.Width - panel.GetItemBounds(header).Width;
+                foreach (int width in new[] { 300, 560, 300 })
+                {
+                    form.Width = width;
+                    PanelTests.Settle(panel);
+                    Assert.Equal(panel.ClientSize.Width - margin, panel.GetItemBounds(header).Width);
+                }
+            }
+        }
+
+        [Fact]
+        public void ACollapsedComponentIsNeitherDrawnNorFoundUntilItIsVisibleAgain()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var panel = Create(form);
+                panel.BackColor = Color.White;
+                var button = new InputButton { Text = "OK" };
+                panel.Items.Add(new InputLabel { Text = "Name:" });
+                panel.Items.Add(button);
+                PanelTests.Settle(panel);
+                Rectangle bounds = panel.GetItemBounds(button);
+                Point p = PanelTests.Center(bounds);
+                int clicks = 0;
+                button.Click += (s, e) => clicks++;
+
+                button.Visible = false;
+                PanelTests.Settle(panel);
+                Assert.Null(panel.GetItemAt(p));
+                using (var bmp = PanelTests.Paint(panel))
+                    Assert.Equal(bounds.Width * bounds.Height, CountPixels(bmp, bounds, Color.White));
+                panel.Click(p);
+                Assert.Equal(0, clicks);
+
+                button.Visible = true;
+                PanelTests.Settle(panel);
+                Assert.Same(button, panel.GetItemAt(p));
+                panel.Click(p);
+                Assert.Equal(1, clicks);
+            }
+        }
+
+        [Fact]
         public void ThePanelPaintsItsBackColorAndItsBorder()
         {
             using (var form = new Form { Width = 300, Height = 200 })

@@ -309,6 +309,35 @@ namespace InputPanel.Tests
         }
 
         [Fact]
+        public void AGridsAutoColumnKeepsItsWidthWhenACellSpanningItNarrowsAndWidens()
+        {
+            using (var form = new Form { Width = 700, Height = 300 })
+            {
+                var panel = CreatePanel(form);
+                var grid = new InputGridPanel();
+                grid.ColumnDefinitions.Add(new ColumnDefinition(SizeType.AutoSize, 0));
+                grid.ColumnDefinitions.Add(new ColumnDefinition(SizeType.Percent, 100));
+                grid.RowDefinitions.Add(new RowDefinition(SizeType.AutoSize, 0));
+                grid.RowDefinitions.Add(new RowDefinition(SizeType.AutoSize, 0));
+                var label = new InputLabel { Text = "City:" };
+                var box = new InputTextBox { ColumnIndex = 1 };
+                grid.Items.Add(label);
+                grid.Items.Add(box);
+                grid.Items.Add(new InputButton { Text = "Both", RowIndex = 1, ColumnSpan = 2 });
+                panel.Items.Add(grid);
+                PanelTests.Settle(panel);
+                int offset = panel.GetItemBounds(box).Left - panel.GetItemBounds(label).Left;
+
+                foreach (int width in new[] { 300, 700 })
+                {
+                    form.Width = width;
+                    PanelTests.Settle(panel);
+                    Assert.Equal(offset, panel.GetItemBounds(box).Left - panel.GetItemBounds(label).Left);
+                }
+            }
+        }
+
+        [Fact]
         public void AFlowPanelWrapsItsItemsWithItsSpacingInThePanelsWidth()
         {
             using (var form = new Form { Width = 400, Height = 300 })

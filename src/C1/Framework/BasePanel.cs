@@ -160,6 +160,9 @@ namespace C1.Framework
                         child.SetSize(child.Width, space);
                     }
                     child.RelayoutInPlace(g);
+                    // Measured again from its content at the parent's next layout, not at this
+                    // spread size.
+                    child.SetFlags(ElementFlags.Dirty, true, false);
                 }
             }
             int own = horizontal ? child.Width : child.Height;

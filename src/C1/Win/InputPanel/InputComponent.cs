@@ -669,6 +669,7 @@ namespace C1.Win.InputPanel
 				if (_visibility != value)
 				{
 					_visibility = value;
+					_element.Visible = value == Visibility.Visible;
 					NotifyOwnerItemsChanged();
 				}
 			}
