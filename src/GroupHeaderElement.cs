@@ -545,7 +545,7 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
             for (; parentIndex < children.Count; parentIndex++)
             {
                 var child = children[parentIndex] as XInputElement;
-                if (child != null && child.TestKeyMatch(false))
+                if (child != null && child.TestKeyMatch(true))
                 {
                     return true;
                 }

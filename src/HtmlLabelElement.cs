@@ -223,16 +223,16 @@ internal class HtmlLabelElement : XInputElement
             if (parentIndex < children.Count - 1)
             {
                 var tester = children[parentIndex + 1] as XInputElement;
-                if (tester != null && tester.TestKeyMatch(false))
+                if (tester != null && tester.TestKeyMatch(true))
                 {
                     return true;
                 }
             }
             // look in prev
-            if (parentIndex > 1)
+            if (parentIndex > 0)
             {
                 var tester = children[parentIndex - 1] as XInputElement;
-                if (tester != null && tester.TestKeyMatch(false))
+                if (tester != null && tester.TestKeyMatch(true))
                 {
                     return true;
                 }

@@ -171,7 +171,7 @@ internal class InputLabelElement : XInputElement
             if (index < elementList.Count - 1)
             {
                 XInputElement a2 = elementList[index + 1] as XInputElement;
-                if ((a2 != null && a2.TestKeyMatch(false)))
+                if ((a2 != null && a2.TestKeyMatch(true)))
                 {
                     return true;
                 }
@@ -179,7 +179,7 @@ internal class InputLabelElement : XInputElement
             if (index > 0)
             {
                 XInputElement a3 = elementList[index - 1] as XInputElement;
-                if ((a3 != null && a3.TestKeyMatch(false)))
+                if ((a3 != null && a3.TestKeyMatch(true)))
                 {
                     return true;
                 }

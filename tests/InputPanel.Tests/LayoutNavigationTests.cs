@@ -37,6 +37,15 @@ namespace InputPanel.Tests
                 OnClick(e);
                 OnMouseClick(e);
             }
+            internal void Down(Point p)
+            {
+                Hover(p);
+                OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
+            }
+            internal void DragTo(Point p)
+            {
+                OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, p.X, p.Y, 0));
+            }
             internal void DoubleClick(Point p)
             {
                 Click(p);
@@ -102,6 +111,61 @@ namespace InputPanel.Tests
                 Assert.Empty(clicked);
                 panel.Click(new Point(r.Left + 4, r.Top + r.Height / 2));
                 Assert.Equal(new[] { "http://go/ _blank" }, clicked);
+            }
+        }
+
+        [Fact]
+        public void ShiftTabFromAFirstTextBoxMovesToTheControlBeforeThePanel()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var before = new TextBox { Dock = DockStyle.Top };
+                form.Controls.Add(before);
+                var panel = Create(form);
+                form.Controls.Add(new TextBox { Dock = DockStyle.Bottom });
+                panel.BringToFront();
+                var first = new InputTextBox();
+                panel.Items.Add(first);
+                panel.Items.Add(new InputTextBox());
+                PanelTests.Settle(panel);
+
+                Assert.True(first.Focus());
+                panel.Press(Keys.Shift | Keys.Tab);
+                Assert.True(before.Focused);
+                Assert.Null(panel.FocusedComponent);
+            }
+        }
+
+        [Fact]
+        public void TabAndAMnemonicScrollTheComponentTheyFocusIntoView()
+        {
+            using (var form = new Form { Width = 300, Height = 150 })
+            {
+                var panel = Create(form);
+                var top = new InputTextBox { Break = BreakType.Row };
+                var low = new InputTextBox { Break = BreakType.Row };
+                var zip = new InputTextBox();
+                panel.Items.Add(top);
+                for (int i = 0; i < 16; i++)
+                {
+                    if (i == 8)
+                        panel.Items.Add(low);
+                    panel.Items.Add(new InputLabel { Text = "Label " + i, Break = BreakType.Row });
+                }
+                panel.Items.Add(new InputLabel { Text = "&Zip:", Break = BreakType.None });
+                panel.Items.Add(zip);
+                PanelTests.Settle(panel);
+                Assert.True(top.Focus());
+
+                panel.Press(Keys.Tab);
+                Assert.Same(low, panel.FocusedComponent);
+                Rectangle r = panel.GetItemBounds(low);
+                Assert.True(r.Top >= 0 && r.Bottom <= panel.ClientSize.Height, r + " " + panel.ClientSize);
+
+                Assert.True(panel.Mnemonic('z'));
+                Assert.Same(zip, panel.FocusedComponent);
+                r = panel.GetItemBounds(zip);
+                Assert.True(r.Top >= 0 && r.Bottom <= panel.ClientSize.Height, r + " " + panel.ClientSize);
             }
         }
 
@@ -224,6 +288,22 @@ namespace InputPanel.Tests
                 Assert.True(panel.Mnemonic('g'));
                 Assert.Equal(1, clicks);
                 Assert.False(panel.Mnemonic('z'));
+            }
+        }
+
+        [Fact]
+        public void AnHtmlLabelsMnemonicFocusesTheFieldBeforeItWhenNoneFollows()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var panel = Create(form);
+                var box = new InputTextBox { Break = BreakType.None };
+                panel.Items.Add(box);
+                panel.Items.Add(new InputHtmlLabel { Text = "&Zip" });
+                PanelTests.Settle(panel);
+
+                Assert.True(panel.Mnemonic('z'));
+                Assert.Same(box, panel.FocusedComponent);
             }
         }
 
@@ -621,6 +701,26 @@ namespace InputPanel.Tests
                 int down = panel.ScrollPosition.Y;
                 panel.Click(new Point(right, 2 + bar / 2));
                 Assert.True(panel.ScrollPosition.Y > down, panel.ScrollPosition.ToString());
+            }
+        }
+
+        [Fact]
+        public void DraggingTheScrollBarsThumbScrollsTheContentAndBack()
+        {
+            using (var form = new Form { Width = 300, Height = 150 })
+            {
+                var panel = Create(form);
+                for (int i = 0; i < 20; i++)
+                    panel.Items.Add(new InputLabel { Text = "Label " + i, Break = BreakType.Row });
+                PanelTests.Settle(panel);
+                int bar = SystemInformation.VerticalScrollBarWidth;
+                var thumb = new Point(panel.GetScrollPanelWidth() + bar / 2 + 2, 2 + bar + 3);
+
+                panel.Down(thumb);
+                panel.DragTo(new Point(thumb.X, thumb.Y + 40));
+                Assert.True(panel.ScrollPosition.Y < -40, panel.ScrollPosition.ToString());
+                panel.DragTo(thumb);
+                Assert.Equal(0, panel.ScrollPosition.Y);
             }
         }
 

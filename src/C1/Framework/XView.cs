@@ -990,8 +990,8 @@ namespace C1.Framework
         }
 
         /// <summary>
-        /// Moves the element focus to the next (or previous) focusable tab stop in tree order.
-        /// Returns false when there is none left in that direction.
+        /// Moves the element focus to the next (or previous) focusable tab stop in tree order and
+        /// scrolls it into view. Returns false when there is none left in that direction.
         /// </summary>
         internal bool SelectNextElement(bool forward)
         {
@@ -1013,6 +1013,11 @@ namespace C1.Framework
                 if (next != _focused)
                 {
                     Focus(next);
+                    ScrollablePanel scroller = next.GetParentOfType(typeof(ScrollablePanel)) as ScrollablePanel;
+                    if (scroller != null && _focused == next)
+                    {
+                        scroller.ScrollIntoView(next);
+                    }
                     return _focused == next;
                 }
                 i += forward ? 1 : -1;
@@ -1030,6 +1035,13 @@ namespace C1.Framework
             if (_handleElementFocus && (keyData == Keys.Tab || keyData == (Keys.Shift | Keys.Tab)))
             {
                 if (SelectNextElement(keyData == Keys.Tab))
+                {
+                    return true;
+                }
+                // Backward from a control hosted in the view the form would select the view, its
+                // parent, which gives the focus straight back: the move starts at the view.
+                if (keyData != Keys.Tab && ContainsFocus && !Focused && TopLevelControl != null
+                    && TopLevelControl.SelectNextControl(this, false, true, true, true))
                 {
                     return true;
                 }

@@ -650,7 +650,7 @@ namespace C1.Win.InputPanel
                 _more.Children.Add(new ArrowElement(vertical ? StyleGlyph.ArrowDown : StyleGlyph.ArrowRight));
                 _less.Click += delegate { Step(-_owner.InputPanel.Zoom(WheelStep)); };
                 _more.Click += delegate { Step(_owner.InputPanel.Zoom(WheelStep)); };
-                _thumb = new Element();
+                _thumb = new ThumbElement();
                 _thumb.HitTestable = true;
                 Children.Add(_less);
                 Children.Add(_more);
@@ -856,6 +856,27 @@ namespace C1.Win.InputPanel
             public override bool OnMouseWheel(MouseEventArgs e)
             {
                 return _owner.OnMouseWheel(e);
+            }
+
+            /// <summary>
+            /// The thumb: lit under the pointer, it hands presses and drags on to its bar.
+            /// </summary>
+            private class ThumbElement : Element
+            {
+                public override void OnMouseDown(MouseEventArgs e)
+                {
+                    Parent.OnMouseDown(e);
+                }
+
+                public override void OnMouseMove(MouseEventArgs e)
+                {
+                    Parent.OnMouseMove(e);
+                }
+
+                public override void OnMouseUp(MouseEventArgs e)
+                {
+                    Parent.OnMouseUp(e);
+                }
             }
 
             /// <summary>
