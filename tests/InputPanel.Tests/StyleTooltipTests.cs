@@ -241,6 +241,49 @@ namespace InputPanel.Tests
     
 
         [Fact]
+        public void AComponentsToolTipShowsOverTheTypingPartOfItsBoxAndHidesWhenThePointerLeaves()
+        {
+            using (var form = new Form { Width = 400, Height = 300 })
+            {
+                var panel = PanelTests.CreatePanel<PanelTests.TestPanel>(form);
+                panel.ToolTipSettings.InitialDelay = 50;
+                panel.ToolTipSettings.ShowAlways = true;
+                var name = new InputTextBox { ToolTipText = "Your full name", Width = 150 };
+                var age = new InputNumericBox { ToolTipText = "Your age", Width = 150 };
+                panel.Items.Add(name);
+                panel.Items.Add(age);
+                PanelTests.Settle(panel);
+
+                foreach (InputComponent box in new InputComponent[] { name, age })
+                {
+                    Point p = PanelTests.Center(panel.GetItemBounds(box));
+                    Control typing = panel.GetChildAtPoint(p);
+                    Assert.NotNull(typing);
+                    Cursor.Position = panel.PointToScreen(p);
+                    Form tip = null;
+                    DateTime end = DateTime.UtcNow.AddSeconds(3);
+                    while (tip == null && DateTime.UtcNow < end)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(10);
+                        tip = FindTooltipWindow(form);
+                    }
+                    Assert.NotNull(tip);
+                    Assert.Equal(box.ToolTipText, ((C1.Framework.Html.HtmlElement)((XView)tip.Controls[0]).Element).Html);
+
+                    Cursor.Position = panel.PointToScreen(new Point(panel.Width - 5, panel.Height - 5));
+                    end = DateTime.UtcNow.AddSeconds(3);
+                    while (tip.Visible && DateTime.UtcNow < end)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(10);
+                    }
+                    Assert.False(tip.Visible);
+                }
+            }
+        }
+
+        [Fact]
         public void ANavigatorButtonShowsItsOwnToolTipWhenThePointerRestsOnIt()
         {
             using (var form = new Form { Width = 400, Height = 300 })

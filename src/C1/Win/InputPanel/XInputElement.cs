@@ -1200,6 +1200,12 @@ namespace C1.Win.InputPanel
             if (panel != null)
             {
                 panel.HandleComponentMouseMove(_component, ToPanel(panel, e, source));
+                // The pointer is over the hosted control, not the panel: it carries the tooltip.
+                string text = _component.IsToolTipEnabled ? HoverToolTipText : string.Empty;
+                if (source != null && panel.GetToolTip(source) != text)
+                {
+                    panel.SetToolTip(source, text);
+                }
             }
         }
 
