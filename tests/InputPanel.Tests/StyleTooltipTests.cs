@@ -92,6 +92,20 @@ namespace InputPanel.Tests
         }
 
         /// <summary>
+        /// Pumps the messages until <paramref name="done"/> holds or the time is up.
+        /// </summary>
+        private static bool PumpUntil(Func<bool> done, int milliseconds)
+        {
+            DateTime end = DateTime.UtcNow.AddMilliseconds(milliseconds);
+            while (!done() && DateTime.UtcNow < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            return done();
+        }
+
+        /// <summary>
         /// Presses on the link of a shown tooltip as WinForms delivers a press to its view.
         /// </summary>
         private static void ClickLink(Form tip)
@@ -224,21 +238,13 @@ namespace InputPanel.Tests
                 panel.Hover(p);
 
                 Form tip = null;
-                DateTime end = DateTime.UtcNow.AddSeconds(3);
-                while (tip == null && DateTime.UtcNow < end)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(10);
-                    tip = FindTooltipWindow(form);
-                }
-                Assert.NotNull(tip);
+                Assert.True(PumpUntil(() => (tip = FindTooltipWindow(form)) != null, 3000));
                 var html = (C1.Framework.Html.HtmlElement)((XView)tip.Controls[0]).Element;
                 Assert.Equal("Saves the record", html.Html);
                 Assert.Equal(Color.FromArgb(255, 240, 200), html.Style.BackColor);
                 panel.GetEffectiveTooltip().Hide();
             }
         }
-    
 
         [Fact]
         public void AComponentsToolTipShowsOverTheTypingPartOfItsBoxAndHidesWhenThePointerLeaves()
@@ -261,24 +267,11 @@ namespace InputPanel.Tests
                     Assert.NotNull(typing);
                     Cursor.Position = panel.PointToScreen(p);
                     Form tip = null;
-                    DateTime end = DateTime.UtcNow.AddSeconds(3);
-                    while (tip == null && DateTime.UtcNow < end)
-                    {
-                        Application.DoEvents();
-                        System.Threading.Thread.Sleep(10);
-                        tip = FindTooltipWindow(form);
-                    }
-                    Assert.NotNull(tip);
+                    Assert.True(PumpUntil(() => (tip = FindTooltipWindow(form)) != null, 3000));
                     Assert.Equal(box.ToolTipText, ((C1.Framework.Html.HtmlElement)((XView)tip.Controls[0]).Element).Html);
 
                     Cursor.Position = panel.PointToScreen(new Point(panel.Width - 5, panel.Height - 5));
-                    end = DateTime.UtcNow.AddSeconds(3);
-                    while (tip.Visible && DateTime.UtcNow < end)
-                    {
-                        Application.DoEvents();
-                        System.Threading.Thread.Sleep(10);
-                    }
-                    Assert.False(tip.Visible);
+                    Assert.True(PumpUntil(() => !tip.Visible, 3000));
                 }
             }
         }
@@ -312,13 +305,7 @@ namespace InputPanel.Tests
                     Point p = new Point(x, r.Top + r.Height / 2);
                     Cursor.Position = panel.PointToScreen(p);
                     panel.Hover(p);
-                    DateTime end = DateTime.UtcNow.AddMilliseconds(120);
-                    while (tip == null && DateTime.UtcNow < end)
-                    {
-                        Application.DoEvents();
-                        System.Threading.Thread.Sleep(10);
-                        tip = FindTooltipWindow(form);
-                    }
+                    PumpUntil(() => (tip = FindTooltipWindow(form)) != null, 120);
                 }
                 Assert.NotNull(tip);
                 var html = (C1.Framework.Html.HtmlElement)((XView)tip.Controls[0]).Element;
