@@ -263,8 +263,7 @@ namespace InputPanel.Tests
                 foreach (InputComponent box in new InputComponent[] { name, age })
                 {
                     Point p = PanelTests.Center(panel.GetItemBounds(box));
-                    Control typing = panel.GetChildAtPoint(p);
-                    Assert.NotNull(typing);
+                    Assert.NotNull(panel.GetChildAtPoint(p));
                     Cursor.Position = panel.PointToScreen(p);
                     Form tip = null;
                     Assert.True(PumpUntil(() => (tip = FindTooltipWindow(form)) != null, 3000));
