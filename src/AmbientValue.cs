@@ -76,6 +76,8 @@ internal class AmbientValue<T>
 		// This cached copy is not what GetValue returns while the value is unset; the ancestors
 		// are queried again on each read.
 		this.value = AmbientValue<T>.GetAmbientValue(this.control, this.propertyName, this.defaultValue);
+
+		AmbientValue<T>.NotifyChildren(this.control, this.propertyName);
 	}
 
 	#endregion

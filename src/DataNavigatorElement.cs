@@ -997,6 +997,8 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 			case InputNavigatorButton.Edit: return editButton.Enabled;
 			case InputNavigatorButton.Apply: return applyButton.Enabled;
 			case InputNavigatorButton.Cancel: return cancelButton.Enabled;
+			case InputNavigatorButton.Save: return saveButton.Enabled;
+			case InputNavigatorButton.Reload: return reloadButton.Enabled;
 		}
 		return true;
 	}

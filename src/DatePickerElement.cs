@@ -1024,7 +1024,7 @@ internal class DatePickerElement : InputElementBase
 			this.ParseYear();
 			// Stepping keeps the year within 2..9999. Increment stops at 9999 and Decrement stops
 			// at 2.
-			if (base.state.year < 9998)
+			if (base.state.year < 9999)
 			{
 				base.state.year++;
 				base.state.isModified = true;

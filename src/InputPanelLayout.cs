@@ -273,7 +273,7 @@ internal class InputPanelLayout : BasePanel
         {
             Size size = Size;
             size.Width += ((Element)inputPanel).Style.Margins.Width + ((Element)inputPanel).Style.Padding.Width + inputPanel.InputPanel.Padding.Size.Width;
-            size.Height += ((Element)inputPanel).Style.Margins.Width + ((Element)inputPanel).Style.Padding.Width + inputPanel.InputPanel.Padding.Size.Width;
+            size.Height += ((Element)inputPanel).Style.Margins.Height + ((Element)inputPanel).Style.Padding.Height + inputPanel.InputPanel.Padding.Size.Height;
             if (size != ((Control)inputPanel.InputPanel).Size)
             {
                 inputPanel.InputPanel.SetSizeInternal(size);

@@ -429,8 +429,7 @@ internal class InputTrackBarElement : XInputElement
 	{
         C1InputPanel panel = InputComponent.InputPanel;
 		if (panel == null) return;
-        // Domain is zero when minimum equals maximum. The division then gives a non-finite result,
-        // so the cast to int below has no meaningful value.
+        // Domain is zero when minimum equals maximum. The thumb then stays at the start.
         int domain = _maxIndex - _minIndex;
 		double linearCoefficient;
 		double size;
@@ -443,7 +442,8 @@ internal class InputTrackBarElement : XInputElement
 			// travel 200, range 0..10 and value 5, the padding is 100.
 			linearCoefficient = _panel.Width - _panel.Style.Margins.Width - _buttonMinus.Width - _buttonPlus.Width - currentPosition;
 			size = (this._currentIndex - _minIndex) * linearCoefficient;
-			size /= (double)domain;
+			if (domain != 0)
+				size /= (double)domain;
 			currentPosition = (int)(size);
 			padding = new Thickness(currentPosition, 0, 0, 0);
 		}
@@ -454,7 +454,8 @@ internal class InputTrackBarElement : XInputElement
 			// Vertical measures from the maximum, so higher values sit nearer the top, next to the
 			// plus button.
 			size = (_maxIndex - this._currentIndex) * linearCoefficient;
-			size = size / (double)domain;
+			if (domain != 0)
+				size = size / (double)domain;
 			currentPosition = (int)(size);
 			padding = new Thickness(0, currentPosition, 0, 0);
 		}
@@ -526,9 +527,9 @@ internal class InputTrackBarElement : XInputElement
 				return;
 			while ((int)(domain - tick) >= 0)
 			{
-				// Vertical ticks advance downward from the top edge. Tick spacing is even, so
-				// their spacing stays consistent with the inverted thumb position.
-				int y = offsetY + (int)(linearCoefficient * tick);
+				// Vertical ticks are counted from the minimum at the bottom, as the inverted
+				// thumb position is.
+				int y = offsetY + (int)(linearCoefficient * (domain - tick));
 				y = sliderBounds.Y + y;
 				y -= height >> 1;
 				if (!sliderElementBounds.Contains(x, y)

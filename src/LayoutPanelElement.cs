@@ -43,6 +43,7 @@ internal abstract class LayoutPanelElement : XInputElement
             bounds.Inflate(num, num);
             System.Windows.Forms.ControlPaint.DrawBorder(a, bounds, SystemColors.ControlDark, ButtonBorderStyle.Dashed);
             a.Clip = clip;
+            clip.Dispose();
         }
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
@@ -205,8 +206,31 @@ namespace InputPanel.Tests
             }
         }
 
+        public class Fruit
+        {
+            public string Name { get; set; }
+            public string Code { get; set; }
+        }
+
+        /// <summary>A binding target that refuses the code "x".</summary>
+        public class Pick
+        {
+            private string _code;
+
+            public string Code
+            {
+                get { return _code; }
+                set
+                {
+                    if (value == "x")
+                        throw new ArgumentException(value);
+                    _code = value;
+                }
+            }
+        }
+
         [Fact]
-        public void AListOfStringsBecomesTheItemsAndKeysSelectFromIt()
+        public void ADataSourceBecomesTheItemsAndKeysSelectFromIt()
         {
             using (var form = new Form { Width = 400, Height = 300 })
             {
@@ -226,6 +250,36 @@ namespace InputPanel.Tests
                 panel.Key(Keys.Up);
                 Assert.Equal("Green", combo.SelectedItem);
                 Assert.Equal("Green", combo.Text);
+
+                // A list whose first element is null needs a DisplayMember, as a list of objects does.
+                var unnamed = new object[] { null, "Red" };
+                combo.DataSource = unnamed;
+                Assert.Same(unnamed, combo.DataSource);
+
+                var rows = new BindingList<Fruit>
+                {
+                    new Fruit { Name = "Apple", Code = "a" },
+                    new Fruit { Name = "Kiwi", Code = "x" },
+                    new Fruit { Name = "Unknown" }
+                };
+                combo.DataSource = rows;
+                combo.DisplayMember = "Name";
+                combo.ValueMember = "Code";
+                var pick = new Pick();
+                combo.DataBindings.Add("Text", new Fruit(), "Name");
+                combo.DataBindings.Add("SelectedValue", pick, "Code");
+                // A value that the bound source refuses is not kept as the selected value.
+                Assert.Throws<ArgumentException>(() => combo.SelectedIndex = 1);
+                combo.SelectedIndex = 0;
+                Assert.Equal("a", combo.SelectedValue);
+                Assert.Equal("a", pick.Code);
+
+                // A row whose value is null stays selected until the list changes.
+                combo.DataBindings.Clear();
+                combo.SelectedIndex = 2;
+                Assert.Null(combo.SelectedValue);
+                rows.Add(new Fruit { Name = "Cherry", Code = "c" });
+                Assert.Equal(4, combo.Items.Count);
             }
         }
 

@@ -621,6 +621,13 @@ namespace InputPanel.Tests
                 after = panel.GetItemBounds(button);
                 Assert.True(panel.Width >= after.Right && panel.Width < after.Right + 30, panel.Size + " " + after);
                 Assert.True(panel.Height >= after.Bottom && panel.Height < after.Bottom + 30, panel.Size + " " + after);
+
+                // The height takes the vertical padding, whatever the horizontal one is.
+                panel.Padding = new Padding(0, 40, 0, 0);
+                panel.PerformLayout();
+                Application.DoEvents();
+                after = panel.GetItemBounds(button);
+                Assert.True(panel.Height >= after.Bottom && panel.Height < after.Bottom + 30, panel.Size + " " + after);
             }
         }
 

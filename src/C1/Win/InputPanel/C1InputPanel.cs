@@ -238,6 +238,9 @@ namespace C1.Win.InputPanel
 					_xInputPanel = null;
 				}
 
+				// A shared image list no longer holds this panel's handlers.
+				ImageList = null;
+
 				// The style is disposed only when the panel owns it. A shared style just loses
 				// this panel's StyleChanged handler.
 				DisposeStyle();

@@ -448,7 +448,7 @@ namespace C1.Win.InputPanel
 							// this way they could just have a DataSource set to a string[]
 							// and not have to bother with DisplayMember...
 							object value = arr.GetValue(0);
-							if (value is string || value.GetType().IsValueType)
+							if (value is string || (value != null && value.GetType().IsValueType))
 								checkMember = false;
 						}
 					}
@@ -483,8 +483,12 @@ namespace C1.Win.InputPanel
 							_bindingMemberInfo = new BindingMemberInfo("");
 							_valueBindingMemberInfo = new BindingMemberInfo("");
 							_toolTipBindingMemberInfo = new BindingMemberInfo("");
-							if (checkMember)
-								_dataManager = null;								
+							if (checkMember && _dataManager != null)
+							{
+								_dataManager.ListChanged -= new ListChangedEventHandler(this.itemsListChanged);
+								_dataManager.PositionChanged -= new EventHandler(this.MetaListPositionChanged);
+								_dataManager = null;
+							}
 						}
 						else
 						{
@@ -739,7 +743,7 @@ namespace C1.Win.InputPanel
 
 		/// <summary>
 		/// Regenerates every option from the bound list, with display text and tooltip. The pending
-		/// value is then selected again, or the selection is cleared if that value is DBNull.
+		/// value is then selected again, or the selection is cleared if that value is null or DBNull.
 		/// </summary>
 		internal void RebuildItems()
 		{
@@ -755,7 +759,7 @@ namespace C1.Win.InputPanel
 				Element.RebuildItemList();
 				if (_valuePropDesc != null)
 				{
-					if (_valueBeforeBindingUpdate is DBNull)
+					if (_valueBeforeBindingUpdate == null || _valueBeforeBindingUpdate is DBNull)
 						SelectedIndex = -1;
 					else
 						SelectedIndex = FindStringExactIndex(_valueBeforeBindingUpdate);
@@ -1477,8 +1481,14 @@ namespace C1.Win.InputPanel
 							// If the change comes from the panel, write the value back
 							// to the data source.
 							_selectedValueChanged = selected;
-							bind.WriteValue();
-							_selectedValueChanged = null;
+							try
+							{
+								bind.WriteValue();
+							}
+							finally
+							{
+								_selectedValueChanged = null;
+							}
 						}
 					}
 					NotifySelectedValueChanged();
