@@ -340,7 +340,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 
 			case "NormalText":
 				// Text colors follow the same priority as ButtonInner, except that disabled text
-				// skips the n_.c mapping.
+				// skips the StyleFactory.AdjustForeColor mapping.
 				if( elem.IsPressed )
 				{
 					ds.ForeColor = InputComponent.StyleFactory.AdjustForeColor(cSet[StyleColor.ButtonPressedText]);

@@ -57,7 +57,7 @@ internal class ComboDropPanel : DropDownBase
 	internal MenuItemElement Host
 	{
 		// The cast assumes the base owner is always the MenuItemElement passed to the constructor.
-		get { return (MenuItemElement)base.af_; }
+		get { return (MenuItemElement)base.Owner; }
 	}
 
 	internal ElementList ColumnElements
@@ -126,7 +126,7 @@ internal class ComboDropPanel : DropDownBase
 				Children.Add(_menuGrip);
 			}
 
-			a();
+			RefreshLayout();
 		}
 	}
 

@@ -18,7 +18,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 	private RowPanel rightPanel;
 
 	// 첫 항목 이동 버튼
-	private NavigatorButton2 moveFirstButton;
+	private NavigatorButton moveFirstButton;
 	// 이전 항목으로 이동 버튼
 	private RepeatNavigatorButton movePreviousButton;
 	private NavigatorSeparator positionLeadSeparator;
@@ -34,26 +34,26 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 	// 다음 항목으로 이동 버튼
 	private RepeatNavigatorButton moveNextButton;
 	// 끝 항목 이동 버튼
-	private NavigatorButton2 moveLastButton;
+	private NavigatorButton moveLastButton;
 	private NavigatorSeparator moveSeparator;
 
 	// 항목 추가 버튼
-	private NavigatorButton2 addNewButton;
+	private NavigatorButton addNewButton;
 	// 항목 삭제 버튼
-	private NavigatorButton2 deleteButton;
+	private NavigatorButton deleteButton;
 	// 항목 편집 버튼
-	private NavigatorButton2 editButton;
+	private NavigatorButton editButton;
 	private NavigatorSeparator editSeparator;
 	// 항목 적용 버튼
-	private NavigatorButton2 applyButton;
+	private NavigatorButton applyButton;
 	// 항목 취소 버튼
-	private NavigatorButton2 cancelButton;
+	private NavigatorButton cancelButton;
 	private NavigatorSeparator saveSeparator;
 
 	// 저장 버튼
-	private NavigatorButton2 saveButton;
+	private NavigatorButton saveButton;
 	// 다시 불러오기 버튼
-	private NavigatorButton2 reloadButton;
+	private NavigatorButton reloadButton;
 
 	// 각 버튼의 이미지 요소
 	private ImageStyleElement moveFirstImage;
@@ -120,7 +120,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		positionPanel = new RowPanel();
 		rightPanel = new RowPanel();
 
-		moveFirstButton = new NavigatorButton2(this, InputNavigatorButton.MoveFirst);
+		moveFirstButton = new NavigatorButton(this, InputNavigatorButton.MoveFirst);
 		movePreviousButton = new RepeatNavigatorButton(this, InputNavigatorButton.MovePrevious);
 		positionLeadSeparator = new NavigatorSeparator(this);
 
@@ -131,19 +131,19 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		countSeparator = new NavigatorSeparator(this);
 
 		moveNextButton = new RepeatNavigatorButton(this, InputNavigatorButton.MoveNext);
-		moveLastButton = new NavigatorButton2(this, InputNavigatorButton.MoveLast);
+		moveLastButton = new NavigatorButton(this, InputNavigatorButton.MoveLast);
 		moveSeparator = new NavigatorSeparator(this);
 
-		addNewButton = new NavigatorButton2(this, InputNavigatorButton.AddNew);
-		deleteButton = new NavigatorButton2(this, InputNavigatorButton.Delete);
-		editButton = new NavigatorButton2(this, InputNavigatorButton.Edit);
+		addNewButton = new NavigatorButton(this, InputNavigatorButton.AddNew);
+		deleteButton = new NavigatorButton(this, InputNavigatorButton.Delete);
+		editButton = new NavigatorButton(this, InputNavigatorButton.Edit);
 		editSeparator = new NavigatorSeparator(this);
-		applyButton = new NavigatorButton2(this, InputNavigatorButton.Apply);
-		cancelButton = new NavigatorButton2(this, InputNavigatorButton.Cancel);
+		applyButton = new NavigatorButton(this, InputNavigatorButton.Apply);
+		cancelButton = new NavigatorButton(this, InputNavigatorButton.Cancel);
 		saveSeparator = new NavigatorSeparator(this);
 
-		saveButton = new NavigatorButton2(this, InputNavigatorButton.Save);
-		reloadButton = new NavigatorButton2(this, InputNavigatorButton.Reload);
+		saveButton = new NavigatorButton(this, InputNavigatorButton.Save);
+		reloadButton = new NavigatorButton(this, InputNavigatorButton.Reload);
 
 		// These three start hidden to match the false defaults of editVisible, saveVisible and
 		// reloadVisible.
@@ -1777,12 +1777,12 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 	}
 
 	// 일반 버튼
-	internal class NavigatorButton2 : ButtonElement, IToolTipElement, INavigatorStyleable
+	internal class NavigatorButton : ButtonElement, IToolTipElement, INavigatorStyleable
 	{
 		private DataNavigatorElement owner;
 		private InputNavigatorButton button;
 
-		internal NavigatorButton2(DataNavigatorElement owner, InputNavigatorButton button)
+		internal NavigatorButton(DataNavigatorElement owner, InputNavigatorButton button)
 		{
 			this.owner = owner;
 			this.button = button;

@@ -1395,7 +1395,7 @@ internal class DatePickerElement : InputElementBase
 
 	internal override DropDownBase CreateDropDown()
 	{
-		return new DatePickerDropDown2(this);
+		return new DatePickerDropDown(this);
 	}
 
 	internal override PopupFormBase CreatePopupForm()
@@ -1656,11 +1656,11 @@ internal class DatePickerElement : InputElementBase
 		}
 	}
 
-	private DatePickerDropDown2 DropDown
+	private DatePickerDropDown DropDown
 	{
 		get
 		{
-			return (DatePickerDropDown2)base.DropPanel;
+			return (DatePickerDropDown)base.DropPanel;
 		}
 	}
 

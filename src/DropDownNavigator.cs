@@ -220,9 +220,9 @@ partial class DropDownNavigator
 		{
 			ie = ((ButtonItem)el).InnerPanel;
 		}
-		else if (el is EditElement)
+		else if (el is SplitButtonElement)
 		{
-			ie = ((EditElement)el).DropDownElement;
+			ie = ((SplitButtonElement)el).DropDownElement;
 		}
 		else if (el is MenuItemElement)
 		{
@@ -617,9 +617,9 @@ partial class DropDownNavigator
 				{
 					item = ((MenuItemAdapter)hovered).Element;
 				}
-				else if (hovered is LinkElement)
+				else if (hovered is MainButtonPanel)
 				{
-					item = ((LinkElement)hovered).Owner;
+					item = ((MainButtonPanel)hovered).Owner;
 				}
 				if (item != null)
 				{

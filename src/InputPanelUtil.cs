@@ -636,7 +636,7 @@ internal class InputTextElement : C1.Framework.TextBoxElement
 
 		if (IsHot != ((flags & ElementFlags.Hot) == ElementFlags.Hot))
 		{
-			IRefreshable xtb = m_ParentElement as IRefreshable;
+			InputTextBoxElement xtb = m_ParentElement as InputTextBoxElement;
 			if (xtb != null)
 			{
 				xtb.InvalidateElement();

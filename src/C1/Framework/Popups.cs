@@ -47,7 +47,7 @@ namespace C1.Framework
         /// <summary>
         /// The element the drop-down belongs to.
         /// </summary>
-        internal Element af_
+        internal Element Owner
         {
             get { return _owner; }
         }
@@ -63,7 +63,7 @@ namespace C1.Framework
         /// <summary>
         /// Lays the drop-down out again after its children changed and repaints its popup.
         /// </summary>
-        internal void a()
+        internal void RefreshLayout()
         {
             SetDirty();
             XView view = HostControl as XView;

@@ -17,7 +17,7 @@ namespace C1.Win.InputPanel
         /// <summary>
         /// Header row with year and month arrows placed on both sides of the month and year title.
         /// </summary>
-        private class CalendarHeader2 : BasePanel
+        private class CalendarHeader : BasePanel
         {
             private CalendarPanel calendar;
 
@@ -33,7 +33,7 @@ namespace C1.Win.InputPanel
 
             private YearNavButton nextYearButton;
 
-            public CalendarHeader2(CalendarPanel calendar)
+            public CalendarHeader(CalendarPanel calendar)
             {
                 this.calendar = calendar;
                 this.prevMonthButton = new MonthNavButton(calendar, -1);
@@ -406,13 +406,13 @@ namespace C1.Win.InputPanel
         /// A day cell showing the day number of its date. It can be clicked but never takes focus,
         /// so keyboard focus stays on the calendar.
         /// </summary>
-        internal class DayCell2 : ValueElement
+        internal class DayCell : ValueElement
         {
             private CalendarPanel calendar;
 
             private DateTime date;
 
-            public DayCell2(CalendarPanel calendar)
+            public DayCell(CalendarPanel calendar)
             {
                 this.calendar = calendar;
                 base.HitTestable = true;
@@ -503,7 +503,7 @@ namespace C1.Win.InputPanel
             }
         }
 
-        private CalendarHeader2 header;
+        private CalendarHeader header;
 
         private RowPanel bottomRow;
 
@@ -521,7 +521,7 @@ namespace C1.Win.InputPanel
             this.ShowFocusRectangle = false;
             this.HitTestable = true;
             this.Focusable = true;
-            this.header = new CalendarHeader2(this);
+            this.header = new CalendarHeader(this);
             this.bottomRow = new RowPanel();
             this.todayButton = new TodayButton(this);
             this.bottomRow.Children.Add(this.todayButton);
@@ -537,7 +537,7 @@ namespace C1.Win.InputPanel
                 for (int k = 0; k < 7; k++)
                 {
                     RowPanel cellPanel = new RowPanel();
-                    cellPanel.Children.Add(new DayCell2(this));
+                    cellPanel.Children.Add(new DayCell(this));
                     base[j, k].Element = cellPanel;
                 }
             }
@@ -604,7 +604,7 @@ namespace C1.Win.InputPanel
             {
                 for (int k = 0; k < 7; k++)
                 {
-                    (((RowPanel)base[j, k].Element).Children[0] as DayCell2).Date = day;
+                    (((RowPanel)base[j, k].Element).Children[0] as DayCell).Date = day;
                     day = day.AddDays(1.0);
                 }
             }
@@ -628,7 +628,7 @@ namespace C1.Win.InputPanel
                     style.ForeColor = colorSet[StyleColor.CalendarTextInactive];
                     return true;
                 case "DayCell":
-                    // Children[0] of a DayCell panel is its DayCell2. Pressed beats hover for the
+                    // Children[0] of a DayCell panel is its DayCell. Pressed beats hover for the
                     // background.
                     if (element.Children[0].IsPressed)
                     {
@@ -682,7 +682,7 @@ namespace C1.Win.InputPanel
                 for (int k = 0; k < 7; k++)
                 {
                     RowPanel rowPanel = (RowPanel)base[j, k].Element;
-                    DayCell2 cell = (DayCell2)rowPanel.Children[0];
+                    DayCell cell = (DayCell)rowPanel.Children[0];
                     DateTime dateTime = cell.Date;
                     // Days outside the displayed month use the trailing style, even if they are
                     // today or selected.

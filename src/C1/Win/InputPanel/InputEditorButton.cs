@@ -44,7 +44,7 @@ namespace C1.Win.InputPanel
         {
             get
             {
-                // Outside toggle mode and when editor.ak is false, the checked state is the
+                // Outside toggle mode and when editor.IsDesignMode is false, the checked state is the
                 // pressed state.
                 if (!this.IsToggleMode && !this.editor.IsDesignMode) return base.IsPressed;
                 return this.isChecked;

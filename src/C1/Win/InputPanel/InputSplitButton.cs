@@ -19,7 +19,7 @@ namespace C1.Win.InputPanel
 
 		internal override void CreateInputElement()
 		{
-			XInputElement = new EditElement(this);
+			XInputElement = new SplitButtonElement(this);
 		}
 
 		/// <summary>

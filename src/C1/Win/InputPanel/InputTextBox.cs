@@ -24,7 +24,7 @@ namespace C1.Win.InputPanel
 
 		internal override void CreateInputElement()
 		{
-			XInputElement = new IRefreshable(this);
+			XInputElement = new InputTextBoxElement(this);
 		}
 
 		/// <summary>
@@ -250,9 +250,9 @@ namespace C1.Win.InputPanel
 		/// <summary>
 		/// The element created in CreateInputElement.
 		/// </summary>
-		internal IRefreshable TextElement
+		internal InputTextBoxElement TextElement
 		{
-			get { return (IRefreshable)XInputElement; }
+			get { return (InputTextBoxElement)XInputElement; }
 		}
 	}
 }

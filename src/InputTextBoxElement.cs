@@ -9,7 +9,7 @@ using C1.Win.InputPanel;
 /// Single-line text box element. It keeps a dirty flag and the last committed text: Enter validates
 /// and commits, and Escape restores the committed text.
 /// </summary>
-internal class IRefreshable : XInputElement
+internal class InputTextBoxElement : XInputElement
 {
     private InputTextElement  m_TextBox;
     private HorizontalAlignment _alignment;
@@ -19,9 +19,9 @@ internal class IRefreshable : XInputElement
     /// </summary>
     private string  m_ctlLastValue;
 
-    #region IRefreshable
+    #region InputTextBoxElement
 
-    internal IRefreshable(
+    internal InputTextBoxElement(
         InputTextBox component) : base(component)
     {
     }
@@ -520,5 +520,5 @@ internal class IRefreshable : XInputElement
     }
 #endregion InputTextElement.TextBox events
 
-    #endregion IRefreshable
+    #endregion InputTextBoxElement
 }

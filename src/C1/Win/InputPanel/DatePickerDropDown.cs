@@ -5,11 +5,11 @@ namespace C1.Win.InputPanel
     /// <summary>
     /// The drop-down content of a date picker: the month calendar.
     /// </summary>
-    internal class DatePickerDropDown2 : DropDownBase
+    internal class DatePickerDropDown : DropDownBase
     {
         private CalendarPanel _calendar;
 
-        internal DatePickerDropDown2(DatePickerElement picker)
+        internal DatePickerDropDown(DatePickerElement picker)
             : base(picker)
         {
             _calendar = new CalendarPanel(picker);

@@ -5,17 +5,17 @@ using C1.Framework;
 using C1.Win.InputPanel;
 
 /// <summary>
-/// Split button element. The LinkElement fills the root as the main button and DropDownElement is
+/// Split button element. The MainButtonPanel fills the root as the main button and DropDownElement is
 /// docked to the right as the arrow part. ApplyStyle picks menu or standalone styles depending on
 /// InMenu.
 /// </summary>
-internal class EditElement : MenuItemElement
+internal class SplitButtonElement : MenuItemElement
 {
-    private LinkElement _splitButton;
+    private MainButtonPanel _splitButton;
 
-    #region EditElement
+    #region SplitButtonElement
 
-    internal EditElement(
+    internal SplitButtonElement(
         InputSplitButton component) : base(component)
     {
     }
@@ -27,7 +27,7 @@ internal class EditElement : MenuItemElement
     {
         this.Root = new DockPanel();
 
-        this._splitButton = new LinkElement(this);
+        this._splitButton = new MainButtonPanel(this);
 
         ImageCell = new RowPanel();
 
@@ -55,7 +55,7 @@ internal class EditElement : MenuItemElement
         this.TextCell.Visible = false;
     }
 
-    internal LinkElement ButtonPart
+    internal MainButtonPanel ButtonPart
     {
         get { return _splitButton; }
     }
@@ -588,31 +588,31 @@ internal class EditElement : MenuItemElement
     {
         get { return (InputSplitButton)InputComponent; }
     }
-    #endregion EditElement
+    #endregion SplitButtonElement
 }
 
 /// <summary>
 /// Main button part of the split button. It mirrors its pressed and hot changes onto the owner.
 /// </summary>
-internal class LinkElement : InputComponentPanel
+internal class MainButtonPanel : InputComponentPanel
 {
-    private EditElement _owner;
+    private SplitButtonElement _owner;
     /// <summary>
     /// Set only by a left press on a clickable element. It separates mouse tracking from a pressed
     /// state set by the keyboard.
     /// </summary>
     private bool _pushed;
 
-    #region LinkElement
+    #region MainButtonPanel
 
-    internal LinkElement(
-        EditElement commandOwner)
+    internal MainButtonPanel(
+        SplitButtonElement commandOwner)
         : base(commandOwner.InputComponent)
     {
         this._owner = commandOwner;
     }
 
-    internal EditElement Owner
+    internal SplitButtonElement Owner
     {
         get { return this._owner; }
     }
@@ -675,7 +675,7 @@ internal class LinkElement : InputComponentPanel
 
     protected override void PerformAction()
     {
-        EditElement commandOwner = this._owner;
+        SplitButtonElement commandOwner = this._owner;
 
         // Clickability is checked again, because the action can also be triggered from the
         // keyboard.
@@ -731,5 +731,5 @@ internal class LinkElement : InputComponentPanel
         }
     }
 
-    #endregion LinkElement
+    #endregion MainButtonPanel
 }
