@@ -14,148 +14,147 @@ internal class InputPanelLayout : BasePanel
     private XInputPanel inputPanel;
     private C1.Framework.Style errorStyle;
 
-    internal InputPanelLayout(XInputPanel a)
+    internal InputPanelLayout(XInputPanel panel)
     {
-        inputPanel = a;
+        inputPanel = panel;
         errorStyle = new C1.Framework.Style();
         errorStyle.GradientMode = GradientMode.ForwardDiagonal;
         HitTestable = true;
     }
 
-    public override void Layout(System.Drawing.Graphics a)
+    public override void Layout(System.Drawing.Graphics g)
     {
         // Children are laid out and rows aligned only when marked dirty, so repeated Layout calls
         // stay cheap.
         if (IsDirty)
         {
-            LayoutChildren(a);
+            LayoutChildren(g);
             AlignRows();
             SetDirty(false);
         }
     }
 
-    public override void RenderContent(Graphics a, Rectangle b)
+    public override void RenderContent(Graphics g, Rectangle contentBounds)
     {
-        base.RenderContent(a, b);
-        C1InputPanel a2 = inputPanel.InputPanel;
-        int num = a2.errorThickness;
+        base.RenderContent(g, contentBounds);
+        C1InputPanel panel = inputPanel.InputPanel;
+        int thickness = panel.errorThickness;
         // Error frames are drawn only at run time on a visible panel and when a non-zero thickness
         // is set.
-        if (((Control)a2).Visible && !a2.IsDesignMode && num != 0)
+        if (panel.Visible && !panel.IsDesignMode && thickness != 0)
         {
-            errorStyle.BackColor = a2.errorColor;
+            errorStyle.BackColor = panel.errorColor;
             errorStyle.Corners = Corners.Empty;
-            foreach (object current in Children)
+            foreach (object child in Children)
             {
-                XInputElement inputElement = current as XInputElement;
-                if ((inputElement != null))
+                XInputElement inputElement = child as XInputElement;
+                if (inputElement != null)
                 {
-                    RenderErrorFrame(a, inputElement, num);
+                    RenderErrorFrame(g, inputElement, thickness);
                 }
             }
         }
     }
 
-    private void RenderErrorFrame(Graphics a, XInputElement b, int c)
+    private void RenderErrorFrame(Graphics g, XInputElement element, int thickness)
     {
-        InputGridPanelElement a2 = b as InputGridPanelElement;
-        if ((a2 != null))
+        InputGridPanelElement gridPanel = element as InputGridPanelElement;
+        if (gridPanel != null)
         {
             // Grid and flow panels are searched recursively, so nested items also get their frame.
-            foreach (Element current in a2.GetCellElements())
+            foreach (Element cell in gridPanel.GetCellElements())
             {
-                XInputElement inputElement = current as XInputElement;
-                if ((inputElement != null))
+                XInputElement inputElement = cell as XInputElement;
+                if (inputElement != null)
                 {
-                    this.RenderErrorFrame(a, inputElement, c);
+                    this.RenderErrorFrame(g, inputElement, thickness);
                 }
             }
         }
-        InputFlowPanelElement flowPanel = b as InputFlowPanelElement;
-        if ((flowPanel != null))
+        InputFlowPanelElement flowPanel = element as InputFlowPanelElement;
+        if (flowPanel != null)
         {
-            foreach (Element current2 in flowPanel.GetElementList())
+            foreach (Element item in flowPanel.GetElementList())
             {
-                XInputElement inputElement2 = current2 as XInputElement;
-                if ((inputElement2 != null))
+                XInputElement inputElement = item as XInputElement;
+                if (inputElement != null)
                 {
-                    this.RenderErrorFrame(a, inputElement2, c);
+                    this.RenderErrorFrame(g, inputElement, thickness);
                 }
             }
         }
-        if (((b != null)))
+        if (element != null)
         {
-            XInputElement xinputElement = b;
             // A frame is drawn only for visible items with a non-empty error text, inflated by the
             // thickness on every side.
-            if (((xinputElement).Visible) && (xinputElement.ErrorMessage).Length > 0)
+            if (element.Visible && element.ErrorMessage.Length > 0)
             {
-                Rectangle bounds = xinputElement.RootElement.GetBounds(null);
-                bounds.Inflate(c, c);
-                ((xinputElement)).RenderContent(this.errorStyle, a, null, bounds);
+                Rectangle bounds = element.RootElement.GetBounds(null);
+                bounds.Inflate(thickness, thickness);
+                element.RenderContent(this.errorStyle, g, null, bounds);
             }
         }
     }
 
-    protected override void LayoutChildren(System.Drawing.Graphics a)
+    protected override void LayoutChildren(System.Drawing.Graphics g)
     {
         Size childSpacing = RenderStyle.ChildSpacing;
-        C1InputPanel a2 = inputPanel.InputPanel;
-        // num is the zoomed group indent; items under a group start this far right of the group
-        // header.
-        int num = a2.Zoom(a2.GroupIndent);
-        bool flag = a2.IsDesignMode;
-        Rectangle rectangle = base.ContentBounds;
-        int i = rectangle.X;
-        int num2 = i;
-        int num3 = rectangle.Y;
-        int num4 = num3;
-        int num5 = num3;
-        // flag2 marks the first shown item, so a leading group header gets no extra gap above it.
-        bool flag2 = true;
-        bool flag3 = false;
+        C1InputPanel panel = inputPanel.InputPanel;
+        // groupIndent is the zoomed group indent; items under a group start this far right of the
+        // group header.
+        int groupIndent = panel.Zoom(panel.GroupIndent);
+        bool designMode = panel.IsDesignMode;
+        Rectangle contentBounds = base.ContentBounds;
+        int columnLeft = contentBounds.X;
+        int columnRight = columnLeft;
+        int groupTop = contentBounds.Y;
+        int groupBottom = groupTop;
+        int columnBottom = groupTop;
+        // isFirst marks the first shown item, so a leading group header gets no extra gap above it.
+        bool isFirst = true;
+        bool inCollapsedGroup = false;
         ElementList children = Children;
-        Point location = new Point(i + num, rectangle.Y);
+        Point location = new Point(columnLeft + groupIndent, contentBounds.Y);
         for (int j = 0; j < children.Count; j++)
         {
-            XInputElement xinputElement = (XInputElement)(object)children[j];
+            XInputElement xinputElement = (XInputElement)children[j];
             C1.Win.InputPanel.Visibility visibility = C1.Win.InputPanel.Visibility.Visible;
             // In design mode every item is laid out, whatever its run-time visibility.
-            if (!flag)
+            if (!designMode)
             {
                 visibility = xinputElement.InputComponent.Visibility;
             }
             if (visibility != C1.Win.InputPanel.Visibility.Collapsed)
             {
-                bool flag4 = false;
+                bool isHeader = false;
                 // Group headers and full-width items span the whole row and reset the column start
                 // to the left edge.
-                if ((xinputElement is GroupHeaderElement || xinputElement.IsFullWidth))
+                if (xinputElement is GroupHeaderElement || xinputElement.IsFullWidth)
                 {
                     xinputElement.Width = -1;
-                    i = rectangle.X;
-                    num2 = i;
+                    columnLeft = contentBounds.X;
+                    columnRight = columnLeft;
                 }
                 GroupHeaderElement header = xinputElement as GroupHeaderElement;
-                if ((header != null))
+                if (header != null)
                 {
-                    flag4 = true;
-                    location.X = rectangle.X;
-                    location.Y = num4;
-                    if (!flag2)
+                    isHeader = true;
+                    location.X = contentBounds.X;
+                    location.Y = groupBottom;
+                    if (!isFirst)
                     {
                         // Every group header after the first is moved down by half the group
                         // indent.
-                        location.Y += num / 2;
+                        location.Y += groupIndent / 2;
                     }
-                    num3 = (num4 = location.Y);
-                    num5 = num3;
+                    groupTop = (groupBottom = location.Y);
+                    columnBottom = groupTop;
                     // Items following a collapsed header are hidden until the next header.
-                    flag3 = header.Collapsed;
+                    inCollapsedGroup = header.Collapsed;
                 }
                 else
                 {
-                    if (flag3)
+                    if (inCollapsedGroup)
                     {
                         xinputElement.Visible = false;
                         continue;
@@ -164,24 +163,24 @@ internal class InputPanelLayout : BasePanel
                     // Collapsed items are skipped.
                     xinputElement.Visible = (visibility == C1.Win.InputPanel.Visibility.Visible);
                 }
-                flag2 = false;
+                isFirst = false;
                 // Placed first: flow and grid panels measure their width from their left edge.
                 xinputElement.Location = location;
                 if (xinputElement.IsDirty)
                 {
-                    xinputElement.Layout(a);
+                    xinputElement.Layout(g);
                 }
-                // num4 tracks the lowest point in the current group, num5 the lowest point in the
-                // current column.
-                num4 = System.Math.Max(num4, location.Y + xinputElement.Height);
-                num5 = System.Math.Max(num5, location.Y + xinputElement.Height);
+                // groupBottom tracks the lowest point in the current group, columnBottom the lowest
+                // point in the current column.
+                groupBottom = System.Math.Max(groupBottom, location.Y + xinputElement.Height);
+                columnBottom = System.Math.Max(columnBottom, location.Y + xinputElement.Height);
                 BreakType breakType = xinputElement.BreakType;
-                if (!flag4 && !xinputElement.IsFullWidth)
+                if (!isHeader && !xinputElement.IsFullWidth)
                 {
-                    num2 = System.Math.Max(num2, location.X + xinputElement.Width);
+                    columnRight = System.Math.Max(columnRight, location.X + xinputElement.Width);
                     // An item followed by a header or full-width item must end its row, whatever
                     // its own break type.
-                    if (NextStartsNewRow(children, j, flag))
+                    if (NextStartsNewRow(children, j, designMode))
                     {
                         breakType = BreakType.Row;
                     }
@@ -192,166 +191,165 @@ internal class InputPanelLayout : BasePanel
                         location.X += xinputElement.Width + childSpacing.Width;
                         break;
                     case BreakType.Row:
-                        if (!flag4 && !xinputElement.IsFullWidth)
+                        if (!isHeader && !xinputElement.IsFullWidth)
                         {
-                            num2 = System.Math.Max(num2, location.X + xinputElement.Width);
+                            columnRight = System.Math.Max(columnRight, location.X + xinputElement.Width);
                         }
-                        location.X = i + num;
+                        location.X = columnLeft + groupIndent;
                         // A new row starts below the tallest item of the current column, at the
                         // column's indented left.
-                        location.Y = num5 + childSpacing.Height;
-                        num4 = System.Math.Max(num4, location.Y);
+                        location.Y = columnBottom + childSpacing.Height;
+                        groupBottom = System.Math.Max(groupBottom, location.Y);
                         break;
                     case BreakType.Column:
                         // A new column starts right of the widest item so far plus the spacing, at
-                        // the group's top (num3).
-                        i = num2 + childSpacing.Width;
-                        num4 = System.Math.Max(num4, num5 + childSpacing.Height);
-                        location = new Point(i + num, num3);
-                        num5 = location.Y;
+                        // the group's top (groupTop).
+                        columnLeft = columnRight + childSpacing.Width;
+                        groupBottom = System.Math.Max(groupBottom, columnBottom + childSpacing.Height);
+                        location = new Point(columnLeft + groupIndent, groupTop);
+                        columnBottom = location.Y;
                         break;
                     case BreakType.Group:
                         // A group break goes back to the left edge, below everything laid out so
                         // far.
-                        i = rectangle.X;
-                        num2 = i;
-                        location.X = i + num;
-                        location.Y = num4;
-                        num3 = num4;
-                        num5 = location.Y;
+                        columnLeft = contentBounds.X;
+                        columnRight = columnLeft;
+                        location.X = columnLeft + groupIndent;
+                        location.Y = groupBottom;
+                        groupTop = groupBottom;
+                        columnBottom = location.Y;
                         break;
                 }
-                if (flag4)
+                if (isHeader)
                 {
-                    num3 = location.Y;
+                    groupTop = location.Y;
                 }
             }
         }
         // Size once to find the content width, then stretch headers and full-width items to it.
-        SizeToContent(a, false);
-        rectangle = base.ContentBounds;
-        int num6 = rectangle.Width;
-        Rectangle rectangle2 = ((Element)inputPanel).RenderStyle.Deflate(((Control)a2).ClientRectangle);
-        int num7 = rectangle2.Width;
-        if (((Element)inputPanel.ScrollBarVertical).Visible)
+        SizeToContent(g, false);
+        contentBounds = base.ContentBounds;
+        int contentWidth = contentBounds.Width;
+        Rectangle clientBounds = inputPanel.RenderStyle.Deflate(panel.ClientRectangle);
+        int clientWidth = clientBounds.Width;
+        if (inputPanel.ScrollBarVertical.Visible)
         {
             // Leave room for a visible vertical scroll bar plus a 2-pixel gap.
-            num7 -= ((Element)inputPanel.ScrollBarVertical).Width + 2;
-            num6 -= 2;
+            clientWidth -= inputPanel.ScrollBarVertical.Width + 2;
+            contentWidth -= 2;
         }
-        if (!((Control)inputPanel.InputPanel).AutoSize)
+        if (!inputPanel.InputPanel.AutoSize)
         {
             // Without auto-size the items fill at least the client width; with auto-size the
             // content width alone is used.
-            rectangle.Width = System.Math.Max(num6, num7);
+            contentBounds.Width = System.Math.Max(contentWidth, clientWidth);
         }
-        int num8 = -1;
-        foreach (XInputElement current in children)
+        int fullWidth = -1;
+        foreach (XInputElement item in children)
         {
-            if (((current is GroupHeaderElement && (flag || current.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)) || current.IsFullWidth))
+            if ((item is GroupHeaderElement && (designMode || item.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)) || item.IsFullWidth)
             {
-                if (num8 < 0)
+                if (fullWidth < 0)
                 {
-                    num8 = rectangle.Width;
+                    fullWidth = contentBounds.Width;
                 }
-                if (current.IsFullWidth)
+                if (item.IsFullWidth)
                 {
                     // Full-width items are narrowed by the indent on both sides; headers take the
                     // whole width.
-                    current.Width = num8 - 2 * num;
+                    item.Width = fullWidth - 2 * groupIndent;
                 }
                 else
                 {
-                    current.Width = num8;
+                    item.Width = fullWidth;
                 }
-                current.Layout(a);
+                item.Layout(g);
             }
         }
         // Size again, since the resized items may have changed the content height.
-        SizeToContent(a, false);
-        if (((Control)inputPanel.InputPanel).AutoSize)
+        SizeToContent(g, false);
+        if (inputPanel.InputPanel.AutoSize)
         {
             Size size = Size;
-            size.Width += ((Element)inputPanel).Style.Margins.Width + ((Element)inputPanel).Style.Padding.Width + inputPanel.InputPanel.Padding.Size.Width;
-            size.Height += ((Element)inputPanel).Style.Margins.Height + ((Element)inputPanel).Style.Padding.Height + inputPanel.InputPanel.Padding.Size.Height;
-            if (size != ((Control)inputPanel.InputPanel).Size)
+            size.Width += inputPanel.Style.Margins.Width + inputPanel.Style.Padding.Width + inputPanel.InputPanel.Padding.Size.Width;
+            size.Height += inputPanel.Style.Margins.Height + inputPanel.Style.Padding.Height + inputPanel.InputPanel.Padding.Size.Height;
+            if (size != inputPanel.InputPanel.Size)
             {
                 inputPanel.InputPanel.SetSizeInternal(size);
             }
         }
-        if (a2.IsRightToLeft)
+        if (panel.IsRightToLeft)
         {
-            rectangle2 = Bounds;
-            int num9 = rectangle2.Width + (((Element)inputPanel.ScrollBarVertical).Visible ? 2 : 0);
-            foreach (XInputElement current2 in children)
+            int mirrorWidth = Bounds.Width + (inputPanel.ScrollBarVertical.Visible ? 2 : 0);
+            foreach (XInputElement item in children)
             {
-                if (flag || current2.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)
+                if (designMode || item.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)
                 {
                     // Right-to-left mirrors each left edge, e.g. width 300, left 10, item width 50
                     // gives left 240.
-                    current2.Left = num9 - current2.Left - current2.Width;
+                    item.Left = mirrorWidth - item.Left - item.Width;
                 }
             }
         }
         foreach (Element element in Children)
         {
-            element.Layout(a);
+            element.Layout(g);
         }
     }
 
-    protected override void SizeToContent(Graphics a, bool b)
+    protected override void SizeToContent(Graphics g, bool force)
     {
         if (AutoSize)
         {
             Size size = Size.Empty;
-            bool flag = false;
+            bool hasItems = false;
             foreach (XInputElement xinputElement in Children)
             {
                 // Hidden items still take up space, so they count toward the auto size.
-                if (((Element)xinputElement).Visible || xinputElement.InputComponent.Visibility == C1.Win.InputPanel.Visibility.Hidden)
+                if (xinputElement.Visible || xinputElement.InputComponent.Visibility == C1.Win.InputPanel.Visibility.Hidden)
                 {
-                    Rectangle bounds = ((Element)xinputElement).Bounds;
+                    Rectangle bounds = xinputElement.Bounds;
                     size.Width = System.Math.Max(size.Width, bounds.Right);
                     size.Height = System.Math.Max(size.Height, bounds.Bottom);
-                    flag = true;
+                    hasItems = true;
                 }
             }
-            if (flag)
+            if (hasItems)
             {
                 Rectangle contentBounds = base.ContentBounds;
                 // Bounds are absolute; subtract the content origin to get the content size.
                 size.Width -= contentBounds.X;
                 size.Height -= contentBounds.Y;
             }
-            base.SizeToContent(a, b, size);
+            base.SizeToContent(g, force, size);
         }
     }
 
     private void AlignRows()
     {
-        bool flag = inputPanel.InputPanel.IsDesignMode;
+        bool designMode = inputPanel.InputPanel.IsDesignMode;
         C1.Framework.ElementList children = Children;
         for (int i = 0; i < children.Count - 1; i++)
         {
-            XInputElement xinputElement = (XInputElement)(object)children[i];
-            if (flag || xinputElement.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)
+            XInputElement xinputElement = (XInputElement)children[i];
+            if (designMode || xinputElement.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)
             {
                 BreakType breakType = xinputElement.BreakType;
                 // Items in one row are centred vertically against the tallest item of that row.
-                if (breakType != BreakType.Row && NextStartsNewRow(children, i, flag))
+                if (breakType != BreakType.Row && NextStartsNewRow(children, i, designMode))
                 {
                     breakType = BreakType.Row;
                 }
                 if (breakType == BreakType.None)
                 {
-                    int num = i + 1;
-                    while (num < children.Count - 1)
+                    int last = i + 1;
+                    while (last < children.Count - 1)
                     {
-                        xinputElement = (XInputElement)(object)children[num];
-                        if (!(!flag && xinputElement.InputComponent.Visibility == C1.Win.InputPanel.Visibility.Collapsed))
+                        xinputElement = (XInputElement)children[last];
+                        if (designMode || xinputElement.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)
                         {
                             breakType = xinputElement.BreakType;
-                            if (breakType != BreakType.Row && NextStartsNewRow(children, num, flag))
+                            if (breakType != BreakType.Row && NextStartsNewRow(children, last, designMode))
                             {
                                 breakType = BreakType.Row;
                             }
@@ -360,45 +358,45 @@ internal class InputPanelLayout : BasePanel
                                 break;
                             }
                         }
-                        num++;
+                        last++;
                     }
                     int top = children[i].Top;
-                    int num2 = top + children[i].Height;
-                    // num is the index of the row's last item; the row spans i to num.
-                    for (int j = i + 1; j <= num; j++)
+                    int bottom = top + children[i].Height;
+                    // last is the index of the row's last item; the row spans i to last.
+                    for (int j = i + 1; j <= last; j++)
                     {
-                        xinputElement = (XInputElement)(object)children[j];
-                        if (flag || xinputElement.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)
+                        xinputElement = (XInputElement)children[j];
+                        if (designMode || xinputElement.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)
                         {
                             top = System.Math.Min(top, xinputElement.Top);
-                            num2 = System.Math.Max(num2, xinputElement.Top + xinputElement.Height);
+                            bottom = System.Math.Max(bottom, xinputElement.Top + xinputElement.Height);
                         }
                     }
-                    for (int k = i; k <= num; k++)
+                    for (int k = i; k <= last; k++)
                     {
-                        xinputElement = (XInputElement)(object)children[k];
-                        if (flag || xinputElement.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)
+                        xinputElement = (XInputElement)children[k];
+                        if (designMode || xinputElement.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)
                         {
                             // E.g. row from 10 to 40 and item height 20 gives top 15.
-                            xinputElement.Top = top + (num2 - top - xinputElement.Height) / 2;
+                            xinputElement.Top = top + (bottom - top - xinputElement.Height) / 2;
                         }
                     }
                     // Skip the row just aligned.
-                    i = num;
+                    i = last;
                 }
             }
         }
     }
 
-    private static bool NextStartsNewRow(C1.Framework.ElementList a, int b, bool c)
+    private static bool NextStartsNewRow(C1.Framework.ElementList children, int index, bool designMode)
     {
-        for (int i = b + 1; i < a.Count; i++)
+        for (int i = index + 1; i < children.Count; i++)
         {
-            XInputElement xinputElement = (XInputElement)(object)a[i];
-            if (c || xinputElement.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)
+            XInputElement xinputElement = (XInputElement)children[i];
+            if (designMode || xinputElement.InputComponent.Visibility != C1.Win.InputPanel.Visibility.Collapsed)
             {
                 // Collapsed items are skipped at run time; the first shown item decides.
-                return (xinputElement is GroupHeaderElement || xinputElement.IsFullWidth);
+                return xinputElement is GroupHeaderElement || xinputElement.IsFullWidth;
             }
         }
         return false;
