@@ -17,7 +17,7 @@ internal class InputImageElement : XInputElement
     private bool animating;
     private InputImageScaling scaling = InputImageScaling.Scale;
 
-    internal InputImageElement(InputImage a) : base(a)
+    internal InputImageElement(InputImage image) : base(image)
     {
     }
 
@@ -41,13 +41,13 @@ internal class InputImageElement : XInputElement
     {
         private InputImageElement owner;
 
-        internal ClickableImageElement(InputImageElement a)
+        internal ClickableImageElement(InputImageElement owner)
         {
-            this.owner = a;
+            this.owner = owner;
             HitTestable = true;
         }
 
-        public override void OnClick(System.EventArgs a)
+        public override void OnClick(System.EventArgs e)
         {
             this.owner.InputComponent.DoOnClick(true);
         }
@@ -153,12 +153,11 @@ internal class InputImageElement : XInputElement
         }
     }
 
-    internal override void ApplyStyle(InputPanelStyleBuilder a)
+    internal override void ApplyStyle(InputPanelStyleBuilder builder)
     {
         ResetStyle();
-        InputStyle b = a.CurrentStyle;
-        StyleFactory c = InputComponent.StyleFactory;
-        Style = c.GetElementStyle(this, a[XElementStyles.InputImage]);
+        StyleFactory factory = InputComponent.StyleFactory;
+        Style = factory.GetElementStyle(this, builder[XElementStyles.InputImage]);
         System.Drawing.Image image = imageElement.Image;
         InputComponent ic = InputComponent;
         // Size the image element to the image's own scaled size only when no explicit element size
@@ -167,11 +166,11 @@ internal class InputImageElement : XInputElement
              && (ic.Height < 0 || ic.EffectiveVerticalAlign != InputContentAlignment.Spread)
              && (ic.Width < 0 || ic.EffectiveHorizontalAlign != InputContentAlignment.Spread))
         {
-            System.Drawing.Size size = a.ScaleSize(image.Size);
+            System.Drawing.Size size = builder.ScaleSize(image.Size);
             imageElement.Width = size.Width;
             imageElement.Height = size.Height;
         }
-        C1.Framework.Style s = a[XElementStyles.ImageElement].Clone();
+        C1.Framework.Style s = builder[XElementStyles.ImageElement].Clone();
         // The two enums are cast through byte, so their member values must stay in step with the
         // framework enums.
         s.ImageAlignment = (C1.Framework.ImageAlignment)(byte)alignment;
@@ -179,7 +178,7 @@ internal class InputImageElement : XInputElement
         imageElement.Style = s;
     }
 
-    public override void Layout(System.Drawing.Graphics a)
+    public override void Layout(System.Drawing.Graphics g)
     {
         // Reset auto dimensions to -1 so base layout measures them again instead of reusing last
         // pass's size.
@@ -191,15 +190,15 @@ internal class InputImageElement : XInputElement
         {
             imageElement.Height = -1;
         }
-        base.Layout(a);
+        base.Layout(g);
         SetDirty(false);
     }
 
-    public override void Render(System.Drawing.Graphics a, System.Drawing.Rectangle b)
+    public override void Render(System.Drawing.Graphics g, System.Drawing.Rectangle clip)
     {
-        // Animation runs only outside the design flag; that flag instead draws a dashed outline.
-        bool flag = IsDesignMode;
-        if (canAnimate && !flag)
+        // Animation runs only outside design mode; design mode instead draws a dashed outline.
+        bool designMode = IsDesignMode;
+        if (canAnimate && !designMode)
         {
             if (!IsEnabled)
             {
@@ -219,17 +218,17 @@ internal class InputImageElement : XInputElement
                 animating = true;
             }
         }
-        base.Render(a, b);
-        if (flag)
+        base.Render(g, clip);
+        if (designMode)
         {
-            this.DrawDesignBorder(a);
+            this.DrawDesignBorder(g);
         }
     }
 
-    private void DrawDesignBorder(System.Drawing.Graphics a)
+    private void DrawDesignBorder(System.Drawing.Graphics g)
     {
         System.Drawing.Rectangle rectangle = imageElement.GetBounds(null);
-        System.Windows.Forms.ControlPaint.DrawBorder(a, rectangle, System.Drawing.Color.DarkCyan, System.Windows.Forms.ButtonBorderStyle.Dashed);
+        System.Windows.Forms.ControlPaint.DrawBorder(g, rectangle, System.Drawing.Color.DarkCyan, System.Windows.Forms.ButtonBorderStyle.Dashed);
     }
 
     private void StopAnimation()
@@ -243,16 +242,16 @@ internal class InputImageElement : XInputElement
         }
     }
 
-    private void OnFrameChanged(object a, System.EventArgs b)
+    private void OnFrameChanged(object sender, System.EventArgs e)
     {
-        InputComponent a2 = InputComponent;
+        InputComponent component = InputComponent;
         // Animation callbacks can arrive after the component left the panel, was disposed or
         // hidden; stop then instead of invalidating a missing panel.
-        if (a2.InputPanel == null || a2.IsDisposed || a2.Collection == null || !IsVisible)
+        if (component.InputPanel == null || component.IsDisposed || component.Collection == null || !IsVisible)
         {
             this.StopAnimation();
             return;
         }
-        a2.InputPanel.Invalidate();
+        component.InputPanel.Invalidate();
     }
 }

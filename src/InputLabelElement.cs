@@ -15,10 +15,10 @@ using System.Windows.Forms;
 internal class InputLabelElement : XInputElement
 {
     private C1.Framework.TextElement textElement;
-    private System.Drawing.Text.HotkeyPrefix ey = System.Drawing.Text.HotkeyPrefix.Show;
-    private bool fg = true;
+    private System.Drawing.Text.HotkeyPrefix hotkeyPrefix = System.Drawing.Text.HotkeyPrefix.Show;
+    private bool wordWrap = true;
 
-    internal InputLabelElement(InputLabel a) : base(a)
+    internal InputLabelElement(InputLabel label) : base(label)
     {
     }
 
@@ -74,13 +74,13 @@ internal class InputLabelElement : XInputElement
     {
         get
         {
-            return ey;
+            return hotkeyPrefix;
         }
         set
         {
-            if (ey != value)
+            if (hotkeyPrefix != value)
             {
-                ey = value;
+                hotkeyPrefix = value;
                 ReapplyTheme();
             }
         }
@@ -90,13 +90,13 @@ internal class InputLabelElement : XInputElement
     {
         get
         {
-            return fg;
+            return wordWrap;
         }
         set
         {
-            if (fg != value)
+            if (wordWrap != value)
             {
-                fg = value;
+                wordWrap = value;
                 ReapplyTheme();
             }
         }
@@ -118,51 +118,50 @@ internal class InputLabelElement : XInputElement
         }
     }
 
-    protected override bool UpdateStyle(DynamicStyle a, C1.Framework.Element b)
+    protected override bool UpdateStyle(DynamicStyle style, C1.Framework.Element element)
     {
-        StyleColorSet colorSet = ((InputPanelStyleBuilder)a.Owner).CurrentStyle.ColorSet;
+        StyleColorSet colorSet = ((InputPanelStyleBuilder)style.Owner).CurrentStyle.ColorSet;
         // Only the OuterText style is coloured here; returning false leaves other dynamic styles
         // to the default handling.
-        if (a.Name == "OuterText")
+        if (style.Name == "OuterText")
         {
-            if (!b.IsEnabled)
+            if (!element.IsEnabled)
             {
-                a.ForeColor = colorSet[StyleColor.DisabledText];
+                style.ForeColor = colorSet[StyleColor.DisabledText];
                 return true;
             }
             else
             {
-                a.ForeColor = InputComponent.StyleFactory.AdjustForeColor(colorSet[StyleColor.Text]);
+                style.ForeColor = InputComponent.StyleFactory.AdjustForeColor(colorSet[StyleColor.Text]);
                 return true;
             }
         }
         return false;
     }
 
-    internal override void ApplyStyle(InputPanelStyleBuilder a)
+    internal override void ApplyStyle(InputPanelStyleBuilder builder)
     {
         ResetStyle();
-        InputStyle b = a.CurrentStyle;
-        StyleFactory c = InputComponent.StyleFactory;
-        Style = c.GetElementStyle(this, a[XCoreStyles.SpreadContents]);
-        C1.Framework.Style s = c.GetDerivedStyle(a[XCoreStyles.OuterText], true);
-        s.WordWrap = fg;
-        s.HotkeyPrefix = ey;
+        StyleFactory factory = InputComponent.StyleFactory;
+        Style = factory.GetElementStyle(this, builder[XCoreStyles.SpreadContents]);
+        C1.Framework.Style s = factory.GetDerivedStyle(builder[XCoreStyles.OuterText], true);
+        s.WordWrap = wordWrap;
+        s.HotkeyPrefix = hotkeyPrefix;
         textElement.Style = s;
     }
 
-    internal override bool IsMnemonicMatch(char a)
+    internal override bool IsMnemonicMatch(char charCode)
     {
         // Hidden or disabled labels never answer a mnemonic key, even if their text contains the
         // matching character.
-        return IsEnabled && IsVisible && Control.IsMnemonic(a, this.Text);
+        return IsEnabled && IsVisible && Control.IsMnemonic(charCode, this.Text);
     }
 
     /// <summary>
     /// A label forwards its mnemonic to a neighbouring item, trying the next sibling first and then
     /// the previous one.
     /// </summary>
-    internal override bool MatchesMnemonicInGroup(char a)
+    internal override bool MatchesMnemonicInGroup(char charCode)
     {
         C1.Framework.ElementList elementList = Parent.Children;
         int index = elementList.IndexOf(this);
@@ -170,16 +169,16 @@ internal class InputLabelElement : XInputElement
         {
             if (index < elementList.Count - 1)
             {
-                XInputElement a2 = elementList[index + 1] as XInputElement;
-                if ((a2 != null && a2.TestKeyMatch(true)))
+                XInputElement next = elementList[index + 1] as XInputElement;
+                if (next != null && next.TestKeyMatch(true))
                 {
                     return true;
                 }
             }
             if (index > 0)
             {
-                XInputElement a3 = elementList[index - 1] as XInputElement;
-                if ((a3 != null && a3.TestKeyMatch(true)))
+                XInputElement previous = elementList[index - 1] as XInputElement;
+                if (previous != null && previous.TestKeyMatch(true))
                 {
                     return true;
                 }
@@ -192,74 +191,74 @@ internal class InputLabelElement : XInputElement
     {
         private InputLabelElement owner;
 
-        internal ClickableTextElement(InputLabelElement a)
+        internal ClickableTextElement(InputLabelElement owner)
         {
-            this.owner = a;
+            this.owner = owner;
             HitTestable = true;
         }
 
-        public override void OnClick(System.EventArgs a)
+        public override void OnClick(System.EventArgs e)
         {
             this.owner.InputComponent.DoOnClick(true);
         }
 
-        public override void RenderContent(System.Drawing.Graphics a, System.Drawing.Rectangle b)
+        public override void RenderContent(System.Drawing.Graphics g, System.Drawing.Rectangle contentBounds)
         {
-            string str = Text;
+            string text = Text;
             C1.Framework.Style s = RenderStyle;
-            bool flag = false;
+            bool truncated = false;
             // Text that does not fit is cut from the end and given an ellipsis, with the full text
             // placed in the tooltip.
-            if (((XInputElement)this.owner).AutoEllipsis)
+            if (this.owner.AutoEllipsis)
             {
-                StringBuilder stringBuilder = new StringBuilder(str);
-                int num = str.Length;
+                StringBuilder stringBuilder = new StringBuilder(text);
+                int length = text.Length;
                 // With word wrap the text is measured at the content width; -1 measures it on one
                 // line.
-                int num2 = this.owner.WordWrap ? ContentBounds.Width : -1;
+                int measureWidth = this.owner.WordWrap ? ContentBounds.Width : -1;
                 // Stop at one character, so at least one character is always drawn.
-                while (num > 1)
+                while (length > 1)
                 {
                     Rectangle r = System.Drawing.Rectangle.Empty;
-                    r.Size = Measure(s, a, str, num2);
+                    r.Size = Measure(s, g, text, measureWidth);
                     r = s.Inflate(r);
                     // Fits when the height is within bounds and, without word wrap, the width too.
                     if (r.Height <= Height && (this.owner.WordWrap || r.Width <= Width))
                     {
                         break;
                     }
-                    if (!flag)
+                    if (!truncated)
                     {
                         // The tooltip is set only once, from the untruncated text.
-                        this.owner.AutoToolTipText = InputUtil.StringToToolTip(str);
-                        flag = true;
+                        this.owner.AutoToolTipText = InputUtil.StringToToolTip(text);
+                        truncated = true;
                     }
-                    num--;
-                    bool flag2 = true;
-                    int num3;
+                    length--;
+                    bool evenRun = true;
+                    int index;
                     // Count the run of '&' before the cut; an odd run would leave a lone mnemonic
                     // prefix in front of the ellipsis, so one more character is dropped. E.g.
                     // "a&&b" cut before b keeps "a&&", an even run, and stays as is.
-                    for (num3 = num - 2; num3 >= 0 && stringBuilder[num3] == '&'; num3--, flag2 = !flag2)
+                    for (index = length - 2; index >= 0 && stringBuilder[index] == '&'; index--, evenRun = !evenRun)
                     {
                     }
-                    if (!flag2)
+                    if (!evenRun)
                     {
-                        num--;
+                        length--;
                     }
-                    stringBuilder.Length = num;
+                    stringBuilder.Length = length;
                     // The last kept character is overwritten with the ellipsis, so the length
-                    // stays num.
-                    stringBuilder[num - 1] = '…';
-                    str = stringBuilder.ToString();
+                    // does not change.
+                    stringBuilder[length - 1] = '…';
+                    text = stringBuilder.ToString();
                 }
             }
             // Text that fits clears any tooltip left from an earlier, narrower render.
-            if (!flag)
+            if (!truncated)
             {
                 this.owner.AutoToolTipText = string.Empty;
             }
-            base.RenderContent(s, a, str, b);
+            base.RenderContent(s, g, text, contentBounds);
         }
     }
 }

@@ -15,9 +15,9 @@ internal abstract class LayoutPanelElement : XInputElement
 {
     private InputLayoutPanelBase layoutPanel;
 
-    internal LayoutPanelElement(InputLayoutPanelBase a) : base(a)
+    internal LayoutPanelElement(InputLayoutPanelBase panel) : base(panel)
     {
-        layoutPanel = a;
+        layoutPanel = panel;
     }
 
     public override bool IsLayoutPanel
@@ -28,36 +28,36 @@ internal abstract class LayoutPanelElement : XInputElement
         }
     }
 
-    public override void Render(System.Drawing.Graphics a, System.Drawing.Rectangle b)
+    public override void Render(System.Drawing.Graphics g, System.Drawing.Rectangle clip)
     {
-        base.Render(a, b);
+        base.Render(g, clip);
         // Layout panels get a dashed outline one zoomed pixel outside their bounds; the clip is
         // cleared so the outline is not cut, then restored.
-        if ((IsDesignMode))
+        if (IsDesignMode)
         {
             C1InputPanel inputPanel = InputComponent.InputPanel;
-            Region clip = a.Clip;
-            a.ResetClip();
+            Region clipRegion = g.Clip;
+            g.ResetClip();
             Rectangle bounds = InputComponent.InputPanel.GetBounds(this);
-            int num = inputPanel.Zoom(1);
-            bounds.Inflate(num, num);
-            System.Windows.Forms.ControlPaint.DrawBorder(a, bounds, SystemColors.ControlDark, ButtonBorderStyle.Dashed);
-            a.Clip = clip;
-            clip.Dispose();
+            int width = inputPanel.Zoom(1);
+            bounds.Inflate(width, width);
+            System.Windows.Forms.ControlPaint.DrawBorder(g, bounds, SystemColors.ControlDark, ButtonBorderStyle.Dashed);
+            g.Clip = clipRegion;
+            clipRegion.Dispose();
         }
     }
 
-    internal override void ApplyStyle(InputPanelStyleBuilder a)
+    internal override void ApplyStyle(InputPanelStyleBuilder builder)
     {
         foreach (InputComponent component in layoutPanel.Items)
         {
             // Items not yet attached to an element tree are attached to the panel before their
             // style is applied.
-            if ((component.XInputElement.Parent == null))
+            if (component.XInputElement.Parent == null)
             {
                 component.AttachToPanel(layoutPanel.InputPanel);
             }
-            component.XInputElement.ApplyStyle(a);
+            component.XInputElement.ApplyStyle(builder);
         }
     }
 }
