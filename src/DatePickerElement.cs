@@ -1676,7 +1676,7 @@ internal class DatePickerElement : InputElementBase
 	{
 		get
 		{
-			return (C1.Win.InputPanel.InputDatePicker)(object)base.InputComponent;
+			return (C1.Win.InputPanel.InputDatePicker)base.InputComponent;
 		}
 	}
 

@@ -25,7 +25,7 @@ internal class MaskedTextBoxElement : XInputElement
 	{
 		base.Initialize();
 		_textBox = new MaskedTextBoxHost(this);
-		((System.Collections.ArrayList)Children).Add(_textBox);
+		Children.Add(_textBox);
 
 		MaskedTextBox textBox = _textBox.TextBox;
 		textBox.MaskChanged += new EventHandler(TextBox_MaskChanged);

@@ -286,7 +286,7 @@ namespace C1.Win.InputPanel
 		ElementList IInputComponent.GetElements()
 		{
 			// The designer's element list is the content panel's children, not the root element's.
-			return ((Element)XInputPanel.ContentElement).Children;
+			return XInputPanel.ContentElement.Children;
 		}
 
 		NewItemType[] IInputComponent.GetEditorNewItemTypes()
@@ -1118,7 +1118,7 @@ namespace C1.Win.InputPanel
 				if (errorThickness != value)
 				{
 					errorThickness = value;
-					((Element)_xInputPanel).SetDirty();
+					_xInputPanel.SetDirty();
 				}
 			}
 		}
@@ -1139,7 +1139,7 @@ namespace C1.Win.InputPanel
 				if (errorColor != value)
 				{
 					errorColor = value;
-					((Element)_xInputPanel).SetDirty();
+					_xInputPanel.SetDirty();
 				}
 			}
 		}
@@ -1245,7 +1245,7 @@ namespace C1.Win.InputPanel
 				if (value != _groupIndent)
 				{
 					_groupIndent = value;
-					((Element)_xInputPanel).SetDirty();
+					_xInputPanel.SetDirty();
 				}
 			}
 		}
@@ -2404,7 +2404,7 @@ namespace C1.Win.InputPanel
 		/// </summary>
 		protected override void OnEnabledChanged(EventArgs e)
 		{
-			((Element)_xInputPanel).Enabled = Enabled;
+			_xInputPanel.Enabled = Enabled;
 			base.OnEnabledChanged(e);
 			RefreshLayout();
 		}
@@ -2791,7 +2791,7 @@ namespace C1.Win.InputPanel
 				Size size;
 				using (Graphics graphics = CreateGraphics())
 				{
-					((Element)this.XInputPanel).Layout(graphics);
+					this.XInputPanel.Layout(graphics);
 				}
 				size = this.XInputPanel.ContentElement.Bounds.Size;
 				Element panel = this.XInputPanel;

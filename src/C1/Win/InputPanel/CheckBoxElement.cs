@@ -39,14 +39,14 @@ namespace C1.Win.InputPanel
             this.textElement = new EllipsisTextElement(this);
             this.textElement.Text = string.Empty;
 
-            ((System.Collections.ArrayList)(imageCell.Children)).Add(this.checkImage);
-            ((System.Collections.ArrayList)(textCell.Children)).Add(this.textElement);
+            imageCell.Children.Add(this.checkImage);
+            textCell.Children.Add(this.textElement);
 
             this.dockPanel.AddChild(this.imageCell, System.Windows.Forms.DockStyle.Left);
             this.dockPanel.AddChild(this.textCell, System.Windows.Forms.DockStyle.Fill);
 
-            ((System.Collections.ArrayList)(button.Children)).Add(this.dockPanel);
-            ((System.Collections.ArrayList)(this.Children)).Add(this.button);
+            button.Children.Add(this.dockPanel);
+            this.Children.Add(this.button);
         }
 
         #region Properties

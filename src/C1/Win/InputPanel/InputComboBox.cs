@@ -728,8 +728,8 @@ namespace C1.Win.InputPanel
 						newSel = SelectedIndex;
 
 					ComboBoxElement elem = Element;
-					((XInputElement)elem).ItemsDirty = true;
-					((XInputElement)elem).IsItemListValid = false;
+					elem.ItemsDirty = true;
+					elem.IsItemListValid = false;
 
 					elem.SetHighlightedItem(null, false);
 					if (!UpdateListPosition)
@@ -819,7 +819,7 @@ namespace C1.Win.InputPanel
 		{
 			get 
 			{
-				if (!((XInputElement)Element).IsEditable)
+				if (!Element.IsEditable)
 					return InputComboBoxStyle.DropDownList;
 				else
 					return InputComboBoxStyle.DropDown;
@@ -929,13 +929,13 @@ namespace C1.Win.InputPanel
 		{
 			get 
 			{
-				return ((XInputElement)Element).AutoEllipsis; 
+				return Element.AutoEllipsis; 
 			}
 			set 
 			{
 				if (AutoEllipsis != value)
 				{
-					((XInputElement)Element).AutoEllipsis = value;
+					Element.AutoEllipsis = value;
 					C1InputPanel panel = InputPanel;
 					if (panel != null)
 						panel.Invalidate();
@@ -1053,11 +1053,11 @@ namespace C1.Win.InputPanel
 		{
 			get 
 			{
-				return ((XInputElement)Element).GripHandleVisible; 
+				return Element.GripHandleVisible; 
 			}
 			set
 			{
-				((XInputElement)Element).GripHandleVisible = value;
+				Element.GripHandleVisible = value;
 			}
 		}
 

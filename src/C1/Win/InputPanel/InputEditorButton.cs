@@ -58,7 +58,7 @@ namespace C1.Win.InputPanel
                         this.isChecked = value;
                         // When editor.ElementsShown is set, the toggle image cell shows the checked state;
                         // otherwise this element is repainted.
-                        if (this.editor.ElementsShown) ((Element)this.editor.ToggleImageCell).IsPressed = value;
+                        if (this.editor.ElementsShown) this.editor.ToggleImageCell.IsPressed = value;
                                  else base.Invalidate();
                         this.editor.InputButton.RaiseCheckedChanged();
                     }

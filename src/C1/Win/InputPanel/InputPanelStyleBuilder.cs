@@ -225,7 +225,7 @@ namespace C1.Win.InputPanel
             // CurrentStyle is updated before any style is built, so it always names the InputStyle
             // behind the most recent build, even if a later step throws.
             currentStyle = inputStyle;
-            Font baseFont = ((Control)panel).Font;
+            Font baseFont = panel.Font;
             // The text font is resolved once with the same zoom factor that Scale reports. It is
             // then shared by every text-bearing style below, so all of them hold the same Font
             // instance.
