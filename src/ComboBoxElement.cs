@@ -79,7 +79,7 @@ internal class ComboBoxElement : InputElementBase
         _textPanel.Children.Add(_shadowValue);
         _dropDownPanel.Children.Add(_dropDownArrow);
 
-        _duplicateMessage = InputTrackBarDefaults.ValueOutOfScopeMessage;
+        _duplicateMessage = InputDefaults.ValueOutOfScopeMessage;
 
         TB tb = _editBox.TextBox;
         tb.MaxLength = 250;

@@ -248,7 +248,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		{
 			toolTips[i] = string.Empty;
 		}
-		this.validationErrorFormat = InputTrackBarDefaults.IncorrectPositionMessage;
+		this.validationErrorFormat = InputDefaults.IncorrectPositionMessage;
 
 		TextBox tBox = positionBox.TextBox;
 		tBox.AcceptsTab = false;

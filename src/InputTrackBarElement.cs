@@ -37,12 +37,12 @@ internal class InputTrackBarElement : XInputElement
 		_panel = new DockPanel();
 		_buttonMinus = new HotRepeatButton();
 		_buttonMinus.Click += new EventHandler(OnButtonMinusClick);
-		_buttonMinus.Delay = InputTrackBarDefaults.LongDelay;
-		_buttonMinus.Interval = InputTrackBarDefaults.ShortInterval;
+		_buttonMinus.Delay = InputDefaults.LongDelay;
+		_buttonMinus.Interval = InputDefaults.ShortInterval;
 		_buttonPlus = new HotRepeatButton();
 		_buttonPlus.Click += new EventHandler(OnButtonPlusClick);
-		_buttonPlus.Delay = InputTrackBarDefaults.LongDelay;
-		_buttonPlus.Interval = InputTrackBarDefaults.ShortInterval;
+		_buttonPlus.Delay = InputDefaults.LongDelay;
+		_buttonPlus.Interval = InputDefaults.ShortInterval;
 		_sliderPanel = new TrackBarSliderPanel(this);
 		_sliderElement = new ThumbButtonElement(this);
         // The dock panel is the only direct child; UpdateDockChildren fills it according to the

@@ -57,13 +57,13 @@ internal class TimeEditor : XInputElement
 
         this.spinUpButton = new HotRepeatButton();
         this.spinUpButton.Click += this.SpinUpButton_Click;
-        this.spinUpButton.Delay = 500;
-        this.spinUpButton.Interval = 150;
+        this.spinUpButton.Delay = InputDefaults.LongDelay;
+        this.spinUpButton.Interval = InputDefaults.ShortInterval;
 
         this.spinDownButton = new HotRepeatButton();
         this.spinDownButton.Click += this.SpinDownButton_Click;
-        this.spinDownButton.Delay = 500;
-        this.spinDownButton.Interval = 150;
+        this.spinDownButton.Delay = InputDefaults.LongDelay;
+        this.spinDownButton.Interval = InputDefaults.ShortInterval;
 
         this.spinUpArrowPanel = new RowPanel();
         this.spinDownArrowPanel = new RowPanel();

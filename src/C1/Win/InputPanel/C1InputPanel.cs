@@ -173,7 +173,7 @@ namespace C1.Win.InputPanel
 			// The base Padding is forced to zero and the real value is kept in _padding. Layout
 			// reads it through the overridden Padding property.
 			base.Padding = Padding.Empty;
-			_padding = InputTrackBarDefaults.DefaultPadding;
+			_padding = InputDefaults.DefaultPadding;
 
 			_childSpacing = new Size(4, 2);
 			_groupIndent = 8;
@@ -1277,7 +1277,7 @@ namespace C1.Win.InputPanel
 		/// </summary>
 		protected bool ShouldSerializePadding()
 		{
-			return Padding != InputTrackBarDefaults.DefaultPadding;
+			return Padding != InputDefaults.DefaultPadding;
 		}
 
 		/// <summary>
@@ -1285,7 +1285,7 @@ namespace C1.Win.InputPanel
 		/// </summary>
 		protected void ResetPadding()
 		{
-			Padding = InputTrackBarDefaults.DefaultPadding;
+			Padding = InputDefaults.DefaultPadding;
 		}
 
 		#endregion }

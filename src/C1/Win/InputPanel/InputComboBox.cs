@@ -1091,9 +1091,9 @@ namespace C1.Win.InputPanel
 		/// <returns>Whether this value should be persisted</returns>
 		protected bool ShouldSerializeMismatchValueErrorText()
 		{
-			// The default text comes from InputTrackBarDefaults. It is persisted only when it
+			// The default text comes from InputDefaults. It is persisted only when it
 			// differs from that default.
-			return MismatchValueErrorText != InputTrackBarDefaults.ValueOutOfScopeMessage;
+			return MismatchValueErrorText != InputDefaults.ValueOutOfScopeMessage;
 		}
 
 		/// <summary>
@@ -1101,7 +1101,7 @@ namespace C1.Win.InputPanel
 		/// </summary>
 		protected void ResetMismatchValueErrorText()
 		{
-			MismatchValueErrorText = InputTrackBarDefaults.ValueOutOfScopeMessage;
+			MismatchValueErrorText = InputDefaults.ValueOutOfScopeMessage;
 		}
 
 		#endregion

@@ -800,7 +800,7 @@ namespace C1.Win.InputPanel
         {
             // The value is written only when it differs from this default. Load falls back to the
             // same default through ResetWrongPositionErrorText.
-            return this.WrongPositionErrorText != InputTrackBarDefaults.IncorrectPositionMessage;
+            return this.WrongPositionErrorText != InputDefaults.IncorrectPositionMessage;
         }
 
         /// <summary>
@@ -810,7 +810,7 @@ namespace C1.Win.InputPanel
         {
             // Resetting goes through the setter, so the default must itself contain "{0}" to be
             // applied.
-            this.WrongPositionErrorText = InputTrackBarDefaults.IncorrectPositionMessage;
+            this.WrongPositionErrorText = InputDefaults.IncorrectPositionMessage;
         }
 
         /// <summary>

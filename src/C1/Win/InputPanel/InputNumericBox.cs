@@ -294,14 +294,14 @@ namespace C1.Win.InputPanel
 			if (value is double)
 			{
 				double d = (double)value;
-				if (d <= InputTrackBarDefaults.MinDecimalAsDouble) return decimal.MinValue;
-				if (d >= InputTrackBarDefaults.MaxDecimalAsDouble) return decimal.MaxValue;
+				if (d <= InputDefaults.MinDecimalAsDouble) return decimal.MinValue;
+				if (d >= InputDefaults.MaxDecimalAsDouble) return decimal.MaxValue;
 			}
 			else if (value is float)
 			{
 				float f = (float)value;
-				if (f <= InputTrackBarDefaults.MinDecimalAsSingle) return decimal.MinValue;
-				if (f >= InputTrackBarDefaults.MaxDecimalAsSingle) return decimal.MaxValue;
+				if (f <= InputDefaults.MinDecimalAsSingle) return decimal.MinValue;
+				if (f >= InputDefaults.MaxDecimalAsSingle) return decimal.MaxValue;
 			}
 			return Convert.ToDecimal(value, CultureInfo.CurrentCulture);
 		}

@@ -329,7 +329,7 @@ namespace C1.Win.InputPanel
             style.VerticalAlignment = Alignment.Center;
             // The panel's default padding comes from the track bar defaults' Padding and is run
             // through the panel's zoom like the other paddings.
-            style.Padding = ThicknessFromPadding(InputTrackBarDefaults.DefaultPadding);
+            style.Padding = ThicknessFromPadding(InputDefaults.DefaultPadding);
             this[XElementStyles.InputPanel] = style;
             style = new Style(this);
             // Children of the inner panel are spaced 4 apart across and 2 apart down, before zoom.

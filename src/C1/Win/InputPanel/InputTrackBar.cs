@@ -165,7 +165,7 @@ namespace C1.Win.InputPanel
 		/// </summary>
 		protected override int DefaultElementWidth
 		{
-			get { return Orientation == Orientation.Horizontal ? InputTrackBarDefaults.StandardLength : -1; }
+			get { return Orientation == Orientation.Horizontal ? InputDefaults.StandardLength : -1; }
 		}
 
 		/// <summary>
@@ -173,7 +173,7 @@ namespace C1.Win.InputPanel
 		/// </summary>
 		protected override int DefaultElementHeight
 		{
-			get { return Orientation == Orientation.Vertical ? InputTrackBarDefaults.StandardLength : -1; }
+			get { return Orientation == Orientation.Vertical ? InputDefaults.StandardLength : -1; }
 		}
 
 		#endregion

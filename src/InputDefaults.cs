@@ -4,9 +4,9 @@ using C1.Win.InputPanel.Localization;
 
 /// <summary>
 /// Constant values shared by input elements. LongDelay and ShortInterval, in milliseconds, set the
-/// default first-repeat delay and the repeat rate of the track bar buttons.
+/// default first-repeat delay and the repeat rate of the track bar and time spin buttons.
 /// </summary>
-internal static class InputTrackBarDefaults
+internal static class InputDefaults
 {
     internal const int SmallSpacing = 8;
     internal const int MediumSpacing = 16;
