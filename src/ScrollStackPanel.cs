@@ -34,8 +34,8 @@ internal class ScrollStackPanel : ScrollableStackPanel
 		
 		// Visibility of the previous button and hot state are captured before base.Layout so the
 		// effect of this layout pass can be compared afterwards.
-		bool s1 = ButtonPrevious.Visible;
-		bool s2 = (ButtonPrevious.IsHot || ButtonNext.IsHot);
+		bool previousWasVisible = ButtonPrevious.Visible;
+		bool buttonWasHot = (ButtonPrevious.IsHot || ButtonNext.IsHot);
 		
 		base.Layout(g);
 
@@ -46,13 +46,13 @@ internal class ScrollStackPanel : ScrollableStackPanel
 			// Only when the scroll buttons have just appeared in this pass does the content shift
 			// by one button height, so the pending element is not covered by the newly shown
 			// previous button.
-			if (!s1 && ButtonPrevious.Visible && ButtonNext.Visible)
+			if (!previousWasVisible && ButtonPrevious.Visible && ButtonNext.Visible)
 			{
-				int p1 = _scrollUpAdjustElem.Height;
-				int p2 = Height - ButtonSize * 2;
+				int elementHeight = _scrollUpAdjustElem.Height;
+				int spaceBetweenButtons = Height - ButtonSize * 2;
 				// The shift applies only if the element fits between both buttons; for example
 				// with Height 200 and ButtonSize 16 the element must be at most 168 high.
-				if (p1 <= p2)
+				if (elementHeight <= spaceBetweenButtons)
 				{
 					Point p = ScrollablePanel.ScrollPosition;
 					p.Y -= ButtonSize;
@@ -64,7 +64,7 @@ internal class ScrollStackPanel : ScrollableStackPanel
 
 		// If a scroll button was hot before layout, its hot and pressed state is restored when the
 		// mouse is still over it, since layout may have moved or reset the buttons.
-		if (s2 && view != null)
+		if (buttonWasHot && view != null)
 		{
 			Point mp = view.PointToClient(Control.MousePosition);
 			VerifyHot(view, ButtonPrevious, mp);

@@ -153,34 +153,34 @@ namespace C1.Win.InputPanel
             {
                 case "CheckImage":
                     inlineStyle.Border = new Thickness(1, 1, 1, 1);
-                    StyleBrush brush3;
+                    StyleBrush brush;
                     StyleColor color;
                     if (this.button.IsEnabled == false)
                     {
                         inlineStyle.BorderBrush = colors.GetBrush(StyleColor.ButtonDisabledBorder);
 
-                        brush3 = StyleBrush.CheckBoxDisabled;
+                        brush = StyleBrush.CheckBoxDisabled;
                         color = StyleColor.CheckMarkDisabled;
                     }
                     else if (this.button.IsPressed)
                     {
                         inlineStyle.BorderBrush = colors.GetBrush(StyleColor.ButtonPressedBorder);
 
-                        brush3 = StyleBrush.ButtonPressed;
+                        brush = StyleBrush.ButtonPressed;
                         color = StyleColor.CheckMarkPressed;
                     }
                     else if (this.button.IsHot)
                     {
                         inlineStyle.BorderBrush = colors.GetBrush(StyleColor.ButtonHotBorder);
 
-                        brush3 = StyleBrush.ButtonHot;
+                        brush = StyleBrush.ButtonHot;
                         color = StyleColor.CheckMarkHot;
                     }
                     else
                     {
                         inlineStyle.BorderBrush = colors.GetBrush(StyleColor.ButtonBorder);
 
-                        brush3 = StyleBrush.CheckBox;
+                        brush = StyleBrush.CheckBox;
                         color = StyleColor.CheckMark;
                     }
 
@@ -191,7 +191,7 @@ namespace C1.Win.InputPanel
                         this.button.CheckState != CheckState.Unchecked)
                     {
                         inlineStyle.BorderBrush = colors.GetBrush(StyleColor.ButtonPressedBorder);
-                        brush3 = StyleBrush.CheckBoxChecked;
+                        brush = StyleBrush.CheckBoxChecked;
                     }
 
                     // Unchecked sets no BackImage, so only the border and background are drawn.
@@ -207,7 +207,7 @@ namespace C1.Win.InputPanel
                                 StyleGlyph.IndeterminateMark, colors[color], false);
                             break;
                     }
-                    inlineStyle.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(brush3);
+                    inlineStyle.BackBrushProvider = inputStyle.BrushSet.GetBrushProvider(brush);
                     return true;
                 case "NormalText":
                     if (this.IsEnabled)
@@ -281,7 +281,7 @@ namespace C1.Win.InputPanel
             InputStyle inputStyle = inputPanel.InputStyle;
 
             Color color = inputStyle.ColorSet[StyleColor.Text];
-            Color color2 = inputStyle.BrushSet.GetBrushProvider(StyleBrush.Panel).GetBrushColor();
+            Color backColor = inputStyle.BrushSet.GetBrushProvider(StyleBrush.Panel).GetBrushColor();
             Rectangle bounds = inputPanel.GetBounds(this.textElement);
             // The focus rectangle surrounds the caption only, widened by 2 pixels per side and
             // extended 1 pixel down. OnLostFocus invalidates a slightly larger area so no dotted
@@ -289,7 +289,7 @@ namespace C1.Win.InputPanel
             bounds.Inflate(2, 0);
             bounds.Height += 1; // Bottom += 1;
 
-            ControlPaint.DrawFocusRectangle(graphics, bounds, color, color2);
+            ControlPaint.DrawFocusRectangle(graphics, bounds, color, backColor);
         }
 
         public override void OnGotFocus(EventArgs e)
