@@ -52,10 +52,10 @@ internal class HtmlLabelElement : XInputElement
                 _elementOuter.Style = oldStyle;
             }
 
-            var renderEngine = InputComponent.StyleFactory;
+            var styleFactory = InputComponent.StyleFactory;
             if (_elementOuter.Children != null)
             {
-                HtmlLabelElement.SetFontPadding(_elementOuter, renderEngine.DoPadFonts);
+                HtmlLabelElement.SetFontPadding(_elementOuter, styleFactory.DoPadFonts);
             }
 
             UpdateAutoWidth();
@@ -158,8 +158,8 @@ internal class HtmlLabelElement : XInputElement
         ResetStyle();
         UpdateAutoWidth();
 
-        var renderEngine = InputComponent.StyleFactory;
-        Style = renderEngine.GetElementStyle(this, style[XCoreStyles.SpreadContents]);
+        var styleFactory = InputComponent.StyleFactory;
+        Style = styleFactory.GetElementStyle(this, style[XCoreStyles.SpreadContents]);
         _panelOuter.Style = style[XCoreStyles.SpreadContents];
 
         // Refresh content
@@ -171,13 +171,13 @@ internal class HtmlLabelElement : XInputElement
 
         if (!_useCustomStyle)
         {
-            _elementOuter.Style = renderEngine.GetDerivedStyle(
+            _elementOuter.Style = styleFactory.GetDerivedStyle(
                 style[XCoreStyles.OuterText], false);
         }
 
         if (_elementOuter.Children != null)
         {
-            HtmlLabelElement.SetFontPadding(_elementOuter, renderEngine.DoPadFonts);
+            HtmlLabelElement.SetFontPadding(_elementOuter, styleFactory.DoPadFonts);
         }
     }
 

@@ -59,10 +59,10 @@ internal class InputFlowPanelElement : LayoutPanelElement
         if (IsDirty)
         {
             var panel = _ownerFlow.InputPanel;
-            var conv = panel.ContentModel;
+            var builder = panel.StyleBuilder;
             var xPanel = panel.XInputPanel;
 
-            _flow.Style.ChildSpacing = conv.ScaleSize(_ownerFlow.ChildSpacing);
+            _flow.Style.ChildSpacing = builder.ScaleSize(_ownerFlow.ChildSpacing);
 
             int maxWidth = 0;
 
@@ -78,7 +78,7 @@ internal class InputFlowPanelElement : LayoutPanelElement
             }
 
             // width
-            int w = conv.ZoomValue(_ownerFlow.Width);
+            int w = builder.ZoomValue(_ownerFlow.Width);
             if (_ownerFlow.Width == -1)
             {
                 // Available width is the panel client area minus its render-style padding,
@@ -97,7 +97,7 @@ internal class InputFlowPanelElement : LayoutPanelElement
             }
 
             // height
-            int h = conv.ZoomValue(_ownerFlow.Height);
+            int h = builder.ZoomValue(_ownerFlow.Height);
             if (_ownerFlow.Height == -1)
             {
                 // The flow is laid out once at its natural size to learn the content height; it

@@ -133,7 +133,7 @@ internal class InputGridPanelElement : LayoutPanelElement
     {
         if (IsDirty)
         {
-            var convertUtil = _grid.InputPanel.ContentModel;
+            var builder = _grid.InputPanel.StyleBuilder;
             // The first layout measures auto-size columns and rows, whose widths and heights the
             // size calculations read.
             _panel.Layout(g);
@@ -144,11 +144,11 @@ internal class InputGridPanelElement : LayoutPanelElement
             // -1 means size to content; any other value is zoomed and fixes the panel size.
             if (_grid.Height != -1)
             {
-                _panel.Height = convertUtil.ZoomValue(_grid.Height);
+                _panel.Height = builder.ZoomValue(_grid.Height);
             }
             if (_grid.Width != -1)
             {
-                _panel.Width = convertUtil.ZoomValue(_grid.Width);
+                _panel.Width = builder.ZoomValue(_grid.Width);
             }
 
             _panel.Layout(g);
@@ -166,7 +166,7 @@ internal class InputGridPanelElement : LayoutPanelElement
     {
         var panel = _grid.InputPanel;
         var xPanel = panel.XInputPanel;
-        var convertUtil = panel.ContentModel;
+        var builder = panel.StyleBuilder;
 
         // spread width calculation
         // count the available area width
@@ -177,7 +177,7 @@ internal class InputGridPanelElement : LayoutPanelElement
         }
         if (_grid.Width != -1)
         {
-            width = convertUtil.ZoomValue(_grid.Width);
+            width = builder.ZoomValue(_grid.Width);
         }
         // width without the * columns
         var widthForStar = 0;
@@ -187,7 +187,7 @@ internal class InputGridPanelElement : LayoutPanelElement
             // auto/specified, subtract them from the width
             if (colDef.SizeType == SizeType.Absolute)
             {
-                int colWidth = convertUtil.ZoomValue(colDef.Width);
+                int colWidth = builder.ZoomValue(colDef.Width);
                 widthForStar += colWidth;
                 _panel.Columns[i].Width = colWidth;
             }
@@ -224,10 +224,10 @@ internal class InputGridPanelElement : LayoutPanelElement
 
     private void CalculateRows()
     {
-        var convertUtil = _grid.InputPanel.ContentModel;
+        var builder = _grid.InputPanel.StyleBuilder;
         // Rows use the owner's Height directly, so with Height -1 the zoomed -1 leaves no positive
         // space for percent rows.
-        var height = convertUtil.ZoomValue(_grid.Height);
+        var height = builder.ZoomValue(_grid.Height);
 
         // auto-height
         var heightForStar = 0;
@@ -237,7 +237,7 @@ internal class InputGridPanelElement : LayoutPanelElement
             // auto/specified, subtract them from the height
             if (rowDef.SizeType == SizeType.Absolute)
             {
-                int rowHeight = convertUtil.ZoomValue(rowDef.Height);
+                int rowHeight = builder.ZoomValue(rowDef.Height);
                 heightForStar += rowHeight;
                 _panel.Rows[i].Height = rowHeight;
             }

@@ -2883,7 +2883,7 @@ namespace C1.Win.InputPanel
 			}
 		}
 
-		internal InputPanelStyleBuilder ContentModel
+		internal InputPanelStyleBuilder StyleBuilder
 		{
 			get
 			{

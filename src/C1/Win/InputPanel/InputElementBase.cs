@@ -230,7 +230,7 @@ namespace C1.Win.InputPanel
         {
             DropDownBase dropPanel = DropPanel;
             C1InputPanel panel = InputComponent.InputPanel;
-            InputPanelStyleBuilder builder = panel != null ? panel.ContentModel : null;
+            InputPanelStyleBuilder builder = panel != null ? panel.StyleBuilder : null;
             if (dropPanel != null && builder != null && builder.CurrentStyle != null)
             {
                 dropPanel.ApplyStyle(builder);

@@ -809,7 +809,7 @@ namespace C1.Win.InputPanel
             {
                 return;
             }
-            InputPanelStyleBuilder builder = panel.ContentModel;
+            InputPanelStyleBuilder builder = panel.StyleBuilder;
             if (builder == null || builder.CurrentStyle == null)
             {
                 return;
