@@ -2859,11 +2859,11 @@ namespace C1.Win.InputPanel
 			}
 		}
 
-		internal bool IsPanelFlagSet
+		internal bool HasCheckedBackground
 		{
 			get
 			{
-				return _xInputPanel.IsOverrideCursor;
+				return _xInputPanel.HasCheckedBackground;
 			}
 		}
 

@@ -184,10 +184,10 @@ namespace C1.Win.InputPanel
                         color = StyleColor.CheckMark;
                     }
 
-                    // While the panel flag is set, any non-Unchecked state, including
-                    // Indeterminate, overrides the background with the checked brush and uses the
-                    // pressed border. This applies whatever the enabled, pressed or hot state is.
-                    if (this.InputComponent.InputPanel.IsPanelFlagSet &&
+                    // While checked buttons have a background of their own, any non-Unchecked
+                    // state, including Indeterminate, overrides the background with the checked
+                    // brush and uses the pressed border, whatever the enabled, pressed or hot state.
+                    if (this.InputComponent.InputPanel.HasCheckedBackground &&
                         this.button.CheckState != CheckState.Unchecked)
                     {
                         inlineStyle.BorderBrush = colors.GetBrush(StyleColor.ButtonPressedBorder);

@@ -246,7 +246,7 @@ namespace C1.Win.InputPanel
         /// own (the checked brush differs from the unchecked one), so the checked look overrides
         /// the hot and pressed ones.
         /// </summary>
-        internal bool IsOverrideCursor
+        internal bool HasCheckedBackground
         {
             get
             {

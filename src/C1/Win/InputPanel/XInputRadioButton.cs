@@ -300,9 +300,9 @@ internal class XInputRadioButton : XInputElement
                     color = StyleColor.ButtonDisabledBorder;
                     styleBrush = StyleBrush.CheckBoxDisabled;
                 }
-                // A checked button on a panel with the flag set uses the checked look, whatever
-                // its pressed, hot or enabled state.
-                if ( _radioButton.Checked && this.InputComponent.InputPanel.IsPanelFlagSet )
+                // A checked button uses the checked look when the theme gives it a background of its
+                // own, whatever its pressed, hot or enabled state.
+                if ( _radioButton.Checked && this.InputComponent.InputPanel.HasCheckedBackground )
                 {
                     color = StyleColor.ButtonPressedBorder;
                     styleBrush = StyleBrush.CheckBoxChecked;
