@@ -416,7 +416,7 @@ internal class ButtonItem : XInputElement, IImageLayout
 		// The image is resolved from ButtonImage, ImageIndex and ButtonText before either layout
 		// branch, because the menu branch scales it down afterwards.
 		Image = ResolveImage(ButtonImage, ImageIndex, ButtonText);
-		StyleFactory inputComponent = InputComponent.StyleFactory;
+		StyleFactory factory = InputComponent.StyleFactory;
 
 		if (IsMenuItem)
 		{
@@ -444,18 +444,18 @@ internal class ButtonItem : XInputElement, IImageLayout
 			_arrowCell.Style = style[XMenuStyles.SubmenuArrowCell];
 			_arrowCell.Size = _arrowCell.Style.Inflate(style.ScaleSize(inputStyle.GlyphSet.GetSize(StyleGlyph.SubmenuArrow)));
 
-			_label.Style = inputComponent.GetDerivedStyle(style[XCoreStyles.MenuText], false);
+			_label.Style = factory.GetDerivedStyle(style[XCoreStyles.MenuText], false);
 		}
 		else
 		{
-			Style = inputComponent.GetElementStyle(this, style[XCoreStyles.SpreadContents]);
+			Style = factory.GetElementStyle(this, style[XCoreStyles.SpreadContents]);
 
 			_extBtn.Style = style[XElementStyles.ButtonInner];
 
 			_imageCell.Style = style[XCoreStyles.ImageCell];
 
 			_labelCell.Style = style[XCoreStyles.TextCell];
-			_label.Style = inputComponent.GetDerivedStyle(style[XCoreStyles.NormalText], false);
+			_label.Style = factory.GetDerivedStyle(style[XCoreStyles.NormalText], false);
 		}
 
 		_imageCellBox.ApplyImageStyle(style);

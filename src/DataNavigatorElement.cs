@@ -772,10 +772,10 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 	{
 		ResetStyle();
 
-		StyleFactory _ef = InputComponent.StyleFactory;
+		StyleFactory factory = InputComponent.StyleFactory;
 
 		// 자신과 내부 요소에 기본 스타일을 적용합니다.
-		Style = _ef.GetElementStyle(this, iss[XCoreStyles.TopAlignedContents]);
+		Style = factory.GetElementStyle(this, iss[XCoreStyles.TopAlignedContents]);
 		this.dockPanel.Style = iss[XCoreStyles.SpreadContents];
 
 		this.buttonPanel.Style = iss[XCoreStyles.SpreadContents];
@@ -803,7 +803,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		reloadImage.ApplyImageStyle(iss);
 
 		// 이동 위치 입력 상자를 초기화합니다.
-		Style infoStyle = _ef.GetDerivedStyle(iss[XElementStyles.TextBoxElement], true);
+		Style infoStyle = factory.GetDerivedStyle(iss[XElementStyles.TextBoxElement], true);
 		// Any alignment other than these three leaves the base style's alignment as it is.
 		switch (inputAlignment)
 		{
@@ -822,7 +822,7 @@ internal class DataNavigatorElement : XInputElement, IImageLayout
 		// The configured width is scaled by the zoom, so 50 becomes larger when zoomed in.
 		this.positionBox.Width = iss.ZoomValue(this.positionBoxWidth);
 
-		this.countLabel.Style = _ef.GetDerivedStyle(iss[XCoreStyles.NormalText], false);
+		this.countLabel.Style = factory.GetDerivedStyle(iss[XCoreStyles.NormalText], false);
 
 		// 변경된 상태를 적용합니다.
 		UpdateButtonStates();

@@ -427,7 +427,7 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
         // effective image
         CellImage = ResolveImage(BackgroundImage, ImageIndex, ImageKey);
 
-        var renderEngine = InputComponent.StyleFactory;
+        var factory = InputComponent.StyleFactory;
 
         if (IsMenuItem || IsInDropDown)
         {
@@ -440,7 +440,7 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
             Style = style[XMenuStyles.GroupHeader];
             _headerInnerPanel.Style = style[XMenuStyles.GroupHeaderInner];
             _cellTextPanel.Style = style[XMenuStyles.HeaderTextCell];
-            var textStyle = renderEngine.GetDerivedStyle(style[XCoreStyles.MenuHeaderText], true);
+            var textStyle = factory.GetDerivedStyle(style[XCoreStyles.MenuHeaderText], true);
             textStyle.HotkeyPrefix = _enumHotkey;
             _txtText.Style = textStyle;
             _flowOuterPanel.Style = style[XMenuStyles.GroupHeaderOuter];
@@ -448,12 +448,12 @@ internal class GroupHeaderElement : XInputElement, IImageLayout, IBrushProvider
         else
         {
             InBar = false;
-            Style = renderEngine.GetElementStyle(
+            Style = factory.GetElementStyle(
                 this,
                 style[XCoreStyles.TopAlignedContents]);
             _headerInnerPanel.Style = style[XElementStyles.GroupHeaderInner];
             _cellTextPanel.Style = style[XElementStyles.HeaderTextCell];
-            var textStyle = renderEngine.GetDerivedStyle(style[XCoreStyles.HeaderText], true);
+            var textStyle = factory.GetDerivedStyle(style[XCoreStyles.HeaderText], true);
             textStyle.HotkeyPrefix = _enumHotkey;
             _txtText.Style = textStyle;
             _flowOuterPanel.Style = style[XElementStyles.GroupHeaderOuter];

@@ -52,10 +52,10 @@ internal class HtmlLabelElement : XInputElement
                 _elementOuter.Style = oldStyle;
             }
 
-            var styleFactory = InputComponent.StyleFactory;
+            var factory = InputComponent.StyleFactory;
             if (_elementOuter.Children != null)
             {
-                HtmlLabelElement.SetFontPadding(_elementOuter, styleFactory.DoPadFonts);
+                HtmlLabelElement.SetFontPadding(_elementOuter, factory.DoPadFonts);
             }
 
             UpdateAutoWidth();
@@ -158,8 +158,8 @@ internal class HtmlLabelElement : XInputElement
         ResetStyle();
         UpdateAutoWidth();
 
-        var styleFactory = InputComponent.StyleFactory;
-        Style = styleFactory.GetElementStyle(this, style[XCoreStyles.SpreadContents]);
+        var factory = InputComponent.StyleFactory;
+        Style = factory.GetElementStyle(this, style[XCoreStyles.SpreadContents]);
         _panelOuter.Style = style[XCoreStyles.SpreadContents];
 
         // Refresh content
@@ -171,13 +171,13 @@ internal class HtmlLabelElement : XInputElement
 
         if (!_useCustomStyle)
         {
-            _elementOuter.Style = styleFactory.GetDerivedStyle(
+            _elementOuter.Style = factory.GetDerivedStyle(
                 style[XCoreStyles.OuterText], false);
         }
 
         if (_elementOuter.Children != null)
         {
-            HtmlLabelElement.SetFontPadding(_elementOuter, styleFactory.DoPadFonts);
+            HtmlLabelElement.SetFontPadding(_elementOuter, factory.DoPadFonts);
         }
     }
 

@@ -381,7 +381,7 @@ internal class InputTrackBarElement : XInputElement
 	{
 		base.ResetStyle();
         InputStyle inputStyle = builder.CurrentStyle;
-        StyleFactory manager = InputComponent.StyleFactory;
+        StyleFactory factory = InputComponent.StyleFactory;
 
         // Measure appropriate glyphs to adjust the size of the track bar buttons
         Size sixe = inputStyle.GlyphSet.GetSize(StyleGlyph.MinusButton);
@@ -395,7 +395,7 @@ internal class InputTrackBarElement : XInputElement
         Size thumbSize;
         if (Orientation == Orientation.Horizontal)
         {
-            Style = manager.GetElementStyle(this, builder[XElementStyles.TrackBarHorizontal]);
+            Style = factory.GetElementStyle(this, builder[XElementStyles.TrackBarHorizontal]);
             _panel.Style = builder[XElementStyles.TrackBarDockHorizontal];
             _sliderPanel.Style = builder[XElementStyles.TrackBarSliderHorizontal].Clone();
             _sliderPanel.SetFlags(ElementFlags.RowSized, true);
@@ -406,7 +406,7 @@ internal class InputTrackBarElement : XInputElement
         }
         else
         {
-            Style = manager.GetElementStyle(this, builder[XElementStyles.TrackBarVertical]);
+            Style = factory.GetElementStyle(this, builder[XElementStyles.TrackBarVertical]);
             _panel.Style = builder[XElementStyles.TrackBarDockVertical];
             _sliderPanel.Style = builder[XElementStyles.TrackBarSliderVertical].Clone();
             _sliderPanel.SetFlags(ElementFlags.ColumnSized, true);

@@ -159,11 +159,11 @@ internal class MaskedTextBoxElement : XInputElement
 	{
 		ResetStyle();
 
-		StyleFactory cache = InputComponent.StyleFactory;
+		StyleFactory factory = InputComponent.StyleFactory;
 
-		Style = cache.GetElementStyle(this, builder[XCoreStyles.TopAlignedContents]);
+		Style = factory.GetElementStyle(this, builder[XCoreStyles.TopAlignedContents]);
 
-		Style tes = cache.GetDerivedStyle(builder[XElementStyles.TextBoxElement], true);
+		Style tes = factory.GetDerivedStyle(builder[XElementStyles.TextBoxElement], true);
 		switch (_textAlign)
 		{
 			case HorizontalAlignment.Left: tes.HorizontalAlignment = Alignment.Near; break;
